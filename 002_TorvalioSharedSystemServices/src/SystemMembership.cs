@@ -1,0 +1,21 @@
+using System.Web.Security;
+using Torvalio.Shared.Domain.SystemServices;
+
+namespace Torvalio.Shared.SystemServices
+{
+    public class SystemMembership : IMembership
+    {
+        #region IMembership Members
+
+        public IMembershipUser GetUser( string userName )
+        {
+            // Passing false leaves the user's last-activity time unchanged. An unknown name
+            // returns null, which is still wrapped here.
+            MembershipUser accountUser = Membership.GetUser(userName,false);
+
+            return new SystemMembershipUser(accountUser);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,10 @@
+namespace Torvalio.Domain.Payments.PayPalProUS
+{
+    public class PayPalEncodingItem
+    {
+        public PayPalEncodingItem()
+        {
+            
+        }
+    }
+}
