@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Web.Caching;
 using System.Data.SqlClient;
+using Torvalio.Deluxe.Domain;
 
 namespace Torvalio.Base.Domain
 {

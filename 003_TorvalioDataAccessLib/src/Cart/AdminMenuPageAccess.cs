@@ -55,7 +55,7 @@ namespace Torvalio.DataAccessLib.Cart
             // Page row first, then its locale row; the two inserts run separately, so a failure in
             // the second leaves the page without a name.
             const string sql =
-                "INSERT INTO AdminMenuPage ( MenuPageName, MenuParentPageName, " +
+                "INSERT INTO AdminMenuPage ( MenuPageName, ParentMenuPageName, " +
                 "IsEnabled, ReliantOn ) VALUES (@MenuPageName, @MenuParentPageName, @IsEnabled, @ReliantOn ); ";
 
             DataAccess.ExecuteNonQuery(

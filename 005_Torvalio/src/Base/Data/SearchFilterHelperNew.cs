@@ -29,14 +29,14 @@ namespace Torvalio.Base.Data
                         dbParametersToAppend.Add( DataAccess.CreateParameterString( "%" + ReplaceSpecialCharecter( searchFilter.Value1.Trim() ) + "%" ) );
                     }
                     break;
-                case SearchFilter.SearchFilterType.Bool:
+                case SearchFilter.SearchFilterType.Boolean:
                     if( bool.TryParse( searchFilter.Value1, out testBool ) )
                     {
                         command = String.Format( " {0} = @{1} ", sqlField, searchFilter.FieldName );
                         dbParametersToAppend.Add( DataAccess.CreateParameterBool( testBool ) );
                     }
                     break;
-                case SearchFilter.SearchFilterType.Number:
+                case SearchFilter.SearchFilterType.ValueRange:
                     if( !String.IsNullOrEmpty( searchFilter.Value1.Trim() ) )
                     {
                         command += String.Format( " {0} >= @{1} ", sqlField, searchFilter.FieldName );
@@ -52,7 +52,7 @@ namespace Torvalio.Base.Data
                         dbParametersToAppend.Add( DataAccess.CreateParameterDouble( Convert.ToDouble( searchFilter.Value2.Trim() ) ) );
                     }
                     break;
-                case SearchFilter.SearchFilterType.DateTime:
+                case SearchFilter.SearchFilterType.Date:
                     if( !String.IsNullOrEmpty( searchFilter.Value1.Trim() ) )
                     {
                         command += String.Format( " {0} >= @{1} ", sqlField, searchFilter.FieldName );

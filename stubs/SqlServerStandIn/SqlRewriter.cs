@@ -1,0 +1,88 @@
+// Part of the SQL Server stand-in (see SqlServerStandInFactory): rewrites the forms of SQL
+// Server's SQL that MariaDB lacks, outside quoted strings; everything else passes unchanged.
+using System.Text;
+using System.Text.RegularExpressions;
+
+namespace SqlServerStandIn
+{
+    public static class SqlRewriter
+    {
+        private const RegexOptions Options = RegexOptions.IgnoreCase | RegexOptions.CultureInvariant;
+
+        private static readonly Regex Literal = new Regex( "'(?:[^']|'')*'?", Options );
+
+        private static readonly string[][] Replacements =
+        {
+            new[] { @"\bSET\s+IDENTITY_INSERT\s+[\w\[\]\.]+\s+(?:ON|OFF)\s*;?", "" },
+            new[] { @"\bDBCC\s+CHECKIDENT\s*\([^)]*\)\s*;?", "" },
+            new[] { @"\[dbo\]\.|\bdbo\.", "" },
+            new[] { @"\bGETDATE\s*\(\s*\)", "NOW()" },
+            new[] { @"\bNEWID\s*\(\s*\)", "UUID()" },
+        };
+
+        private static readonly Regex Top = new Regex(
+            @"\bSELECT\s+(?:DISTINCT\s+)?(?<top>TOP\s*(?:\(\s*(?<n>\d+|@\w+)\s*\)|(?<n>\d+|@\w+)))", Options );
+
+        public static string Rewrite( string sql )
+        {
+            if ( string.IsNullOrEmpty( sql ) )
+                return sql;
+
+            StringBuilder builder = new StringBuilder( sql.Length );
+            int last = 0;
+            foreach ( Match literal in Literal.Matches( sql ) )
+            {
+                builder.Append( RewriteCode( sql.Substring( last, literal.Index - last ) ) );
+                builder.Append( literal.Value );
+                last = literal.Index + literal.Length;
+            }
+            builder.Append( RewriteCode( sql.Substring( last ) ) );
+
+            return RewriteTop( builder.ToString() );
+        }
+
+        private static string RewriteCode( string code )
+        {
+            foreach ( string[] replacement in Replacements )
+                code = Regex.Replace( code, replacement[ 0 ], replacement[ 1 ], Options );
+            return code;
+        }
+
+        /// <summary>
+        /// The text with every quoted string blanked out, so that positions stay the same.
+        /// </summary>
+        private static string Mask( string sql )
+        {
+            return Literal.Replace( sql, m => new string( ' ', m.Length ) );
+        }
+
+        /// <summary>
+        /// SELECT TOP n ... becomes SELECT ... LIMIT n, the LIMIT closing the same select: at the
+        /// end of its statement or of the parentheses around it.
+        /// </summary>
+        private static string RewriteTop( string sql )
+        {
+            Match match;
+            while ( ( match = Top.Match( Mask( sql ) ) ).Success )
+            {
+                Group top = match.Groups[ "top" ];
+                string masked = Mask( sql );
+                int depth = 0;
+                int end = match.Index + match.Length;
+                for ( ; end < masked.Length; end++ )
+                {
+                    char c = masked[ end ];
+                    if ( c == '(' )
+                        depth++;
+                    else if ( c == ')' && depth-- == 0 )
+                        break;
+                    else if ( c == ';' && depth == 0 )
+                        break;
+                }
+                sql = sql.Substring( 0, end ) + " LIMIT " + match.Groups[ "n" ].Value + " " + sql.Substring( end );
+                sql = sql.Remove( top.Index, top.Length );
+            }
+            return sql;
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Configuration;
+using Torvalio.Shared.DataAccess;
+
+namespace Torvalio.Tests
+{
+    /// <summary>
+    /// Sets DataAccess up on the test database (db/setup.sh torvalio_test), as the service does
+    /// from the StoreConnection connection string.
+    /// </summary>
+    public static class Database
+    {
+        private static readonly object _lock = new object();
+        private static bool _ready;
+
+        public static void SetUp()
+        {
+            lock ( _lock )
+            {
+                if ( _ready )
+                    return;
+                ConnectionStringSettings settings = ConfigurationManager.ConnectionStrings[ "StoreConnection" ];
+                DataAccessHelper.SetUp( settings.ConnectionString, settings.ProviderName, true,
+                    delegate( Exception ex ) { }, "" );
+                _ready = true;
+            }
+        }
+    }
+}
