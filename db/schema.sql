@@ -119,5 +119,1230 @@ CREATE TABLE Customer (
   CustomerID INT AUTO_INCREMENT PRIMARY KEY,
   UserName VARCHAR(255) NOT NULL DEFAULT '',
   FirstName VARCHAR(255) NOT NULL DEFAULT '',
-  LastName VARCHAR(255) NOT NULL DEFAULT ''
+  LastName VARCHAR(255) NOT NULL DEFAULT '',
+  RegisterDate DATETIME NULL,
+  Company VARCHAR(255) NULL DEFAULT '',
+  Address1 VARCHAR(255) NULL DEFAULT '',
+  Address2 VARCHAR(255) NULL DEFAULT '',
+  City VARCHAR(255) NULL DEFAULT '',
+  State VARCHAR(255) NULL DEFAULT '',
+  Zip VARCHAR(255) NULL DEFAULT '',
+  Country VARCHAR(255) NULL DEFAULT '',
+  Phone VARCHAR(255) NULL DEFAULT '',
+  Fax VARCHAR(255) NULL DEFAULT '',
+  Email VARCHAR(255) NULL DEFAULT '',
+  UseBillingAsShipping BOOLEAN NOT NULL DEFAULT 0,
+  MerchantNotes TEXT NULL DEFAULT '',
+  IsWholesale BOOLEAN NOT NULL DEFAULT 0,
+  WholesaleLevel INT NOT NULL DEFAULT 0,
+  AffiliateCode VARCHAR(255) NULL DEFAULT '',
+  AffiliateExpireDate DATETIME NULL,
+  IsTaxExempt BOOLEAN NOT NULL DEFAULT 0,
+  IsEnabled BOOLEAN NOT NULL DEFAULT 0,
+  IsQBExported BOOLEAN NOT NULL DEFAULT 0,
+  ProductIDsCompareList TEXT NULL DEFAULT '',
+  TaxExemptID VARCHAR(255) NULL DEFAULT '',
+  TaxExemptCountry VARCHAR(255) NULL DEFAULT '',
+  TaxExemptState VARCHAR(255) NULL DEFAULT '',
+  FBUserID VARCHAR(255) NULL DEFAULT '',
+  QBListID VARCHAR(255) NULL DEFAULT ''
+);
+
+-- The catalogue, customers, orders, shipping, tax, content and settings: the tables that
+-- 011_TorvalioData (and 013 ImportExport, 017 SystemConfig) read and write. ProductSubscription,
+-- which 011 also reads, is in deluxe.sql. Some SQL names tables in another case (product,
+-- Productcategory, NewsLetter.Email): the server needs lower_case_table_names=1.
+
+CREATE TABLE Admin (
+  AdminID INT AUTO_INCREMENT,
+  UserName VARCHAR(255) NULL DEFAULT '',
+  Email VARCHAR(255) NULL DEFAULT '',
+  RegisterDate DATETIME NULL DEFAULT CURRENT_TIMESTAMP,
+  PRIMARY KEY (AdminID)
+);
+
+CREATE TABLE Banner (
+  BannerID INT AUTO_INCREMENT,
+  StoreID INT NOT NULL DEFAULT 0,
+  Name VARCHAR(255) NULL DEFAULT '',
+  CreateDate DATETIME NULL,
+  EndDate DATETIME NULL,
+  IsEnabled BOOLEAN NOT NULL DEFAULT 0,
+  SortOrder INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (BannerID)
+);
+
+CREATE TABLE BannerLocale (
+  BannerID INT NOT NULL DEFAULT 0,
+  CultureID INT NOT NULL DEFAULT 0,
+  ImageURL VARCHAR(255) NULL DEFAULT '',
+  LinkURL VARCHAR(255) NULL DEFAULT '',
+  Description TEXT NULL DEFAULT '',
+  PRIMARY KEY (BannerID, CultureID)
+);
+
+CREATE TABLE Blog (
+  BlogID INT AUTO_INCREMENT,
+  BlogTitle VARCHAR(255) NULL DEFAULT '',
+  IsEnabled BOOLEAN NOT NULL DEFAULT 0,
+  ShortContent TEXT NULL DEFAULT '',
+  BlogContent TEXT NULL DEFAULT '',
+  Tags TEXT NULL DEFAULT '',
+  MetaTitle VARCHAR(255) NULL DEFAULT '',
+  MetaKeyword VARCHAR(255) NULL DEFAULT '',
+  MetaDescription TEXT NULL DEFAULT '',
+  Publisher VARCHAR(255) NULL DEFAULT '',
+  CreateDate DATETIME NULL,
+  ImageFile VARCHAR(255) NULL DEFAULT '',
+  UrlName VARCHAR(255) NULL DEFAULT '',
+  PRIMARY KEY (BlogID)
+);
+
+CREATE TABLE BlogCategory (
+  BlogCategoryID INT AUTO_INCREMENT,
+  SortOrder INT NOT NULL DEFAULT 0,
+  IsEnabled BOOLEAN NOT NULL DEFAULT 0,
+  UrlName VARCHAR(255) NULL DEFAULT '',
+  PRIMARY KEY (BlogCategoryID)
+);
+
+CREATE TABLE BlogCategoryItem (
+  BlogID INT NOT NULL DEFAULT 0,
+  BlogCategoryID INT NOT NULL DEFAULT 0,
+  SortOrder INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE BlogCategoryLocale (
+  BlogCategoryID INT NOT NULL DEFAULT 0,
+  CultureID INT NOT NULL DEFAULT 0,
+  Name VARCHAR(255) NULL DEFAULT '',
+  Description TEXT NULL DEFAULT '',
+  MetaKeyword VARCHAR(255) NULL DEFAULT '',
+  MetaDescription TEXT NULL DEFAULT '',
+  PRIMARY KEY (BlogCategoryID, CultureID)
+);
+
+CREATE TABLE BlogComment (
+  BlogCommentID INT AUTO_INCREMENT,
+  BlogID INT NOT NULL DEFAULT 0,
+  UserName VARCHAR(255) NULL DEFAULT '',
+  Comment TEXT NULL DEFAULT '',
+  CreatedDate DATETIME NULL,
+  IsEnabled BOOLEAN NOT NULL DEFAULT 0,
+  PRIMARY KEY (BlogCommentID)
+);
+
+CREATE TABLE BlogStore (
+  BlogID INT NOT NULL DEFAULT 0,
+  StoreID INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (BlogID, StoreID)
+);
+
+CREATE TABLE Cart (
+  CartID VARCHAR(50) NOT NULL DEFAULT '',
+  CreateDate DATETIME NULL,
+  UpdateDate DATETIME NULL,
+  PRIMARY KEY (CartID)
+);
+
+CREATE TABLE CartItem (
+  CartItemID VARCHAR(50) NOT NULL DEFAULT '',
+  CartID VARCHAR(50) NULL DEFAULT '',
+  ProductID INT NOT NULL DEFAULT 0,
+  OptionItemIDs TEXT NULL DEFAULT '',
+  Quantity INT NOT NULL DEFAULT 0,
+  Recipient VARCHAR(255) NULL DEFAULT '',
+  PersonalNote TEXT NULL DEFAULT '',
+  NeedPhysical BOOLEAN NOT NULL DEFAULT 0,
+  GiftValue DECIMAL(19,4) NOT NULL DEFAULT 0,
+  PRIMARY KEY (CartItemID)
+);
+
+CREATE TABLE Category (
+  CategoryID INT AUTO_INCREMENT,
+  DiscountGroupID INT NOT NULL DEFAULT 0,
+  SortOrder INT NOT NULL DEFAULT 0,
+  ParentCategoryID INT NOT NULL DEFAULT 0,
+  IsEnabled BOOLEAN NOT NULL DEFAULT 0,
+  RootID INT NOT NULL DEFAULT 0,
+  ImageFile VARCHAR(255) NULL DEFAULT '',
+  Other1 VARCHAR(255) NULL DEFAULT '',
+  Other2 VARCHAR(255) NULL DEFAULT '',
+  Other3 VARCHAR(255) NULL DEFAULT '',
+  Other4 VARCHAR(255) NULL DEFAULT '',
+  Other5 VARCHAR(255) NULL DEFAULT '',
+  CategoryListLayoutPath VARCHAR(255) NULL DEFAULT '',
+  ProductListLayoutPath VARCHAR(255) NULL DEFAULT '',
+  IsAnchor BOOLEAN NOT NULL DEFAULT 0,
+  IsShowNewArrival BOOLEAN NOT NULL DEFAULT 0,
+  NewArrivalAmount INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (CategoryID)
+);
+
+CREATE TABLE CategoryLocale (
+  CategoryID INT NOT NULL DEFAULT 0,
+  CultureID INT NOT NULL DEFAULT 0,
+  UrlName VARCHAR(255) NULL DEFAULT '',
+  Name VARCHAR(255) NULL DEFAULT '',
+  Description TEXT NULL DEFAULT '',
+  MetaKeyword VARCHAR(255) NULL DEFAULT '',
+  MetaDescription TEXT NULL DEFAULT '',
+  ImageAlt VARCHAR(255) NULL DEFAULT '',
+  ImageTitle VARCHAR(255) NULL DEFAULT '',
+  PRIMARY KEY (CategoryID, CultureID)
+);
+
+CREATE TABLE Configuration (
+  ConfigID INT AUTO_INCREMENT,
+  Name VARCHAR(255) NULL DEFAULT '',
+  Searchable BOOLEAN NOT NULL DEFAULT 0,
+  ConfigType VARCHAR(255) NULL DEFAULT '',
+  SelectionValues TEXT NULL DEFAULT '',
+  SelectionNames TEXT NULL DEFAULT '',
+  SelectionImages TEXT NULL DEFAULT '',
+  ParentConfigName VARCHAR(255) NULL DEFAULT '',
+  DisplayUserControl VARCHAR(255) NULL DEFAULT '',
+  EnablerConfigName VARCHAR(255) NULL DEFAULT '',
+  FieldValidation TEXT NULL DEFAULT '',
+  PRIMARY KEY (ConfigID)
+);
+
+CREATE TABLE ConfigurationDescription (
+  ConfigID INT NOT NULL DEFAULT 0,
+  CultureID INT NOT NULL DEFAULT 0,
+  MainGroup VARCHAR(255) NULL DEFAULT '',
+  SubGroup VARCHAR(255) NULL DEFAULT '',
+  Description TEXT NULL DEFAULT '',
+  Keyword VARCHAR(255) NULL DEFAULT '',
+  DisplayName VARCHAR(255) NULL DEFAULT '',
+  PRIMARY KEY (ConfigID, CultureID)
+);
+
+CREATE TABLE ConfigurationValue (
+  ConfigID INT NOT NULL DEFAULT 0,
+  CultureID INT NOT NULL DEFAULT 0,
+  StoreID INT NOT NULL DEFAULT 0,
+  ItemValue TEXT NULL DEFAULT '',
+  PRIMARY KEY (ConfigID, CultureID, StoreID)
+);
+
+CREATE TABLE Content (
+  ContentID INT AUTO_INCREMENT,
+  ContentName VARCHAR(255) NULL DEFAULT '',
+  IsShowInSiteMap BOOLEAN NOT NULL DEFAULT 0,
+  IsEnabled BOOLEAN NOT NULL DEFAULT 0,
+  Other1 VARCHAR(255) NULL DEFAULT '',
+  Other2 VARCHAR(255) NULL DEFAULT '',
+  Other3 VARCHAR(255) NULL DEFAULT '',
+  SubscriptionLevelID INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (ContentID)
+);
+
+CREATE TABLE ContentLocale (
+  ContentID INT NOT NULL DEFAULT 0,
+  CultureID INT NOT NULL DEFAULT 0,
+  Title VARCHAR(255) NULL DEFAULT '',
+  Body TEXT NULL DEFAULT '',
+  MetaTitle VARCHAR(255) NULL DEFAULT '',
+  MetaKeyword VARCHAR(255) NULL DEFAULT '',
+  MetaDescription TEXT NULL DEFAULT '',
+  UrlName VARCHAR(255) NULL DEFAULT '',
+  PRIMARY KEY (ContentID, CultureID)
+);
+
+CREATE TABLE ContentMenu (
+  ContentMenuID INT AUTO_INCREMENT,
+  IsEnabled BOOLEAN NOT NULL DEFAULT 0,
+  PRIMARY KEY (ContentMenuID)
+);
+
+CREATE TABLE ContentMenuItem (
+  ContentMenuItemID INT AUTO_INCREMENT,
+  ContentMenuID INT NOT NULL DEFAULT 0,
+  ContentID INT NOT NULL DEFAULT 0,
+  ReferringMenuID INT NOT NULL DEFAULT 0,
+  SortOrder INT NOT NULL DEFAULT 0,
+  IsEnabled BOOLEAN NOT NULL DEFAULT 0,
+  Other1 VARCHAR(255) NULL DEFAULT '',
+  Other2 VARCHAR(255) NULL DEFAULT '',
+  Other3 VARCHAR(255) NULL DEFAULT '',
+  MenuPosition VARCHAR(255) NULL DEFAULT '',
+  StoreID INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (ContentMenuItemID)
+);
+
+CREATE TABLE ContentMenuItemLocale (
+  ContentMenuItemID INT NOT NULL DEFAULT 0,
+  CultureID INT NOT NULL DEFAULT 0,
+  Name VARCHAR(255) NULL DEFAULT '',
+  Description TEXT NULL DEFAULT '',
+  UrlName VARCHAR(255) NULL DEFAULT '',
+  PRIMARY KEY (ContentMenuItemID, CultureID)
+);
+
+CREATE TABLE Country (
+  CountryCode VARCHAR(10) NOT NULL DEFAULT '',
+  CommonName VARCHAR(255) NULL DEFAULT '',
+  FormalName VARCHAR(255) NULL DEFAULT '',
+  CountryType VARCHAR(255) NULL DEFAULT '',
+  CountrySubType VARCHAR(255) NULL DEFAULT '',
+  Sovereignty VARCHAR(255) NULL DEFAULT '',
+  Capital VARCHAR(255) NULL DEFAULT '',
+  CurrencyCode VARCHAR(10) NULL DEFAULT '',
+  CurrencyName VARCHAR(255) NULL DEFAULT '',
+  TelephoneCode VARCHAR(255) NULL DEFAULT '',
+  CountryCode3 VARCHAR(255) NULL DEFAULT '',
+  CountryNumber VARCHAR(255) NULL DEFAULT '',
+  InternetCountryCode VARCHAR(255) NULL DEFAULT '',
+  SortOrder INT NOT NULL DEFAULT 0,
+  Enabled BOOLEAN NOT NULL DEFAULT 0,
+  PRIMARY KEY (CountryCode)
+);
+
+CREATE TABLE Coupon (
+  CouponID VARCHAR(100) NOT NULL DEFAULT '',
+  DiscountType VARCHAR(255) NULL DEFAULT '',
+  DiscountAmount DECIMAL(19,4) NOT NULL DEFAULT 0,
+  Percentage DOUBLE NOT NULL DEFAULT 0,
+  ExpirationType VARCHAR(255) NULL DEFAULT '',
+  ExpirationDate DATETIME NULL,
+  ExpirationQuantity INT NOT NULL DEFAULT 0,
+  CurrentQuantity INT NOT NULL DEFAULT 0,
+  MerchantNotes TEXT NULL DEFAULT '',
+  ProductFilter VARCHAR(255) NULL DEFAULT '',
+  ProductIDs TEXT NULL DEFAULT '',
+  CategoryIDs TEXT NULL DEFAULT '',
+  CustomerFilter VARCHAR(255) NULL DEFAULT '',
+  CustomerUserName VARCHAR(255) NULL DEFAULT '',
+  MinimumSubtotal DECIMAL(19,4) NOT NULL DEFAULT 0,
+  ProductCostType VARCHAR(255) NULL DEFAULT '',
+  RepeatDiscount BOOLEAN NOT NULL DEFAULT 0,
+  MinimumQuantity INT NOT NULL DEFAULT 0,
+  PromotionQuantity INT NOT NULL DEFAULT 0,
+  FreeShippingType VARCHAR(255) NULL DEFAULT '',
+  PRIMARY KEY (CouponID)
+);
+
+CREATE TABLE CouponCustomer (
+  CouponID VARCHAR(100) NULL DEFAULT '',
+  UserName VARCHAR(255) NULL DEFAULT '',
+  Quantity INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE Currency (
+  CurrencyCode VARCHAR(10) NOT NULL DEFAULT '',
+  CurrencySymbol VARCHAR(255) NULL DEFAULT '',
+  Name VARCHAR(255) NULL DEFAULT '',
+  ConversionRate DOUBLE NOT NULL DEFAULT 0,
+  Enabled BOOLEAN NOT NULL DEFAULT 0,
+  CurrencyPosition VARCHAR(255) NULL DEFAULT '',
+  PRIMARY KEY (CurrencyCode)
+);
+
+CREATE TABLE CustomerStore (
+  CustomerID INT NOT NULL DEFAULT 0,
+  StoreID INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (CustomerID, StoreID)
+);
+
+CREATE TABLE Department (
+  DepartmentID INT AUTO_INCREMENT,
+  DiscountGroupID INT NOT NULL DEFAULT 0,
+  SortOrder INT NOT NULL DEFAULT 0,
+  ParentDepartmentID INT NOT NULL DEFAULT 0,
+  IsEnabled BOOLEAN NOT NULL DEFAULT 0,
+  RootID INT NOT NULL DEFAULT 0,
+  ImageFile VARCHAR(255) NULL DEFAULT '',
+  Other1 VARCHAR(255) NULL DEFAULT '',
+  Other2 VARCHAR(255) NULL DEFAULT '',
+  Other3 VARCHAR(255) NULL DEFAULT '',
+  Other4 VARCHAR(255) NULL DEFAULT '',
+  Other5 VARCHAR(255) NULL DEFAULT '',
+  DepartmentListLayoutPath VARCHAR(255) NULL DEFAULT '',
+  ProductListLayoutPath VARCHAR(255) NULL DEFAULT '',
+  IsAnchor BOOLEAN NOT NULL DEFAULT 0,
+  IsShowNewArrival BOOLEAN NOT NULL DEFAULT 0,
+  NewArrivalAmount INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (DepartmentID)
+);
+
+CREATE TABLE DepartmentLocale (
+  DepartmentID INT NOT NULL DEFAULT 0,
+  CultureID INT NOT NULL DEFAULT 0,
+  UrlName VARCHAR(255) NULL DEFAULT '',
+  Name VARCHAR(255) NULL DEFAULT '',
+  Description TEXT NULL DEFAULT '',
+  MetaKeyword VARCHAR(255) NULL DEFAULT '',
+  MetaDescription TEXT NULL DEFAULT '',
+  ImageAlt VARCHAR(255) NULL DEFAULT '',
+  ImageTitle VARCHAR(255) NULL DEFAULT '',
+  PRIMARY KEY (DepartmentID, CultureID)
+);
+
+CREATE TABLE DiscountGroup (
+  DiscountGroupID INT AUTO_INCREMENT,
+  GroupName VARCHAR(255) NULL DEFAULT '',
+  DiscountType VARCHAR(255) NULL DEFAULT '',
+  ProductOptionDiscount BOOLEAN NOT NULL DEFAULT 0,
+  PRIMARY KEY (DiscountGroupID)
+);
+
+CREATE TABLE DiscountRule (
+  DiscountRuleID INT AUTO_INCREMENT,
+  DiscountGroupID INT NOT NULL DEFAULT 0,
+  ToItems INT NOT NULL DEFAULT 0,
+  Percentage DOUBLE NOT NULL DEFAULT 0,
+  Amount DECIMAL(19,4) NOT NULL DEFAULT 0,
+  PRIMARY KEY (DiscountRuleID)
+);
+
+CREATE TABLE EmailTemplateDetail (
+  EmailTemplateDetailID INT AUTO_INCREMENT,
+  EmailTemplateDetailName VARCHAR(255) NULL DEFAULT '',
+  Description TEXT NULL DEFAULT '',
+  StoreID INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (EmailTemplateDetailID)
+);
+
+CREATE TABLE EmailTemplateDetailLocale (
+  EmailTemplateDetailID INT NOT NULL DEFAULT 0,
+  CultureID INT NOT NULL DEFAULT 0,
+  Subject VARCHAR(255) NULL DEFAULT '',
+  Body TEXT NULL DEFAULT '',
+  PRIMARY KEY (EmailTemplateDetailID, CultureID)
+);
+
+CREATE TABLE GiftCertificate (
+  GiftCertificateCode VARCHAR(100) NOT NULL DEFAULT '',
+  ProductID INT NOT NULL DEFAULT 0,
+  OrderItemID INT NOT NULL DEFAULT 0,
+  GiftValue DECIMAL(19,4) NOT NULL DEFAULT 0,
+  RemainValue DECIMAL(19,4) NOT NULL DEFAULT 0,
+  UrlParameter VARCHAR(255) NULL DEFAULT '',
+  Recipient VARCHAR(255) NULL DEFAULT '',
+  PersonalNote TEXT NULL DEFAULT '',
+  IsExpirable BOOLEAN NOT NULL DEFAULT 0,
+  ExpireDate DATETIME NULL,
+  NeedPhysical BOOLEAN NOT NULL DEFAULT 0,
+  IsActive BOOLEAN NOT NULL DEFAULT 0,
+  PRIMARY KEY (GiftCertificateCode)
+);
+
+CREATE TABLE GoogleFeedTag (
+  GoogleFeedTagID INT AUTO_INCREMENT,
+  TagName VARCHAR(255) NULL DEFAULT '',
+  GoogleFeedTagTypeID INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (GoogleFeedTagID)
+);
+
+CREATE TABLE GoogleFeedTagType (
+  GoogleFeedTagTypeID INT AUTO_INCREMENT,
+  TagTypeName VARCHAR(255) NULL DEFAULT '',
+  PRIMARY KEY (GoogleFeedTagTypeID)
+);
+
+CREATE TABLE GoogleFeedTagValue (
+  GoogleFeedTagValueID INT AUTO_INCREMENT,
+  ValueName VARCHAR(255) NULL DEFAULT '',
+  GoogleFeedTagID INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (GoogleFeedTagValueID)
+);
+
+CREATE TABLE GoogleOptionMapping (
+  GoogleFeedTagID INT NOT NULL DEFAULT 0,
+  OptionGroupID INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE GoogleSpecMapping (
+  GoogleFeedTagValueID INT NOT NULL DEFAULT 0,
+  SpecificationItemID INT NOT NULL DEFAULT 0,
+  Value VARCHAR(255) NULL DEFAULT ''
+);
+
+CREATE TABLE Help (
+  KeyName VARCHAR(255) NOT NULL DEFAULT '',
+  CultureID INT NOT NULL DEFAULT 0,
+  HelpText TEXT NULL DEFAULT '',
+  PRIMARY KEY (KeyName, CultureID)
+);
+
+CREATE TABLE Manufacturer (
+  ManufacturerID INT AUTO_INCREMENT,
+  SortOrder INT NOT NULL DEFAULT 0,
+  IsEnabled BOOLEAN NOT NULL DEFAULT 0,
+  IsShowNewArrival BOOLEAN NOT NULL DEFAULT 0,
+  NewArrivalAmount INT NOT NULL DEFAULT 0,
+  UrlName VARCHAR(255) NULL DEFAULT '',
+  PRIMARY KEY (ManufacturerID)
+);
+
+CREATE TABLE ManufacturerLocale (
+  ManufacturerID INT NOT NULL DEFAULT 0,
+  CultureID INT NOT NULL DEFAULT 0,
+  Name VARCHAR(255) NULL DEFAULT '',
+  ShortDescription TEXT NULL DEFAULT '',
+  LongDescription TEXT NULL DEFAULT '',
+  MetaKeyword VARCHAR(255) NULL DEFAULT '',
+  MetaDescription TEXT NULL DEFAULT '',
+  ImageAlt VARCHAR(255) NULL DEFAULT '',
+  ImageTitle VARCHAR(255) NULL DEFAULT '',
+  ImageFile VARCHAR(255) NULL DEFAULT '',
+  PRIMARY KEY (ManufacturerID, CultureID)
+);
+
+CREATE TABLE News (
+  NewsID INT AUTO_INCREMENT,
+  ImageFile VARCHAR(255) NULL DEFAULT '',
+  IsHotNews BOOLEAN NOT NULL DEFAULT 0,
+  NewsDate DATETIME NULL,
+  StoreID INT NOT NULL DEFAULT 0,
+  IsEnabled BOOLEAN NOT NULL DEFAULT 0,
+  PRIMARY KEY (NewsID)
+);
+
+CREATE TABLE Newsletter (
+  Email VARCHAR(255) NULL DEFAULT '',
+  EmailHash VARCHAR(255) NULL DEFAULT '',
+  JoinDate DATETIME NULL,
+  StoreID INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE NewsLocale (
+  NewsID INT NOT NULL DEFAULT 0,
+  CultureID INT NOT NULL DEFAULT 0,
+  Topic VARCHAR(255) NULL DEFAULT '',
+  Description TEXT NULL DEFAULT '',
+  MetaTitle VARCHAR(255) NULL DEFAULT '',
+  MetaKeyword VARCHAR(255) NULL DEFAULT '',
+  MetaDescription TEXT NULL DEFAULT '',
+  UrlName VARCHAR(255) NULL DEFAULT '',
+  PRIMARY KEY (NewsID, CultureID)
+);
+
+CREATE TABLE OptionCombination (
+  ProductOptionItemID INT NOT NULL DEFAULT 0,
+  OptionCombinationID INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE OptionGroup (
+  OptionGroupID INT AUTO_INCREMENT,
+  Type VARCHAR(255) NULL DEFAULT '',
+  PRIMARY KEY (OptionGroupID)
+);
+
+CREATE TABLE OptionGroupLocale (
+  OptionGroupID INT NOT NULL DEFAULT 0,
+  CultureID INT NOT NULL DEFAULT 0,
+  Name VARCHAR(255) NULL DEFAULT '',
+  DisplayText TEXT NULL DEFAULT '',
+  PRIMARY KEY (OptionGroupID, CultureID)
+);
+
+CREATE TABLE OptionItem (
+  OptionItemID INT AUTO_INCREMENT,
+  OptionGroupID INT NOT NULL DEFAULT 0,
+  OptionItemType VARCHAR(255) NULL DEFAULT '',
+  PriceToAdd DECIMAL(19,4) NOT NULL DEFAULT 0,
+  PercentageChange DOUBLE NOT NULL DEFAULT 0,
+  WeightToAdd DOUBLE NOT NULL DEFAULT 0,
+  ImageFile VARCHAR(255) NULL DEFAULT '',
+  PRIMARY KEY (OptionItemID)
+);
+
+CREATE TABLE OptionItemLocale (
+  OptionItemID INT NOT NULL DEFAULT 0,
+  CultureID INT NOT NULL DEFAULT 0,
+  Name VARCHAR(255) NULL DEFAULT '',
+  PRIMARY KEY (OptionItemID, CultureID)
+);
+
+CREATE TABLE OrderItem (
+  OrderItemID INT AUTO_INCREMENT,
+  Quantity INT NOT NULL DEFAULT 0,
+  ProductID INT NOT NULL DEFAULT 0,
+  OrderID INT NOT NULL DEFAULT 0,
+  Name VARCHAR(255) NULL DEFAULT '',
+  Sku VARCHAR(255) NULL DEFAULT '',
+  Model VARCHAR(255) NULL DEFAULT '',
+  UnitPrice DECIMAL(19,4) NOT NULL DEFAULT 0,
+  GiftRegistryItemID VARCHAR(255) NULL DEFAULT '',
+  UploadFile VARCHAR(255) NULL DEFAULT '',
+  RecurringID INT NOT NULL DEFAULT 0,
+  DownloadCount INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (OrderItemID)
+);
+
+CREATE TABLE OrderItemRecurring (
+  OrderItemID INT NOT NULL DEFAULT 0,
+  RecurringStatus VARCHAR(255) NULL DEFAULT '',
+  RecurringPeriod VARCHAR(255) NULL DEFAULT '',
+  RecurringReceiptID VARCHAR(255) NULL DEFAULT '',
+  UpdateTime DATETIME NULL
+);
+
+CREATE TABLE Orders (
+  OrderID INT AUTO_INCREMENT,
+  ParentID INT NOT NULL DEFAULT 0,
+  ContainsRecurring BOOLEAN NOT NULL DEFAULT 0,
+  CustomerID INT NOT NULL DEFAULT 0,
+  UserName VARCHAR(255) NULL DEFAULT '',
+  FirstName VARCHAR(255) NULL DEFAULT '',
+  LastName VARCHAR(255) NULL DEFAULT '',
+  Address1 VARCHAR(255) NULL DEFAULT '',
+  Address2 VARCHAR(255) NULL DEFAULT '',
+  City VARCHAR(255) NULL DEFAULT '',
+  State VARCHAR(255) NULL DEFAULT '',
+  Zip VARCHAR(255) NULL DEFAULT '',
+  Country VARCHAR(255) NULL DEFAULT '',
+  Phone VARCHAR(255) NULL DEFAULT '',
+  Fax VARCHAR(255) NULL DEFAULT '',
+  Email VARCHAR(255) NULL DEFAULT '',
+  ShippingFirstName VARCHAR(255) NULL DEFAULT '',
+  ShippingLastName VARCHAR(255) NULL DEFAULT '',
+  ShippingCompany VARCHAR(255) NULL DEFAULT '',
+  ShippingAddress1 VARCHAR(255) NULL DEFAULT '',
+  ShippingAddress2 VARCHAR(255) NULL DEFAULT '',
+  ShippingCity VARCHAR(255) NULL DEFAULT '',
+  ShippingState VARCHAR(255) NULL DEFAULT '',
+  ShippingZip VARCHAR(255) NULL DEFAULT '',
+  ShippingCountry VARCHAR(255) NULL DEFAULT '',
+  ShippingPhone VARCHAR(255) NULL DEFAULT '',
+  ShippingFax VARCHAR(255) NULL DEFAULT '',
+  ShippingResidential BOOLEAN NOT NULL DEFAULT 0,
+  CustomerComments TEXT NULL DEFAULT '',
+  PaymentMethod VARCHAR(255) NULL DEFAULT '',
+  GatewayPaymentStatus VARCHAR(255) NULL DEFAULT '',
+  GatewayOrderID VARCHAR(255) NULL DEFAULT '',
+  ShippingMethod VARCHAR(255) NULL DEFAULT '',
+  PaymentComplete BOOLEAN NOT NULL DEFAULT 0,
+  Status VARCHAR(255) NULL DEFAULT '',
+  IPAddress VARCHAR(255) NULL DEFAULT '',
+  Subtotal DECIMAL(19,4) NOT NULL DEFAULT 0,
+  Tax DECIMAL(19,4) NOT NULL DEFAULT 0,
+  ShippingCost DECIMAL(19,4) NOT NULL DEFAULT 0,
+  CouponID VARCHAR(100) NULL DEFAULT '',
+  CouponDiscount DECIMAL(19,4) NOT NULL DEFAULT 0,
+  BaseCurrencyCode VARCHAR(255) NULL DEFAULT '',
+  UserCurrencyCode VARCHAR(255) NULL DEFAULT '',
+  UserConversionRate DOUBLE NOT NULL DEFAULT 0,
+  InvoiceNotes TEXT NULL DEFAULT '',
+  ShippingID INT NOT NULL DEFAULT 0,
+  GiftCertificateCode VARCHAR(100) NULL DEFAULT '',
+  GiftCertificate DECIMAL(19,4) NOT NULL DEFAULT 0,
+  TrackingNumber VARCHAR(255) NULL DEFAULT '',
+  TrackingMethod VARCHAR(255) NULL DEFAULT '',
+  GiftRegistryID VARCHAR(255) NULL DEFAULT '',
+  ShowShippingAddress BOOLEAN NOT NULL DEFAULT 0,
+  HandlingFee DECIMAL(19,4) NOT NULL DEFAULT 0,
+  PaymentToken VARCHAR(255) NULL DEFAULT '',
+  AvsAddrStatus VARCHAR(255) NULL DEFAULT '',
+  AvsZipStatus VARCHAR(255) NULL DEFAULT '',
+  CvvStatus VARCHAR(255) NULL DEFAULT '',
+  StoreID INT NOT NULL DEFAULT 0,
+  IsQBExported BOOLEAN NOT NULL DEFAULT 0,
+  PONumber VARCHAR(255) NULL DEFAULT '',
+  IsTaxExempt BOOLEAN NOT NULL DEFAULT 0,
+  TaxExemptID VARCHAR(255) NULL DEFAULT '',
+  TaxExemptCountry VARCHAR(255) NULL DEFAULT '',
+  TaxExemptState VARCHAR(255) NULL DEFAULT '',
+  RedeemPoint INT NOT NULL DEFAULT 0,
+  RedeemPrice DECIMAL(19,4) NOT NULL DEFAULT 0,
+  PointEarned INT NOT NULL DEFAULT 0,
+  IsPointApplied BOOLEAN NOT NULL DEFAULT 0,
+  IsSubscriptionApplied BOOLEAN NOT NULL DEFAULT 0,
+  OrderDate DATETIME NULL DEFAULT CURRENT_TIMESTAMP,
+  Company VARCHAR(255) NULL DEFAULT '',
+  Processed BOOLEAN NOT NULL DEFAULT 0,
+  Cancelled BOOLEAN NOT NULL DEFAULT 0,
+  QBTxnID VARCHAR(255) NULL DEFAULT '',
+  QbPostDate DATETIME NULL,
+  QbReferenceCode VARCHAR(255) NULL DEFAULT '',
+  ShippedDate DATETIME NULL,
+  PRIMARY KEY (OrderID)
+);
+
+CREATE TABLE PaymentLog (
+  PaymentLogID INT AUTO_INCREMENT,
+  OrderID INT NOT NULL DEFAULT 0,
+  TimeStamp DATETIME NULL,
+  PaymentResponse TEXT NULL DEFAULT '',
+  PaymentGateWay VARCHAR(255) NULL DEFAULT '',
+  PaymentType VARCHAR(255) NULL DEFAULT '',
+  PRIMARY KEY (PaymentLogID)
+);
+
+CREATE TABLE PaymentOption (
+  Name VARCHAR(255) NOT NULL DEFAULT '',
+  PaymentImage VARCHAR(255) NULL DEFAULT '',
+  SortOrder INT NOT NULL DEFAULT 0,
+  IsEnabled BOOLEAN NOT NULL DEFAULT 0,
+  Cvv2Required BOOLEAN NOT NULL DEFAULT 0,
+  Currencies VARCHAR(255) NULL DEFAULT '',
+  ShowPayment BOOLEAN NOT NULL DEFAULT 0,
+  ShowButton BOOLEAN NOT NULL DEFAULT 0,
+  ButtonUserControl VARCHAR(255) NULL DEFAULT '',
+  AdminUserControl VARCHAR(255) NULL DEFAULT '',
+  ProviderClassName VARCHAR(255) NULL DEFAULT '',
+  IntegratedProviderClassName VARCHAR(255) NULL DEFAULT '',
+  SystemUseOnly BOOLEAN NOT NULL DEFAULT 0,
+  AuthenticationConfigs TEXT NULL DEFAULT '',
+  CanUseRecurring BOOLEAN NOT NULL DEFAULT 0,
+  IsCreditCardNumberSaved BOOLEAN NOT NULL DEFAULT 0,
+  SupportedCreditCards VARCHAR(255) NULL DEFAULT '',
+  SupportedCreditCardValues VARCHAR(255) NULL DEFAULT '',
+  PaymentMethodSelectionAllowed BOOLEAN NOT NULL DEFAULT 0,
+  AnonymousCheckoutAllowed BOOLEAN NOT NULL DEFAULT 0,
+  BillingAddressRequired BOOLEAN NOT NULL DEFAULT 0,
+  CreditCardRequired BOOLEAN NOT NULL DEFAULT 0,
+  ShownAsCreditCard BOOLEAN NOT NULL DEFAULT 0,
+  PRIMARY KEY (Name)
+);
+
+CREATE TABLE PaymentOptionLocale (
+  Name VARCHAR(255) NOT NULL DEFAULT '',
+  CultureID INT NOT NULL DEFAULT 0,
+  DisplayName VARCHAR(255) NULL DEFAULT '',
+  Description TEXT NULL DEFAULT '',
+  PRIMARY KEY (Name, CultureID)
+);
+
+CREATE TABLE PaymentOptionStore (
+  Name VARCHAR(255) NOT NULL DEFAULT '',
+  StoreID INT NOT NULL DEFAULT 0,
+  IsEnabled BOOLEAN NOT NULL DEFAULT 0,
+  PRIMARY KEY (Name, StoreID)
+);
+
+CREATE TABLE PayPalIpn (
+  PayPalIpnID INT AUTO_INCREMENT,
+  ReferenceID VARCHAR(255) NULL DEFAULT '',
+  IsRecurringProfileCreated BOOLEAN NOT NULL DEFAULT 0,
+  IpnResponse TEXT NULL DEFAULT '',
+  ReceiveDate DATETIME NULL,
+  PRIMARY KEY (PayPalIpnID)
+);
+
+CREATE TABLE Product (
+  ProductID INT AUTO_INCREMENT,
+  IsEnabled BOOLEAN NOT NULL DEFAULT 0,
+  DiscountGroupID INT NOT NULL DEFAULT 0,
+  Other1 VARCHAR(255) NULL DEFAULT '',
+  Other2 VARCHAR(255) NULL DEFAULT '',
+  Other3 VARCHAR(255) NULL DEFAULT '',
+  Other4 VARCHAR(255) NULL DEFAULT '',
+  Other5 VARCHAR(255) NULL DEFAULT '',
+  Brand VARCHAR(255) NULL DEFAULT '',
+  ImageSecondary VARCHAR(255) NULL DEFAULT '',
+  Sku VARCHAR(255) NULL DEFAULT '',
+  MinQuantity INT NOT NULL DEFAULT 0,
+  MaxQuantity INT NOT NULL DEFAULT 0,
+  IsCustomPrice BOOLEAN NOT NULL DEFAULT 0,
+  IsCallForPrice BOOLEAN NOT NULL DEFAULT 0,
+  FreeShippingCost BOOLEAN NOT NULL DEFAULT 0,
+  IsGiftCertificate BOOLEAN NOT NULL DEFAULT 0,
+  IsFixedPrice BOOLEAN NOT NULL DEFAULT 0,
+  IsParentVisible BOOLEAN NOT NULL DEFAULT 0,
+  Model VARCHAR(255) NULL DEFAULT '',
+  Weight DOUBLE NOT NULL DEFAULT 0,
+  FixedShippingCost BOOLEAN NOT NULL DEFAULT 0,
+  ShippingCost DECIMAL(19,4) NOT NULL DEFAULT 0,
+  Manufacturer VARCHAR(255) NULL DEFAULT '',
+  Keywords TEXT NULL DEFAULT '',
+  IsTodaySpecial BOOLEAN NOT NULL DEFAULT 0,
+  IsDownloadable BOOLEAN NOT NULL DEFAULT 0,
+  DownloadPath VARCHAR(255) NULL DEFAULT '',
+  RelatedProducts TEXT NULL DEFAULT '',
+  MerchantRating DOUBLE NOT NULL DEFAULT 0,
+  ManufacturerPartNumber VARCHAR(255) NULL DEFAULT '',
+  Upc VARCHAR(255) NULL DEFAULT '',
+  TaxClassID INT NOT NULL DEFAULT 0,
+  UseInventory BOOLEAN NOT NULL DEFAULT 0,
+  IsAffiliate BOOLEAN NOT NULL DEFAULT 0,
+  IsRecurring BOOLEAN NOT NULL DEFAULT 0,
+  ProductDetailsLayoutPath VARCHAR(255) NULL DEFAULT '',
+  IsQBExported BOOLEAN NOT NULL DEFAULT 0,
+  ReturnTime INT NOT NULL DEFAULT 0,
+  IsProductKit BOOLEAN NOT NULL DEFAULT 0,
+  IsDynamicProductKitPrice BOOLEAN NOT NULL DEFAULT 0,
+  IsDynamicProductKitWeight BOOLEAN NOT NULL DEFAULT 0,
+  CreateDate DATETIME NULL,
+  ViewCount INT NOT NULL DEFAULT 0,
+  Length DOUBLE NOT NULL DEFAULT 0,
+  Width DOUBLE NOT NULL DEFAULT 0,
+  Height DOUBLE NOT NULL DEFAULT 0,
+  QBListID VARCHAR(255) NULL DEFAULT '',
+  PRIMARY KEY (ProductID)
+);
+
+CREATE TABLE ProductCategory (
+  ProductID INT NOT NULL DEFAULT 0,
+  CategoryID INT NOT NULL DEFAULT 0,
+  SortOrder INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (ProductID, CategoryID)
+);
+
+CREATE TABLE ProductCustomPrice (
+  ProductID INT NOT NULL DEFAULT 0,
+  DefaultPrice DECIMAL(19,4) NOT NULL DEFAULT 0,
+  MinimumPrice DECIMAL(19,4) NOT NULL DEFAULT 0,
+  PRIMARY KEY (ProductID)
+);
+
+CREATE TABLE ProductDepartment (
+  ProductID INT NOT NULL DEFAULT 0,
+  DepartmentID INT NOT NULL DEFAULT 0,
+  SortOrder INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (ProductID, DepartmentID)
+);
+
+CREATE TABLE ProductGiftCertificate (
+  ProductID INT NOT NULL DEFAULT 0,
+  GiftAmount DECIMAL(19,4) NOT NULL DEFAULT 0,
+  ExpireType VARCHAR(255) NULL DEFAULT '',
+  FixedExpireDate DATETIME NULL,
+  NumberOfDays INT NOT NULL DEFAULT 0,
+  IsElectronic BOOLEAN NOT NULL DEFAULT 0,
+  PRIMARY KEY (ProductID)
+);
+
+CREATE TABLE ProductImage (
+  ProductImageID INT AUTO_INCREMENT,
+  ProductID INT NOT NULL DEFAULT 0,
+  RegularImage VARCHAR(255) NULL DEFAULT '',
+  LargeImage VARCHAR(255) NULL DEFAULT '',
+  ThumbnailImage VARCHAR(255) NULL DEFAULT '',
+  SortOrder INT NOT NULL DEFAULT 0,
+  IsZoom BOOLEAN NOT NULL DEFAULT 0,
+  IsEnlarge BOOLEAN NOT NULL DEFAULT 0,
+  PRIMARY KEY (ProductImageID)
+);
+
+CREATE TABLE ProductImageLocale (
+  ProductImageID INT NOT NULL DEFAULT 0,
+  CultureID INT NOT NULL DEFAULT 0,
+  AltTag VARCHAR(255) NULL DEFAULT '',
+  TitleTag VARCHAR(255) NULL DEFAULT '',
+  PRIMARY KEY (ProductImageID, CultureID)
+);
+
+CREATE TABLE ProductKit (
+  ProductID INT NOT NULL DEFAULT 0,
+  ProductKitGroupID INT NOT NULL DEFAULT 0,
+  SortOrder INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE ProductKitGroup (
+  ProductKitGroupID INT AUTO_INCREMENT,
+  Type VARCHAR(255) NULL DEFAULT '',
+  IsRequired BOOLEAN NOT NULL DEFAULT 0,
+  PRIMARY KEY (ProductKitGroupID)
+);
+
+CREATE TABLE ProductKitGroupLocale (
+  ProductKitGroupID INT NOT NULL DEFAULT 0,
+  CultureID INT NOT NULL DEFAULT 0,
+  Name VARCHAR(255) NULL DEFAULT '',
+  Description TEXT NULL DEFAULT '',
+  PRIMARY KEY (ProductKitGroupID, CultureID)
+);
+
+CREATE TABLE ProductKitItem (
+  ProductID INT NOT NULL DEFAULT 0,
+  ProductKitGroupID INT NOT NULL DEFAULT 0,
+  Quantity INT NOT NULL DEFAULT 0,
+  IsUserDefinedQuantity BOOLEAN NOT NULL DEFAULT 0,
+  SortOrder INT NOT NULL DEFAULT 0,
+  IsDefault BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE ProductLocale (
+  ProductID INT NOT NULL DEFAULT 0,
+  CultureID INT NOT NULL DEFAULT 0,
+  Name VARCHAR(255) NULL DEFAULT '',
+  ShortDescription TEXT NULL DEFAULT '',
+  LongDescription TEXT NULL DEFAULT '',
+  UrlName VARCHAR(255) NULL DEFAULT '',
+  PRIMARY KEY (ProductID, CultureID)
+);
+
+CREATE TABLE ProductMetaInformation (
+  ProductID INT NOT NULL DEFAULT 0,
+  CultureID INT NOT NULL DEFAULT 0,
+  StoreID INT NOT NULL DEFAULT 0,
+  MetaKeyword VARCHAR(255) NULL DEFAULT '',
+  MetaDescription TEXT NULL DEFAULT '',
+  UseDefaultMetaKeyword BOOLEAN NOT NULL DEFAULT 0,
+  UseDefaultMetaDescription BOOLEAN NOT NULL DEFAULT 0,
+  PRIMARY KEY (ProductID, CultureID, StoreID)
+);
+
+CREATE TABLE ProductOptionGroup (
+  ProductID INT NOT NULL DEFAULT 0,
+  OptionGroupID INT NOT NULL DEFAULT 0,
+  UseStock BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE ProductPrice (
+  ProductID INT NOT NULL DEFAULT 0,
+  StoreID INT NOT NULL DEFAULT 0,
+  Price DECIMAL(19,4) NOT NULL DEFAULT 0,
+  RetailPrice DECIMAL(19,4) NOT NULL DEFAULT 0,
+  WholesalePrice DECIMAL(19,4) NOT NULL DEFAULT 0,
+  WholesalePrice2 DECIMAL(19,4) NOT NULL DEFAULT 0,
+  WholesalePrice3 DECIMAL(19,4) NOT NULL DEFAULT 0,
+  UseDefaultPrice BOOLEAN NOT NULL DEFAULT 0,
+  UseDefaultRetailPrice BOOLEAN NOT NULL DEFAULT 0,
+  UseDefaultWholeSalePrice BOOLEAN NOT NULL DEFAULT 0,
+  UseDefaultWholeSalePrice2 BOOLEAN NOT NULL DEFAULT 0,
+  UseDefaultWholeSalePrice3 BOOLEAN NOT NULL DEFAULT 0,
+  PRIMARY KEY (ProductID, StoreID)
+);
+
+CREATE TABLE ProductRecurring (
+  ProductID INT NOT NULL DEFAULT 0,
+  RecurringInterval INT NOT NULL DEFAULT 0,
+  RecurringIntervalUnit VARCHAR(255) NULL DEFAULT '',
+  RecurringNumberOfCycles INT NOT NULL DEFAULT 0,
+  RecurringNumberOfTrialCycles INT NOT NULL DEFAULT 0,
+  RecurringTrialAmount DECIMAL(19,4) NOT NULL DEFAULT 0,
+  PRIMARY KEY (ProductID)
+);
+
+CREATE TABLE ProductShippingCost (
+  ProductID INT NOT NULL DEFAULT 0,
+  ShippingID INT NOT NULL DEFAULT 0,
+  FixedShippingCost DECIMAL(19,4) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE ProductSpecification (
+  ProductID INT NOT NULL DEFAULT 0,
+  SpecificationItemID INT NOT NULL DEFAULT 0,
+  Value VARCHAR(255) NULL DEFAULT ''
+);
+
+CREATE TABLE ProductStock (
+  ProductID INT NOT NULL DEFAULT 0,
+  OptionCombinationID INT NOT NULL DEFAULT 0,
+  Stock INT NOT NULL DEFAULT 0,
+  StockEnabled BOOLEAN NOT NULL DEFAULT 0,
+  PRIMARY KEY (ProductID, OptionCombinationID)
+);
+
+CREATE TABLE RecurringProfile (
+  RecurringID INT AUTO_INCREMENT,
+  ReferenceID VARCHAR(255) NULL DEFAULT '',
+  RecurringStatus VARCHAR(255) NULL DEFAULT '',
+  RecurringInterval INT NOT NULL DEFAULT 0,
+  RecurringIntervalUnit VARCHAR(255) NULL DEFAULT '',
+  RecurringNumberOfCycles INT NOT NULL DEFAULT 0,
+  RecurringNumberOfTrialCycles INT NOT NULL DEFAULT 0,
+  BeginRecurringDate DATETIME NULL,
+  EndRecurringDate DATETIME NULL,
+  BeginTrialDate DATETIME NULL,
+  EndTrialDate DATETIME NULL,
+  UpdateTime DATETIME NULL,
+  TrialPrice DECIMAL(19,4) NOT NULL DEFAULT 0,
+  RegularPrice DECIMAL(19,4) NOT NULL DEFAULT 0,
+  RecurringDescription TEXT NULL DEFAULT '',
+  RegularShipping DECIMAL(19,4) NOT NULL DEFAULT 0,
+  RegularTax DECIMAL(19,4) NOT NULL DEFAULT 0,
+  RegularDiscount DECIMAL(19,4) NOT NULL DEFAULT 0,
+  TrialShipping DECIMAL(19,4) NOT NULL DEFAULT 0,
+  TrialTax DECIMAL(19,4) NOT NULL DEFAULT 0,
+  TrialDiscount DECIMAL(19,4) NOT NULL DEFAULT 0,
+  RecurringSequence INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (RecurringID)
+);
+
+CREATE TABLE Rma (
+  RmaID INT AUTO_INCREMENT,
+  StoreID INT NOT NULL DEFAULT 0,
+  CustomerID INT NOT NULL DEFAULT 0,
+  RequestDate DATETIME NULL,
+  OrderID INT NOT NULL DEFAULT 0,
+  ProductName VARCHAR(255) NULL DEFAULT '',
+  Quantity INT NOT NULL DEFAULT 0,
+  ReturnReason TEXT NULL DEFAULT '',
+  RmaActionID INT NOT NULL DEFAULT 0,
+  RequestStatus VARCHAR(255) NULL DEFAULT '',
+  RmaNote TEXT NULL DEFAULT '',
+  PRIMARY KEY (RmaID)
+);
+
+CREATE TABLE RmaAction (
+  RmaActionID INT AUTO_INCREMENT,
+  Name VARCHAR(255) NULL DEFAULT '',
+  IsEnabled BOOLEAN NOT NULL DEFAULT 0,
+  PRIMARY KEY (RmaActionID)
+);
+
+CREATE TABLE Shipping (
+  ShippingID INT AUTO_INCREMENT,
+  ShippingOptionTypeID INT NOT NULL DEFAULT 0,
+  FreeShipping BOOLEAN NOT NULL DEFAULT 0,
+  FreeShippingValue DECIMAL(19,4) NOT NULL DEFAULT 0,
+  FixedShippingCost DECIMAL(19,4) NOT NULL DEFAULT 0,
+  ShippingCostFirstItem DECIMAL(19,4) NOT NULL DEFAULT 0,
+  ShippingCostNextItem DECIMAL(19,4) NOT NULL DEFAULT 0,
+  IsEnabled BOOLEAN NOT NULL DEFAULT 0,
+  HandlingFee DECIMAL(19,4) NOT NULL DEFAULT 0,
+  AllowedType VARCHAR(255) NULL DEFAULT '',
+  PRIMARY KEY (ShippingID)
+);
+
+CREATE TABLE ShippingAddress (
+  ShippingAddressID INT AUTO_INCREMENT,
+  CustomerID INT NOT NULL DEFAULT 0,
+  AliasName VARCHAR(255) NULL DEFAULT '',
+  ShippingFirstName VARCHAR(255) NULL DEFAULT '',
+  ShippingLastName VARCHAR(255) NULL DEFAULT '',
+  ShippingCompany VARCHAR(255) NULL DEFAULT '',
+  ShippingAddress1 VARCHAR(255) NULL DEFAULT '',
+  ShippingAddress2 VARCHAR(255) NULL DEFAULT '',
+  ShippingCity VARCHAR(255) NULL DEFAULT '',
+  ShippingState VARCHAR(255) NULL DEFAULT '',
+  ShippingZip VARCHAR(255) NULL DEFAULT '',
+  ShippingCountry VARCHAR(255) NULL DEFAULT '',
+  ShippingPhone VARCHAR(255) NULL DEFAULT '',
+  ShippingFax VARCHAR(255) NULL DEFAULT '',
+  ShippingResidential BOOLEAN NOT NULL DEFAULT 0,
+  IsSameAsBillingAddress BOOLEAN NOT NULL DEFAULT 0,
+  PRIMARY KEY (ShippingAddressID)
+);
+
+CREATE TABLE ShippingLocale (
+  ShippingID INT NOT NULL DEFAULT 0,
+  CultureID INT NOT NULL DEFAULT 0,
+  ShippingName VARCHAR(255) NULL DEFAULT '',
+  PRIMARY KEY (ShippingID, CultureID)
+);
+
+CREATE TABLE ShippingOptionType (
+  ShippingOptionTypeID INT AUTO_INCREMENT,
+  TypeName VARCHAR(255) NULL DEFAULT '',
+  DisplayName VARCHAR(255) NULL DEFAULT '',
+  IsRealTime BOOLEAN NOT NULL DEFAULT 0,
+  RealTimeGatewayClassName VARCHAR(255) NULL DEFAULT '',
+  ProviderClassName VARCHAR(255) NULL DEFAULT '',
+  AdminMainControl VARCHAR(255) NULL DEFAULT '',
+  PRIMARY KEY (ShippingOptionTypeID)
+);
+
+CREATE TABLE ShippingOrderTotalRate (
+  ShippingOrderTotalRateID INT AUTO_INCREMENT,
+  ShippingID INT NOT NULL DEFAULT 0,
+  ToOrderTotal DECIMAL(19,4) NOT NULL DEFAULT 0,
+  ShippingOrderTotalRate DECIMAL(19,4) NOT NULL DEFAULT 0,
+  PRIMARY KEY (ShippingOrderTotalRateID)
+);
+
+CREATE TABLE ShippingWeightRate (
+  ShippingWeightRateID INT AUTO_INCREMENT,
+  ShippingID INT NOT NULL DEFAULT 0,
+  ToWeight DOUBLE NOT NULL DEFAULT 0,
+  ShippingWeightRate DECIMAL(19,4) NOT NULL DEFAULT 0,
+  PRIMARY KEY (ShippingWeightRateID)
+);
+
+CREATE TABLE ShippingZone (
+  ZoneGroupID INT NOT NULL DEFAULT 0,
+  ShippingID INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE ShippingZoneGroup (
+  ZoneGroupID INT AUTO_INCREMENT,
+  ZoneName VARCHAR(255) NULL DEFAULT '',
+  PRIMARY KEY (ZoneGroupID)
+);
+
+CREATE TABLE ShippingZoneItem (
+  ZoneItemID INT AUTO_INCREMENT,
+  ZoneGroupID INT NOT NULL DEFAULT 0,
+  CountryCode VARCHAR(10) NULL DEFAULT '',
+  StateCode VARCHAR(10) NULL DEFAULT '',
+  ZipCode VARCHAR(255) NULL DEFAULT '',
+  PRIMARY KEY (ZoneItemID)
+);
+
+CREATE TABLE SpecificationGroup (
+  SpecificationGroupID INT AUTO_INCREMENT,
+  Name VARCHAR(255) NULL DEFAULT '',
+  PRIMARY KEY (SpecificationGroupID)
+);
+
+CREATE TABLE SpecificationGroupLocale (
+  SpecificationGroupID INT NOT NULL DEFAULT 0,
+  CultureID INT NOT NULL DEFAULT 0,
+  DisplayName VARCHAR(255) NULL DEFAULT '',
+  Description TEXT NULL DEFAULT '',
+  PRIMARY KEY (SpecificationGroupID, CultureID)
+);
+
+CREATE TABLE SpecificationItem (
+  SpecificationItemID INT AUTO_INCREMENT,
+  SpecificationGroupID INT NOT NULL DEFAULT 0,
+  Name VARCHAR(255) NULL DEFAULT '',
+  Type VARCHAR(255) NULL DEFAULT '',
+  UseInFacetedSearch BOOLEAN NOT NULL DEFAULT 0,
+  PRIMARY KEY (SpecificationItemID)
+);
+
+CREATE TABLE SpecificationItemLocale (
+  SpecificationItemID INT NOT NULL DEFAULT 0,
+  CultureID INT NOT NULL DEFAULT 0,
+  DisplayName VARCHAR(255) NULL DEFAULT '',
+  Description TEXT NULL DEFAULT '',
+  PRIMARY KEY (SpecificationItemID, CultureID)
+);
+
+CREATE TABLE SpecificationItemValue (
+  SpecificationItemValueID INT AUTO_INCREMENT,
+  SpecificationItemID INT NOT NULL DEFAULT 0,
+  Value VARCHAR(255) NULL DEFAULT '',
+  PRIMARY KEY (SpecificationItemValueID)
+);
+
+CREATE TABLE SpecificationItemValueLocale (
+  SpecificationItemValueID INT NOT NULL DEFAULT 0,
+  CultureID INT NOT NULL DEFAULT 0,
+  DisplayValue VARCHAR(255) NULL DEFAULT '',
+  PRIMARY KEY (SpecificationItemValueID, CultureID)
+);
+
+CREATE TABLE State (
+  CountryCode VARCHAR(10) NOT NULL DEFAULT '',
+  StateCode VARCHAR(10) NOT NULL DEFAULT '',
+  StateName VARCHAR(255) NULL DEFAULT '',
+  SortOrder INT NOT NULL DEFAULT 0,
+  Enabled BOOLEAN NOT NULL DEFAULT 0,
+  PRIMARY KEY (CountryCode, StateCode)
+);
+
+CREATE TABLE Store (
+  StoreID INT AUTO_INCREMENT,
+  StoreName VARCHAR(255) NULL DEFAULT '',
+  UrlName VARCHAR(255) NULL DEFAULT '',
+  IsEnabled BOOLEAN NOT NULL DEFAULT 0,
+  PRIMARY KEY (StoreID)
+);
+
+CREATE TABLE TaxClass (
+  TaxClassID INT AUTO_INCREMENT,
+  TaxClassName VARCHAR(255) NULL DEFAULT '',
+  PRIMARY KEY (TaxClassID)
+);
+
+CREATE TABLE TaxClassRule (
+  TaxClassRuleID INT AUTO_INCREMENT,
+  TaxClassID INT NOT NULL DEFAULT 0,
+  CountryCode VARCHAR(10) NULL DEFAULT '',
+  StateCode VARCHAR(10) NULL DEFAULT '',
+  ZipCode VARCHAR(255) NULL DEFAULT '',
+  TaxRate DECIMAL(19,4) NOT NULL DEFAULT 0,
+  IsDefaultCountry BOOLEAN NOT NULL DEFAULT 0,
+  IsDefaultState BOOLEAN NOT NULL DEFAULT 0,
+  IsDefaultZip BOOLEAN NOT NULL DEFAULT 0,
+  PRIMARY KEY (TaxClassRuleID)
+);
+
+CREATE TABLE WishList (
+  WishListID INT AUTO_INCREMENT,
+  CustomerID INT NOT NULL DEFAULT 0,
+  CartID VARCHAR(50) NULL DEFAULT '',
+  PRIMARY KEY (WishListID)
+);
+
+-- Deluxe parts (019, 020) and the eBay listing tables.
+
+CREATE TABLE Affiliate (
+  AffiliateCode VARCHAR(50) NOT NULL PRIMARY KEY,
+  UserName VARCHAR(255) NOT NULL DEFAULT '',
+  Email VARCHAR(255) NOT NULL DEFAULT '',
+  Website VARCHAR(255) NOT NULL DEFAULT '',
+  CommissionRate DECIMAL(19,4) NOT NULL DEFAULT 0,
+  IsEnabled BOOLEAN NOT NULL DEFAULT 0,
+  RegisterDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  FirstName VARCHAR(255) NOT NULL DEFAULT '',
+  LastName VARCHAR(255) NOT NULL DEFAULT '',
+  Company VARCHAR(255) NOT NULL DEFAULT '',
+  Address1 VARCHAR(255) NOT NULL DEFAULT '',
+  Address2 VARCHAR(255) NOT NULL DEFAULT '',
+  City VARCHAR(255) NOT NULL DEFAULT '',
+  State VARCHAR(255) NOT NULL DEFAULT '',
+  Zip VARCHAR(50) NOT NULL DEFAULT '',
+  Country VARCHAR(255) NOT NULL DEFAULT '',
+  Phone VARCHAR(50) NOT NULL DEFAULT '',
+  Fax VARCHAR(50) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE AffiliateOrders (
+  AffiliateOrderID INT AUTO_INCREMENT PRIMARY KEY,
+  AffiliateCode VARCHAR(50) NOT NULL,
+  OrderID INT NOT NULL DEFAULT 0,
+  Commission DECIMAL(19,4) NOT NULL DEFAULT 0,
+  AffiliatePaymentID INT NOT NULL DEFAULT 0,
+  Pending BOOLEAN NOT NULL DEFAULT 1,
+  PaymentStatus BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE AffiliatePayment (
+  AffiliatePaymentID INT AUTO_INCREMENT PRIMARY KEY,
+  AffiliateCode VARCHAR(50) NOT NULL,
+  Amount DECIMAL(19,4) NOT NULL DEFAULT 0,
+  PaidDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  PaymentNote TEXT
+);
+
+CREATE TABLE CustomerRewardPoint (
+  CustomerRewardPointID INT AUTO_INCREMENT PRIMARY KEY,
+  OrderID INT NOT NULL DEFAULT 0,
+  Details TEXT
+);
+
+CREATE TABLE CustomerSubscription (
+  CustomerSubscriptionID INT AUTO_INCREMENT PRIMARY KEY,
+  CustomerID INT NOT NULL,
+  SubscriptionLevelID INT NOT NULL,
+  StartDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  EndDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  IsActive BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE ProductSubscription (
+  ProductID INT NOT NULL,
+  SubscriptionLevelID INT NOT NULL,
+  `Range` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (ProductID, SubscriptionLevelID)
+);
+
+CREATE TABLE PromotionProduct (
+  PromotionProductID INT AUTO_INCREMENT PRIMARY KEY,
+  ProductID INT NOT NULL
+);
+
+-- The eBay listing tables (Torvalio.Deluxe.Data.EBayListRepository), as plain SQL that MariaDB runs.
+-- A listing the shop put on eBay, and the store orders made from eBay orders for it.
+
+CREATE TABLE EBayList (
+  ListID INT AUTO_INCREMENT PRIMARY KEY,
+  ItemNumber VARCHAR(50) NOT NULL DEFAULT '',
+  ItemName VARCHAR(255) NOT NULL DEFAULT '',
+  ListType VARCHAR(50) NOT NULL DEFAULT 'FixedPriceItem',
+  LastStatus VARCHAR(50) NOT NULL DEFAULT 'Active',
+  ListDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  LastUpdate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  QtyLeft INT NOT NULL DEFAULT 0,
+  BidAmount INT NOT NULL DEFAULT 0,
+  BidPrice DECIMAL(18,4) NOT NULL DEFAULT 0,
+  BuyItNowPrice DECIMAL(18,4) NOT NULL DEFAULT 0,
+  ViewUrl VARCHAR(1000) NOT NULL DEFAULT '',
+  KEY IX_EBayList_ItemNumber (ItemNumber)
+);
+
+CREATE TABLE EBayListOrder (
+  ListID INT NOT NULL,
+  OrderID VARCHAR(50) NOT NULL,
+  EBayOrderID VARCHAR(100) NOT NULL DEFAULT '',
+  PRIMARY KEY (ListID, OrderID, EBayOrderID),
+  KEY IX_EBayListOrder_EBayOrderID (EBayOrderID)
 );

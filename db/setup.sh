@@ -4,9 +4,15 @@
 set -euo pipefail
 here=$(cd "$(dirname "$0")" && pwd)
 db=${1:-torvalio}
+# The SQL names some tables in other letter cases than they were created with, as SQL Server
+# allows; MariaDB matches them only with lower_case_table_names=1.
+if mysqladmin ping --silent >/dev/null 2>&1 && [ "$(mysql -N -e 'SELECT @@lower_case_table_names')" != 1 ]; then
+  mysqladmin shutdown
+  for _ in $(seq 60); do mysqladmin ping --silent >/dev/null 2>&1 || break; sleep 1; done
+fi
 if ! mysqladmin ping --silent >/dev/null 2>&1; then
   mkdir -p /run/mysqld && chown mysql:mysql /run/mysqld
-  (mysqld_safe --user=mysql >/tmp/mysqld_safe.log 2>&1 &)
+  (mysqld_safe --user=mysql --lower-case-table-names=1 >/tmp/mysqld_safe.log 2>&1 &)
   for _ in $(seq 60); do mysqladmin ping --silent >/dev/null 2>&1 && break; sleep 1; done
 fi
 mysql -e "CREATE USER IF NOT EXISTS 'torvalio'@'localhost' IDENTIFIED BY 'torvalio';

@@ -12,6 +12,7 @@ using Torvalio.Shared.DataAccess;
 using Torvalio.WebUI;
 using Torvalio.Base.Domain;
 using Torvalio.Deluxe.Domain.EBay;
+using Torvalio.Deluxe.Domain;
 
 namespace Torvalio.eBay
 {

@@ -55,7 +55,7 @@ namespace Torvalio.Base.Domain
         /// The names are copied into a private list so that a rebuild can recreate each per-table
         /// dependency. An empty array produces an aggregate that holds nothing.
         /// </summary>
-        public CacheDependencyUtility( string[] tableNameList )
+        public CacheDependencyUtility( params string[] tableNameList )
         {
             try
             {

@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.Common;
 using Torvalio.Domain;
 using Torvalio.Domain.Orders;
-using Torvalio.Base.DataAccessLib;
 using Torvalio.Shared.DataAccess;
 using Torvalio.Shared.Utilities;
 using Torvalio.Data.Implementation;

@@ -696,7 +696,7 @@ namespace Torvalio.Data
                 "RIGHT JOIN (SELECT ContentMenuItemID, ContentID AS CCID, StoreID FROM ContentMenuItem WHERE StoreID = @StoreID)" +
                 "AS C ON C.CCID = Content.ContentID )" +
                 "WHERE CultureID = @CultureID " +
-                FlagFilterHelper.CreateFlagFilterWithAnd( "IsEnabled", RepositoryUtilities.ConvertToFlagFilter( BoolFilter.True ) ) +
+                FlagFilterHelper.CreateFlagFilterWithAnd( "IsEnabled", RepositoryUtilities.ConvertToFlagFilter( BoolFilter.ShowTrue ) ) +
                 ConditionSearchField( searchTerm, searchFieldList, parameters, searchType ) +
                 ConditionContentMenuItemID( contentMenuItemIDs, parameters ) +
                 CreateSortByText( sortBy ) + ";";

@@ -169,7 +169,7 @@ namespace Torvalio.Data
         private Coupon.FreeShippingTypeEnum GetFreeShippingType( string freeShippingType )
         {
             if( string.IsNullOrEmpty( freeShippingType ) )
-                return Coupon.FreeShippingTypeEnum.NoFreeShipping;
+                return Coupon.FreeShippingTypeEnum.MatchingItemsOnly;
             else
                 return (Coupon.FreeShippingTypeEnum) Enum.Parse( typeof( Coupon.FreeShippingTypeEnum ), freeShippingType );
         }
@@ -212,10 +212,10 @@ namespace Torvalio.Data
         /// </summary>
         private Coupon.ProductCostTypeEnum GetProductCostType( string productCostType )
         {
-            if( String.IsNullOrEmpty( productCostType ) || productCostType == Coupon.ProductCostTypeEnum.UnitPrice.ToString() )
-                return Coupon.ProductCostTypeEnum.UnitPrice;
+            if( String.IsNullOrEmpty( productCostType ) || productCostType == Coupon.ProductCostTypeEnum.AnyProduct.ToString() )
+                return Coupon.ProductCostTypeEnum.AnyProduct;
             else
-                return Coupon.ProductCostTypeEnum.HandlingCost;
+                return Coupon.ProductCostTypeEnum.CouponEligibleProducts;
         }
         #endregion
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Web.UI;
-using DataAccessLib;
 using Torvalio.Base.Data;
 using Torvalio.Base.Data.Caching;
 using Torvalio.Base.Domain;

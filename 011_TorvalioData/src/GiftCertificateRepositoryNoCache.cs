@@ -101,12 +101,12 @@ namespace Torvalio.Data
         }
 
         /// <summary>
-        /// An expirable certificate is only ever Available or Expired; Used and Disabled are
-        /// checked only for non-expirable ones. Used wins over Disabled when both apply.
+        /// An expirable certificate is only ever NotExpired or Expired; NoValue and NotActive are
+        /// checked only for non-expirable ones. NoValue wins over NotActive when both apply.
         /// </summary>
         private GiftCertificate.ExpirationStatus GetExpirationStatus( DataRow row )
         {
-            GiftCertificate.ExpirationStatus status = GiftCertificate.ExpirationStatus.Available;
+            GiftCertificate.ExpirationStatus status = GiftCertificate.ExpirationStatus.NotExpired;
 
             if ( ConvertUtilities.ToBoolean( row["IsExpirable"] ) )
             {
@@ -121,11 +121,11 @@ namespace Torvalio.Data
             {
                 if ( ConvertUtilities.ToDecimal( row["RemainValue"] ) == 0 )
                 {
-                    status = GiftCertificate.ExpirationStatus.Used;
+                    status = GiftCertificate.ExpirationStatus.NoValue;
                 }
                 else if ( !ConvertUtilities.ToBoolean( row["IsActive"] ) )
                 {
-                    status = GiftCertificate.ExpirationStatus.Disabled;
+                    status = GiftCertificate.ExpirationStatus.NotActive;
                 }
             }
 

@@ -111,13 +111,13 @@ namespace Torvalio.Data
         }
 
         /// <summary>
-        /// A null or empty stored type falls back to TextIndividual. Any other text that does not
+        /// A null or empty stored type falls back to Text. Any other text that does not
         /// match an enum name makes Enum.Parse throw.
         /// </summary>
         private OptionGroup.OptionGroupType GetOptionGroupType( string optionGroupType )
         {
             if ( String.IsNullOrEmpty( optionGroupType ) )
-                return OptionGroup.OptionGroupType.TextIndividual;
+                return OptionGroup.OptionGroupType.Text;
             else
                 return (OptionGroup.OptionGroupType) Enum.Parse( typeof( OptionGroup.OptionGroupType ), optionGroupType );
         }

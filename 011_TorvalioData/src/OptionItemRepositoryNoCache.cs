@@ -37,14 +37,14 @@ namespace Torvalio.Data
             // Exact, case-sensitive match: "price" or an empty or null value all map to
             // Percentage.
             if( optionItemType == FixedPriceTypeString )
-                return OptionItem.PriceType.Fixed;
+                return OptionItem.PriceType.Price;
             else
                 return OptionItem.PriceType.Percentage;
         }
 
         private string ConvertFromPriceTypeToString( OptionItem.PriceType priceType )
         {
-            if( priceType == OptionItem.PriceType.Fixed )
+            if( priceType == OptionItem.PriceType.Price )
                 return FixedPriceTypeString;
             else
                 return PercentagePriceTypeString;

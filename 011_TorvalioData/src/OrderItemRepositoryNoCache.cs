@@ -13,7 +13,7 @@ using Torvalio.Data.Implementation;
 using Torvalio.Domain;
 using Torvalio.Domain.Orders;
 using Torvalio.Domain.DataInterfaces;
-using Torvalio.Domain.DataAccessContext;
+using static Torvalio.Domain.DataAccessContext;
 using Torvalio.Shared.DataAccess;
 using Torvalio.Shared.Utilities;
 
@@ -122,7 +122,7 @@ namespace Torvalio.Data
         {
             // Gift certificates tied to the item go first, then the item row, then its recurring
             // detail, all inside the caller's transaction.
-            GiftCertificateRepository.DeleteByOrderItemID( orderItemID );
+            DataAccessContext.GiftCertificateRepository.DeleteByOrderItemID( orderItemID );
 
             string sql = "DELETE FROM OrderItem WHERE OrderItemID = @OrderItemID; ";
 

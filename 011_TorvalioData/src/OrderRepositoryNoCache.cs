@@ -596,11 +596,11 @@ namespace Torvalio.Data
         /// </summary>
         private string CreateProcessedFilter( BoolFilter processStatus )
         {
-            if (processStatus == BoolFilter.ShowTrueOnly)
+            if (processStatus == BoolFilter.ShowTrue)
             {
                 return "Processed = " + DataAccess.CreateLiteralBool( true );
             }
-            else if (processStatus == BoolFilter.ShowFalseOnly)
+            else if (processStatus == BoolFilter.ShowFalse)
             {
                 return "Processed = " + DataAccess.CreateLiteralBool( false );
             }
@@ -612,11 +612,11 @@ namespace Torvalio.Data
 
         private string CreatePaymentFilter( BoolFilter paymentStatus )
         {
-            if (paymentStatus == BoolFilter.ShowTrueOnly)
+            if (paymentStatus == BoolFilter.ShowTrue)
             {
                 return "PaymentComplete = " + DataAccess.CreateLiteralBool( true );
             }
-            else if (paymentStatus == BoolFilter.ShowFalseOnly)
+            else if (paymentStatus == BoolFilter.ShowFalse)
             {
                 return "PaymentComplete = " + DataAccess.CreateLiteralBool( false );
             }

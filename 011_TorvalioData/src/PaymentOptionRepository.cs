@@ -95,19 +95,19 @@ namespace Torvalio.Data
             IList<PaymentOption> returnPaymentOptionList;
 
             // GetAll, GetShownPaymentList and GetButtonList share one signature and are told apart
-            // by the last two key parts: Off/Off, On/Off and Off/On. Those parts must match the
+            // by the last two key parts: ShowAll/ShowAll, ShowTrue/ShowAll and ShowAll/ShowTrue. Those parts must match the
             // filters the NoCache method passes, or one list will be served for another.
             returnPaymentOptionList = (IList<PaymentOption>) _dataCache.GetValue( GetPaymentOptionListSignature,
                 _cacheDependency, culture.CultureID, isEnabled.ToString(),
-                BoolFilter.Off.ToString(), BoolFilter.Off.ToString() );
+                BoolFilter.ShowAll.ToString(), BoolFilter.ShowAll.ToString() );
 
             if (returnPaymentOptionList == null)
             {
                 returnPaymentOptionList = _repository.GetAll( culture, isEnabled );
 
                 _dataCache.SetValue( GetPaymentOptionListSignature, returnPaymentOptionList,
-                culture.CultureID, isEnabled.ToString(), BoolFilter.Off.ToString(),
-                        BoolFilter.Off.ToString() );
+                culture.CultureID, isEnabled.ToString(), BoolFilter.ShowAll.ToString(),
+                        BoolFilter.ShowAll.ToString() );
             }
 
             return returnPaymentOptionList;
@@ -119,15 +119,15 @@ namespace Torvalio.Data
 
             returnPaymentOptionList = (IList<PaymentOption>) _dataCache.GetValue( GetPaymentOptionListSignature,
                 _cacheDependency, culture.CultureID, isEnabled.ToString(),
-                BoolFilter.On.ToString(), BoolFilter.Off.ToString() );
+                BoolFilter.ShowTrue.ToString(), BoolFilter.ShowAll.ToString() );
 
             if (returnPaymentOptionList == null)
             {
                 returnPaymentOptionList = _repository.GetShownPaymentList( culture, isEnabled );
 
                 _dataCache.SetValue( GetPaymentOptionListSignature, returnPaymentOptionList,
-                culture.CultureID, isEnabled.ToString(), BoolFilter.On.ToString(),
-                        BoolFilter.Off.ToString() );
+                culture.CultureID, isEnabled.ToString(), BoolFilter.ShowTrue.ToString(),
+                        BoolFilter.ShowAll.ToString() );
             }
 
             return returnPaymentOptionList;
@@ -139,15 +139,15 @@ namespace Torvalio.Data
 
             returnPaymentOptionList = (IList<PaymentOption>) _dataCache.GetValue( GetPaymentOptionListSignature,
                 _cacheDependency, culture.CultureID, isEnabled.ToString(),
-                BoolFilter.Off.ToString(), BoolFilter.On.ToString() );
+                BoolFilter.ShowAll.ToString(), BoolFilter.ShowTrue.ToString() );
 
             if (returnPaymentOptionList == null)
             {
                 returnPaymentOptionList = _repository.GetButtonList( culture, isEnabled );
 
                 _dataCache.SetValue( GetPaymentOptionListSignature, returnPaymentOptionList,
-                culture.CultureID, isEnabled.ToString(), BoolFilter.Off.ToString(),
-                        BoolFilter.On.ToString() );
+                culture.CultureID, isEnabled.ToString(), BoolFilter.ShowAll.ToString(),
+                        BoolFilter.ShowTrue.ToString() );
             }
 
             return returnPaymentOptionList;

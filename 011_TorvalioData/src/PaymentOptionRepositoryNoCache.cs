@@ -305,25 +305,25 @@ namespace Torvalio.Data
         }
 
         /// <summary>
-        /// BoolFilter.Off for ShowPayment and ShowButton means those flags are not filtered, so
+        /// BoolFilter.ShowAll for ShowPayment and ShowButton means those flags are not filtered, so
         /// hidden options and options without a button are included too.
         /// </summary>
         public IList<PaymentOption> GetAll( Culture culture, BoolFilter isEnabled )
         {
             return GetPaymentOptionList( culture, isEnabled,
-                BoolFilter.Off, BoolFilter.Off );
+                BoolFilter.ShowAll, BoolFilter.ShowAll );
         }
 
         public IList<PaymentOption> GetShownPaymentList( Culture culture, BoolFilter isEnabled )
         {
             return GetPaymentOptionList( culture, isEnabled,
-                BoolFilter.On, BoolFilter.Off );
+                BoolFilter.ShowTrue, BoolFilter.ShowAll );
         }
 
         public IList<PaymentOption> GetButtonList( Culture culture, BoolFilter isEnabled )
         {
             return GetPaymentOptionList( culture, isEnabled,
-                BoolFilter.Off, BoolFilter.On );
+                BoolFilter.ShowAll, BoolFilter.ShowTrue );
         }
 
         #region PaymentOptionStore

@@ -112,9 +112,9 @@ namespace Torvalio.Data
 
         private ProductKitGroup.ProductKitGroupType GetProductKitGroupType( string productKitGroupType )
         {
-            // A null or empty type maps to None instead of throwing.
+            // A null or empty type maps to Unknown instead of throwing.
             if ( String.IsNullOrEmpty ( productKitGroupType ) )
-                return ProductKitGroup.ProductKitGroupType.None;
+                return ProductKitGroup.ProductKitGroupType.Unknown;
 
             return (ProductKitGroup.ProductKitGroupType) Enum.Parse ( typeof ( ProductKitGroup.ProductKitGroupType ),
                 productKitGroupType );

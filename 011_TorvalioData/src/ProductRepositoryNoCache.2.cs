@@ -5,7 +5,6 @@ using System.Data;
 using System.Data.Common;
 using Torvalio.Domain;
 using Torvalio.Domain.Base;
-using Torvalio.Domain.Attributes;
 using Torvalio.Domain.Products;
 using Torvalio.Domain.DataInterfaces;
 using Torvalio.Shared.DataAccess;

@@ -15,9 +15,7 @@ using Torvalio.Domain.Base;
 using Torvalio.Domain.DataInterfaces;
 using Torvalio.Domain.Products;
 using Torvalio.Shared.DataAccess;
-using Torvalio.Domain.ShippingCost;
 using Torvalio.Shared.Utilities;
-using Torvalio.Domain.Content;
 
 namespace Torvalio.Data
 {

@@ -6,12 +6,10 @@ using Torvalio.Domain.DataInterfaces;
 using Torvalio.Domain.Products;
 using Torvalio.Shared.Utilities;
 using Torvalio.Base.Domain;
-using Torvalio.Domain.i18n;
 using System.Collections;
 using Torvalio.Shared.DataAccess;
 using Torvalio.Domain.Stores;
 using Torvalio.Data.Implementation;
-using Torvalio.Domain.Settings;
 using Torvalio.Base.Data;
 
 namespace Torvalio.Data

@@ -11,17 +11,13 @@ using Torvalio.Base.Domain;
 using Torvalio.Data.Implementation;
 using Torvalio.DataAccessLib;
 using Torvalio.DataAccessLib.Cart;
-using Torvalio.DataAccessLib.DataHelpers;
-using Torvalio.DataAccessLib.Orders;
 using Torvalio.Domain;
-using Torvalio.Domain.Customers;
 using Torvalio.Domain.DataInterfaces;
 using Torvalio.Domain.Orders;
 using Torvalio.Domain.Products;
 using Torvalio.Shared.DataAccess;
 using Torvalio.Shared.Utilities;
 using Torvalio.Domain.Stores;
-using Torvalio.DataAccessLib.HelperClasses;
 
 namespace Torvalio.Data
 {
@@ -624,7 +620,7 @@ ON  ProductByRoot.ID = Product.ProductID   ";
         private ProductStockAccess _productStockAccess = new ProductStockAccess();
         private ProductShippingCostAccess _productShippingCostAccess = new ProductShippingCostAccess();
         private ProductImageAccess _productImageAccess = new ProductImageAccess();
-        private CustomerReviewAccess _customerReviewAccess = new CustomerReviewAccess();
+        private Implementation.CustomerReviewAccess _customerReviewAccess = new Implementation.CustomerReviewAccess();
         private ProductPriceAccess _productPriceAccess = new ProductPriceAccess();
         private ProductSpecificationAccess _productSpecificationAccess = new ProductSpecificationAccess();
         private ProductKitAccess _productKitAccess = new ProductKitAccess();

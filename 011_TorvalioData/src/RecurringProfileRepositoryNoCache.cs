@@ -10,7 +10,6 @@ using Torvalio.Shared.Utilities;
 using Torvalio.Domain.DataInterfaces;
 using Torvalio.Domain;
 using Torvalio.Domain.Orders;
-using Torvalio.Domain.Orders.CustomerOrders;
 
 namespace Torvalio.Data
 {

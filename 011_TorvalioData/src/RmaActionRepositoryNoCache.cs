@@ -6,7 +6,6 @@ using Torvalio.Base.Data;
 using Torvalio.Base.Domain;
 using Torvalio.Domain.DataInterfaces;
 using Torvalio.Domain;
-using Torvalio.Domain.DataProviders;
 using Torvalio.Shared.DataAccess;
 using System.Data;
 using System.Collections;

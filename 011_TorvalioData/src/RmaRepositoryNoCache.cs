@@ -200,9 +200,9 @@ WHERE RmaID = @RmaID;
 
 		private string CreateStatusFilter( Rma.RmaStatus status )
 		{
-			// None means no status filter; any other value is written into the SQL as its enum
+			// All means no status filter; any other value is written into the SQL as its enum
 			// name.
-			if (status != Rma.RmaStatus.None)
+			if (status != Rma.RmaStatus.All)
 				return "AND RequestStatus = '" + status.ToString() + "' ";
 			else
 				return " ";

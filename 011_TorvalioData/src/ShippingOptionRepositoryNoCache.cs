@@ -7,6 +7,7 @@ using System.Data.SqlClient;
 using Torvalio.Domain;
 using Torvalio.Domain.Base;
 using Torvalio.Domain.Shipping;
+using Torvalio.Domain.DataInterfaces;
 using Torvalio.Base.Data;
 using Torvalio.Data.Implementation;
 using Torvalio.Shared.Utilities;
@@ -201,7 +202,7 @@ namespace Torvalio.Data
         private ShippingOption.ShippingZoneAllowedType GetAllowedType( string allowedType )
         {
             if ( string.IsNullOrEmpty( allowedType ) )
-                return ShippingOption.ShippingZoneAllowedType.Use;
+                return ShippingOption.ShippingZoneAllowedType.Worldwide;
             else
                 return EnumUtilities<ShippingOption.ShippingZoneAllowedType>.Parse(allowedType.ToString() );
         }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Text.RegularExpressions;
-using Torvalio.Base.DataAccessLib;
 using Torvalio.Domain;
 using Torvalio.Domain.Shipping;
 using Torvalio.Base.Data;

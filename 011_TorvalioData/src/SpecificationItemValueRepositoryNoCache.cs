@@ -10,7 +10,6 @@ using Torvalio;
 using Torvalio.Domain;
 using Torvalio.Domain.Base;
 using Torvalio.Domain.Products;
-using Torvalio.DataAccessLib.Cry;
 using Torvalio.Domain.DataInterfaces;
 using Torvalio.Shared.DataAccess;
 using Torvalio.Base.Data;

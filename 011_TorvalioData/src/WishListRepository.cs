@@ -7,7 +7,6 @@ using Torvalio.Base.Data.Caching;
 using Torvalio.Domain.Orders;
 using Torvalio.Domain.DataInterfaces;
 using Torvalio.Shared.DataAccess;
-using Torvalio.DataAccessObjects.Orders;
 using Torvalio.Shared.Utilities;
 
 

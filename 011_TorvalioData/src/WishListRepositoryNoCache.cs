@@ -5,7 +5,6 @@ using System.Data.Common;
 using Torvalio.Domain.Orders;
 using Torvalio.Shared.DataAccess;
 using Torvalio.Domain.DataInterfaces;
-using Torvalio.DataAccessObjects.Orders;
 using Torvalio.Shared.Utilities;
 
 namespace Torvalio.Data

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Torvalio.Domain;
 using Torvalio.Domain.Contents;
-using TorvalioDomain.Base;
 using Torvalio.Domain.Products;
 using Torvalio.Domain.Blogs;
 using Torvalio.Domain.Base;

@@ -1,8 +1,6 @@
 using System;
 using System.Text;
 using Torvalio.Base.Domain;
-using Torvalio.Domain.DataAccess.ADO;
-using Torvalio.Domain.DataAccess.LINQ;
 using Torvalio.Shared.Utilities;
 using Torvalio.Shared.Domain.SystemServices;
 using Torvalio.Shared.WebUI;

@@ -14,7 +14,8 @@ namespace Torvalio.Domain
     public class Culture : ICloneable
     {
         private static CultureInfo _usCultureInfo;
-        private const string USCultureName = "en-US";
+        public const string USCultureName = "en-US";
+        public const string DefaultUrlCultureName = USCultureName;
 
         //================================================================
         //	Public

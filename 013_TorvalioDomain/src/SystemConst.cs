@@ -1,5 +1,6 @@
 using System;
 using Torvalio.Domain;
+using Torvalio.Deluxe.Domain;
 
 namespace Torvalio.Domain
 {

@@ -10,6 +10,8 @@ namespace Torvalio.Data.Implementation
     /// </summary>
     internal class ConfigurationDescriptionAccess : BaseListedDataAccess<string, ConfigurationDescription>
     {
+        public const string tableName = "ConfigurationDescription";
+
         #region Protected
 
         protected override void Create( string configID, ConfigurationDescription configDescription )

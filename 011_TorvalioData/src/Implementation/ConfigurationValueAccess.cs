@@ -12,6 +12,8 @@ namespace Torvalio.Data.Implementation
     /// </summary>
     internal class ConfigurationValueAccess : BaseListedDataAccess<string, ConfigurationValue>
     {
+        public const string tableName = "ConfigurationValue";
+
         #region Protected
 
         protected override void Create( string configID, ConfigurationValue item )

@@ -5,6 +5,7 @@ using System.Data;
 using System.Data.Common;
 using Torvalio.Data;
 using Torvalio.Shared.DataAccess;
+using DataAccess = Torvalio.Shared.DataAccess;
 
 namespace Torvalio.Data.Implementation
 {

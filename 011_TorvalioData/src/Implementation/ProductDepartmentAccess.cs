@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using Torvalio.Shared.DataAccess;
+using DataAccess = Torvalio.Shared.DataAccess;
 
 namespace Torvalio.Data.Implementation
 {

@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.Common;
 using Torvalio.Domain.Products;
 using Torvalio.Shared.DataAccess;
+using DataAccess = Torvalio.Shared.DataAccess;
 
 namespace Torvalio.Data.Implementation
 {
@@ -29,7 +30,7 @@ namespace Torvalio.Data.Implementation
         {
             switch ( expireType )
             {
-                case GiftCertificateProduct.ExpireTypeEnum.No:
+                case GiftCertificateProduct.ExpireTypeEnum.None:
                     return ExpireTypeNoneString;
                 case GiftCertificateProduct.ExpireTypeEnum.FixedDate:
                     return ExpireTypeFixedDateString;

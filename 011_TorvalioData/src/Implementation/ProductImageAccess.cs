@@ -5,6 +5,7 @@ using Torvalio.Base.Domain;
 using Torvalio.Data;
 using Torvalio.Domain.Products;
 using Torvalio.Shared.DataAccess;
+using DataAccess = Torvalio.Shared.DataAccess;
 using Torvalio.Shared.Utilities;
 
 namespace Torvalio.Data.Implementation

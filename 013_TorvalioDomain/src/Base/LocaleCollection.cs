@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using TorvalioDomain.Base;
 using Torvalio.Domain.Base;
 using System.Collections.Generic;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TorvalioDomain.Base;
 using Torvalio.Domain.Base;
 using Torvalio.Domain.Products;
 using Torvalio.Domain;

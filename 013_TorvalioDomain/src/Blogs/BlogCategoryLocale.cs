@@ -1,5 +1,4 @@
 using System;
-using TorvalioDomain.Base;
 using Torvalio.Domain.Base;
 
 namespace Torvalio.Domain.Blogs

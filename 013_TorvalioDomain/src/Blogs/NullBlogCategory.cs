@@ -1,4 +1,3 @@
-using TorvalioDomain.Base;
 using Torvalio.Domain.Base;
 
 namespace Torvalio.Domain.Blogs

@@ -1,4 +1,3 @@
-using TorvalioDomain.Base;
 
 namespace Torvalio.Domain.Blogs
 {

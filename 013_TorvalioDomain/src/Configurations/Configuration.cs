@@ -24,6 +24,12 @@ namespace Torvalio.Domain.Configurations
             /// Default type of a new Configuration.
             /// </summary>
             Unknow = 5,
+            Custom = 6,
+            Image = 7,
+            YesNo = 8,
+            SelectOne = 9,
+            NoControl = 10,
+            Dropdown = DropDown,
         }
 
         #region Attributes

@@ -153,7 +153,7 @@ namespace Torvalio.Domain.Configurations
             if ( found )
                 return retVal;
             else
-                throw new ConfigurationException( "Unknown configuration name: " + configName );
+                throw new Exceptions.ConfigurationException( "Unknown configuration name: " + configName );
         }
 
         public bool GetBoolValue( string configName )

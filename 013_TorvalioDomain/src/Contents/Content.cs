@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using TorvalioDomain.Base;
 using Torvalio.Domain.Base;
 using System.Security;
-using Torvalio.Domain.DataAccess.LINQ;
 
 namespace Torvalio.Domain.Contents
 {

@@ -1,6 +1,5 @@
 using System;
 using Torvalio.Domain.Base;
-using TorvalioDomain.Base;
 
 namespace Torvalio.Domain.Contents
 {

@@ -1,5 +1,4 @@
 using System;
-using TorvalioDomain.Base;
 using System.Security;
 
 namespace Torvalio.Domain.Contents

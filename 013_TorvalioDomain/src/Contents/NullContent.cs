@@ -1,5 +1,4 @@
 using System;
-using TorvalioDomain.Base;
 
 namespace Torvalio.Domain.Contents
 {

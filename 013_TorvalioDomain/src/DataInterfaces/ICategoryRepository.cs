@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Torvalio.Base.Domain;
+using Torvalio.Domain.Base;
 using Torvalio.Domain.Products;
 
 namespace Torvalio.Domain.DataInterfaces

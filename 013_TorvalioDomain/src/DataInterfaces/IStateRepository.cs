@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Collections;
 
-using Torvalio.WebUI;
 using Torvalio.Domain.Users;
 
 namespace Torvalio.Domain.DataInterfaces

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections;
 using Torvalio.Base.Domain;
 using Torvalio.Domain.Tax;
-using Torvalio.Domain.Taxes;
 
 namespace Torvalio.Domain.DataInterfaces
 {

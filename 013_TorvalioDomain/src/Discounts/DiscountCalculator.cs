@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using Torvalio.Domain.Orders;
-using Torvalio.Domain.ShippingAddresses;
 using Torvalio.Domain.Stores;
 using Torvalio.Domain.Users;
 

@@ -13,7 +13,6 @@ using System.Web.UI.WebControls;
 using LumenWorks.Framework.IO.Csv;
 using Torvalio;
 using Torvalio.Domain;
-using Torvalio.Domain.DataAccess;
 using Torvalio.Domain.Exceptions;
 using Torvalio.Domain.Products;
 using Torvalio.Domain.Products.BackOffice;

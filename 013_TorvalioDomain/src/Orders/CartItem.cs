@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using Torvalio.Domain;
-using Torvalio.Domain.DataAccessInterfaces;
 using Torvalio.Domain.Products;
 using Torvalio.Domain.Shipping;
 using Torvalio.Domain.Tax;
@@ -33,6 +32,13 @@ namespace Torvalio.Domain.Orders
         private bool _isSubscriptionable = false;
         #endregion
         #region Constructors
+        /// <summary>
+        /// For NullCartItem: every field keeps its default.
+        /// </summary>
+        protected CartItem()
+        {
+        }
+
         /// <summary>
         /// Copies ID, cart, product, quantity, gift details, options and custom price. Entered
         /// price and the enter-price and subscription flags keep their field defaults.

@@ -1,4 +1,3 @@
-using Torvalio.Domain.DataAccess;
 using Torvalio.Domain.Products;
 namespace Torvalio.Domain.Orders
 {

@@ -2,7 +2,6 @@
 using System;
 using System.Transactions;
 using LumenWorks.Framework.IO.Csv;
-using EbayKeys;
 using Torvalio.Domain;
 using Torvalio.Domain.DataInterfaces;
 using Torvalio.Domain.Orders;
@@ -11,9 +10,7 @@ using Torvalio.Domain.Users;
 using Torvalio.Domain.Payments;
 using Torvalio.Domain.Products;
 using Torvalio.Domain.Discounts;
-using Torvalio.Domain.Taxes;
 using Torvalio.Domain.Shipping;
-using Torvalio.WebUI.International;
 using Torvalio.Shared.DataAccess;
 using Torvalio.Shared.Utilities;
 using Torvalio.Base.Domain;

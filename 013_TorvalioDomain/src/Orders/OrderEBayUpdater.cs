@@ -1,5 +1,4 @@
 using System;
-using EbayKeys;
 using Torvalio.Domain.Products;
 using Torvalio.Shared.DataAccess;
 using Torvalio.Domain.Users;

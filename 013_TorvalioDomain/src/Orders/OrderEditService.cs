@@ -1,6 +1,5 @@
 using System.Transactions;
 using LumenWorks.Framework.IO.Csv;
-using EbayKeys;
 using Torvalio.Domain;
 using Torvalio.Domain.DataInterfaces;
 using Torvalio.Domain.Orders;
@@ -8,10 +7,8 @@ using Torvalio.Domain.Products;
 using Torvalio.Domain.Discounts;
 using Torvalio.Domain.Stores;
 using Torvalio.Domain.Payments;
-using Torvalio.Domain.Taxes;
 using Torvalio.Domain.Shipping;
 using Torvalio.Domain.Users;
-using Torvalio.WebUI.International;
 using Torvalio.Shared.DataAccess;
 using Torvalio.Shared.Utilities;
 using Torvalio.Base.Domain;

@@ -8,6 +8,7 @@ using Torvalio.Domain.Orders;
 using Torvalio.Shared.DataAccess;
 using Torvalio.Shared.Utilities;
 using Torvalio.Domain.Products;
+using Torvalio.Deluxe.Domain;
 
 namespace Torvalio.Domain.Orders
 {

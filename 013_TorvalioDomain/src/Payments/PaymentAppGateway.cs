@@ -3,14 +3,13 @@ using System.Data;
 using System.Web;
 using System.Xml;
 using Torvalio;
-using Torvalio.DataAccessLib.Cached;
 using Torvalio.Domain.Orders;
 using Torvalio.Domain.Users;
 using Torvalio.Domain;
-using Torvalio.PaymentSignatureLib;
 using Torvalio.Shared.DataAccess;
 using Torvalio.Shared.Domain.SystemServices;
 using Torvalio.Shared.Utilities;
+using Torvalio.PaymentSignatureLib;
 
 namespace Torvalio.Domain.Payments
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Torvalio.Domain.Base;
+using Torvalio.Deluxe.Domain;
 
 namespace Torvalio.Domain.Payments
 {

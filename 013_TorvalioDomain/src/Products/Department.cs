@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
-using Torvalio.Domain.DataAccess;
 using Torvalio.Domain.Base;
 using Torvalio.Domain.Configurations;
 

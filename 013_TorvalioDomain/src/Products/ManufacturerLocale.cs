@@ -3,7 +3,6 @@ using System.Data.Common;
 
 using Torvalio;
 using Torvalio.Base;
-using Torvalio.Domain.DataAccess;
 
 using Torvalio.Domain.Base;
 

@@ -8,6 +8,7 @@ using Torvalio.Domain.Stores;
 using Torvalio.Domain.Users;
 using Torvalio.Shared.DataAccess;
 using Torvalio.Shared.Utilities;
+using Torvalio.Deluxe.Domain;
 
 namespace Torvalio.Domain.Products
 {

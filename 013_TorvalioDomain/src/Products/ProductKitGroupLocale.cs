@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Data.SqlClient;
 using System.Data.Common;
 
-using Torvalio.Domain.DataAccess;
 using Torvalio.Domain.Base;
 
 namespace Torvalio.Domain.Products

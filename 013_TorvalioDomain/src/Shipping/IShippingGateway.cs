@@ -4,7 +4,6 @@ using Torvalio.Domain.Products;
 using Torvalio.Domain.Orders;
 using Torvalio.Base.Domain;
 using Torvalio.Domain.Tax;
-using Torvalio.Domain.Locations;
 using Torvalio.Domain.Discounts;
 
 namespace Torvalio.Domain.Shipping

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Torvalio.Domain.DataAccess;
 
 namespace Torvalio.Domain.Shipping
 {

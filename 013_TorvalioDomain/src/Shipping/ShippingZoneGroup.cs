@@ -1,7 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
 using Torvalio.Base.Domain;
-using Torvalio.Domain.DataAccess;
 
 namespace Torvalio.Domain.Shipping
 {

@@ -10,6 +10,7 @@ using Torvalio;
 using Torvalio.Domain.Stores;
 using Torvalio.Shared.WebUI;
 using System.Web.Configuration;
+using Torvalio.Deluxe.Domain;
 
 namespace Torvalio.Domain.Stores
 {

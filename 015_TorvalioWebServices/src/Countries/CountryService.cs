@@ -62,7 +62,7 @@ namespace Torvalio.WebServices.Countries
                 // ShowBoth asks for enabled and disabled countries alike, so clients must check
                 // Enabled themselves.
                 IList<Country> countries = DataAccessContext.CountryRepository.GetAll(
-                    BoolFilter.ShowBoth, "CountryCode");
+                    BoolFilter.ShowAll, "CountryCode");
 
                 // Created before the loop so an empty repository still gives an empty list, not
                 // null.

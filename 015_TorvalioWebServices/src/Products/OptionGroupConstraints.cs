@@ -22,9 +22,9 @@ namespace Torvalio.WebServices.Products
         [DataMember]
         public IList<OptionItemConstraints> OptionItems;
         /// <summary>
-        /// Defaults to TextBox when the sender leaves the type unset.
+        /// Defaults to Text when the sender leaves the type unset.
         /// </summary>
         [DataMember( IsRequired = true )]
-        public OptionGroup.OptionGroupType Type = OptionGroup.OptionGroupType.TextBox;
+        public OptionGroup.OptionGroupType Type = OptionGroup.OptionGroupType.Text;
     }
 }

@@ -21,7 +21,7 @@ namespace Torvalio.WebServices.Products
         [DataMember( IsRequired = true )]
         public CultureConstraints DefaultCulture;
         [DataMember( IsRequired = true )]
-        public OptionItem.PriceType OptionItemType = OptionItem.PriceType.Normal;
+        public OptionItem.PriceType OptionItemType = OptionItem.PriceType.Price;
         /// <summary>
         /// The adjustment fields default to zero, so an item left unset changes nothing.
         /// </summary>

@@ -54,6 +54,19 @@ namespace Torvalio.Shared.DataAccess
             return CreateParameter( DbType.Boolean, value );
         }
 
+        /// <summary>
+        /// The name only tells the reader which placeholder the value is for; it binds by position.
+        /// </summary>
+        public static DbParameter CreateParameterString( string name, string value )
+        {
+            return CreateParameterString( value );
+        }
+
+        public static DbParameter CreateParameterBool( string name, bool value )
+        {
+            return CreateParameterBool( value );
+        }
+
         public static DbParameter CreateParameterInt32( int value )
         {
             return CreateParameter( DbType.Int32, value );

@@ -21,17 +21,17 @@ namespace Torvalio.Shared.Utilities
             return ( value == null || value is DBNull ) ? "" : Convert.ToString( value );
         }
 
-        public static int ToInt32( object value )
+        public static int ToInt32( this object value )
         {
             return IsEmpty( value ) ? 0 : Convert.ToInt32( value );
         }
 
-        public static decimal ToDecimal( object value )
+        public static decimal ToDecimal( this object value )
         {
             return IsEmpty( value ) ? 0m : Convert.ToDecimal( value );
         }
 
-        public static double ToDouble( object value )
+        public static double ToDouble( this object value )
         {
             return IsEmpty( value ) ? 0d : Convert.ToDouble( value );
         }
@@ -44,7 +44,7 @@ namespace Torvalio.Shared.Utilities
         /// <summary>
         /// Text reads as true for "true", "yes", "y" and any non-zero number, in any case.
         /// </summary>
-        public static bool ToBoolean( object value )
+        public static bool ToBoolean( this object value )
         {
             if ( IsEmpty( value ) )
                 return false;

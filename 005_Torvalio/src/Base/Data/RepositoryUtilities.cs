@@ -9,7 +9,7 @@ namespace Torvalio.Base.Data
 {
     public static class RepositoryUtilities
     {
-        public static FlagFilter ConvertToFlagFilter( BoolFilter boolFilter )
+        public static FlagFilter ConvertToFlagFilter( this BoolFilter boolFilter )
         {
             string value = boolFilter.ToString();
             return EnumUtilities<FlagFilter>.Parse( value );

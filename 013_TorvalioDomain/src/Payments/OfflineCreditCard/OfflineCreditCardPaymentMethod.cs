@@ -1,4 +1,3 @@
-using Torvalio.Domain.Business;
 using Torvalio.Domain.Orders;
 
 namespace Torvalio.Domain.Payments.OfflineCreditCard

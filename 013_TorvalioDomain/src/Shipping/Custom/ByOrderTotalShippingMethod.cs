@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Torvalio.Base.Domain;
-using Torvalio.Domain.DataAccess;
 using Torvalio.Domain.Exceptions;
 using Torvalio.Domain.Orders;
 using Torvalio.Domain.Shipping;

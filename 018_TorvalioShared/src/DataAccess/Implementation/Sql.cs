@@ -13,5 +13,21 @@ namespace Torvalio.Shared.DataAccess.Implementation.DbImplementation
         {
             return value ? "1" : "0";
         }
+
+        /// <summary>
+        /// The sort direction that puts false before true.
+        /// </summary>
+        public static string CreateFalseToTrueBoolSortText()
+        {
+            return "ASC";
+        }
+
+        /// <summary>
+        /// Whole days from the column's date to today.
+        /// </summary>
+        public static string DateDiffWithToday( string columnName )
+        {
+            return "DATEDIFF(day, " + columnName + ", GETDATE())";
+        }
     }
 }

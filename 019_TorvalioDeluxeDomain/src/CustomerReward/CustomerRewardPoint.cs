@@ -1,0 +1,29 @@
+using System;
+using Torvalio.Domain.Orders;
+
+namespace Torvalio.Deluxe.Domain.CustomerReward
+{
+    /// <summary>
+    /// Reward points a customer earns on orders and redeems at checkout.
+    /// </summary>
+    public class CustomerRewardPoint
+    {
+        /// <summary>
+        /// OrderCalculator puts the checkout's redeemed price into every cart item group, so a
+        /// sum over several groups counts it once per group. This gives the same amount with the
+        /// point discount taken once, as the checkout's RedeemPrice.
+        /// </summary>
+        public static OrderAmount GetOrderAmountWithPointDiscount( OrderAmount orderAmount, CheckoutDetails checkoutDetails )
+        {
+            return OrderAmount.GetFactory()
+                .WithSubtotal( orderAmount.Subtotal )
+                .WithDiscount( orderAmount.Discount )
+                .WithPointDiscount( checkoutDetails.RedeemPrice )
+                .WithShippingCost( orderAmount.ShippingCost )
+                .WithHandlingFee( orderAmount.HandlingFee )
+                .WithTax( orderAmount.Tax )
+                .WithGiftCertificate( orderAmount.GiftCertificate )
+                .Create();
+        }
+    }
+}

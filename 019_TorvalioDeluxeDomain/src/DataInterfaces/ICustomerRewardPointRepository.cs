@@ -1,0 +1,10 @@
+namespace Torvalio.Deluxe.Domain.DataInterfaces
+{
+    public interface ICustomerRewardPointRepository
+    {
+        /// <summary>
+        /// Marks the reward point entries of a deleted order as belonging to a deleted order.
+        /// </summary>
+        void UpdateDeletedCustomerRewardPointDetails( string orderID );
+    }
+}

@@ -1,0 +1,6 @@
+namespace Torvalio.Deluxe.Domain.DataInterfaces
+{
+    public interface IGiftRegistryItemRepository
+    {
+    }
+}
