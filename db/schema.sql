@@ -1346,3 +1346,8 @@ CREATE TABLE EBayListOrder (
   PRIMARY KEY (ListID, OrderID, EBayOrderID),
   KEY IX_EBayListOrder_EBayOrderID (EBayOrderID)
 );
+
+-- Rows the service reads as it starts (TorvalioCartWebServices -> ConfigurationHelper.ApplyConfigurations).
+INSERT INTO Culture (CultureID, Name, DisplayName, Enabled) VALUES (1, 'en-US', 'English (United States)', 1);
+INSERT INTO Configuration (ConfigID, Name, ConfigType) VALUES (1, 'UrlCultureName', 'TextBox');
+INSERT INTO ConfigurationValue (ConfigID, CultureID, StoreID, ItemValue) VALUES (1, 0, 0, 'en-US');

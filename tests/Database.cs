@@ -1,6 +1,10 @@
 using System;
 using System.Configuration;
 using Torvalio.Shared.DataAccess;
+using Xunit;
+
+// The data layer keeps its state in static storage, as the service does, so tests run one by one.
+[assembly: CollectionBehavior( DisableTestParallelization = true )]
 
 namespace Torvalio.Tests
 {

@@ -5,7 +5,6 @@ using System.Web;
 using Torvalio;
 using Torvalio.Domain;
 using Torvalio.Domain.Orders;
-using Torvalio.Domain.DataAccess;
 using eBay.Service;
 using eBay.Service.Core.Soap;
 using Torvalio.Deluxe.Domain.EBay;

@@ -651,7 +651,7 @@ namespace Torvalio.Data
 
             DataColumn[] primaryColumn =
             {
-                dt.Columns["CategoryID"]
+                dt.Columns["DepartmentID"]
             };
             dt.PrimaryKey = primaryColumn;
 
@@ -672,7 +672,7 @@ namespace Torvalio.Data
 
             DataColumn[] primaryColumn =
             {
-                dt.Columns["CategoryID"]
+                dt.Columns["DepartmentID"]
             };
             dt.PrimaryKey = primaryColumn;
 

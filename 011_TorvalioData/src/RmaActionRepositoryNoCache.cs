@@ -129,7 +129,7 @@ namespace Torvalio.Data
                 RepositoryUtilities.ConvertToFlagFilter( isEnabled ) ) + "; ";
 
             DataTable table = DataAccess.ExecuteSelect( sql );
-            DataColumn[] columns = new DataColumn[] { table.Columns["NewsID"] };
+            DataColumn[] columns = new DataColumn[] { table.Columns["RmaActionID"] };
             table.PrimaryKey = columns;
 
             return ConvertTableToList( table );

@@ -155,7 +155,7 @@ namespace Torvalio.Data
 
         public void DeleteAll()
         {
-            String commandText = "DELETE FROM CountryState; ";
+            String commandText = "DELETE FROM State; ";
             DataAccess.ExecuteNonQuery( commandText );
         }
 

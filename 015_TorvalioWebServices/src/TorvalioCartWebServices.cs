@@ -5,7 +5,6 @@ using Torvalio.Data;
 using Torvalio.Deluxe.Data;
 using Torvalio.Domain;
 using Torvalio.Domain.Configurations;
-using Torvalio.Domain.DataAccess;
 using Torvalio.Domain.Orders;
 using Torvalio.Shared.DataAccess;
 using Torvalio.Shared.SystemServices;

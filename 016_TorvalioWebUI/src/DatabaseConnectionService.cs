@@ -4,7 +4,7 @@ using System.Web;
 using System.Web.UI;
 using Torvalio;
 using Torvalio.Shared.DataAccess;
-using Torvalio.Shared.DataAccess.DataAccess;
+using static Torvalio.Shared.DataAccess.DataAccess;
 using Torvalio.Domain;
 using Torvalio.Shared.DataAccess.Tester;
 using Torvalio.WebAppLib;

@@ -302,7 +302,7 @@ namespace Torvalio.WebAppLib
 		{
 			ExceptionLogPurger purger = new ExceptionLogPurger( new FileManager() );
 			purger.PurgeExpiredLogs();
-			ExceptionLog log = new ExceptionLog( ex, new FileManager() );
+			Torvalio.Shared.Domain.Logging.ExceptionLog log = new Torvalio.Shared.Domain.Logging.ExceptionLog( ex, new FileManager() );
 			log.Save();
 		}
 

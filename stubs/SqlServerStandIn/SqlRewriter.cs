@@ -17,8 +17,15 @@ namespace SqlServerStandIn
             new[] { @"\bDBCC\s+CHECKIDENT\s*\([^)]*\)\s*;?", "" },
             new[] { @"\[dbo\]\.|\bdbo\.", "" },
             new[] { @"\bGETDATE\s*\(\s*\)", "NOW()" },
+            new[] { @"\bORDER\s+BY\s+NEWID\s*\(\s*\)", "ORDER BY RAND()" },
             new[] { @"\bNEWID\s*\(\s*\)", "UUID()" },
+            new[] { @"\bDATEDIFF\s*\(\s*day\s*,\s*([^,()]+?)\s*,\s*([^,()]+?(?:\(\))?)\s*\)", "DATEDIFF($2, $1)" },
+            new[] { @"([^;\s])(\s*)(SELECT\s+@@Identity)", "$1;$2$3" },
+            new[] { @"(\bSELECT\s+(?:DISTINCT\s+)?(?:TOP\s*\(?\s*[\w@]+\s*\)?\s+)?)(\w+)\s*=\s*(\w+\s*\(\s*\))", "$1$3 AS $2" },
         };
+
+        private static readonly Regex TrailingStar = new Regex( @",\s*\*\s+FROM\b", Options );
+        private static readonly Regex SelectKeyword = new Regex( @"\bSELECT\s+(?:DISTINCT\s+)?$", Options );
 
         private static readonly Regex Top = new Regex(
             @"\bSELECT\s+(?:DISTINCT\s+)?(?<top>TOP\s*(?:\(\s*(?<n>\d+|@\w+)\s*\)|(?<n>\d+|@\w+)))", Options );
@@ -38,7 +45,7 @@ namespace SqlServerStandIn
             }
             builder.Append( RewriteCode( sql.Substring( last ) ) );
 
-            return RewriteTop( builder.ToString() );
+            return RewriteTop( MoveStarFirst( builder.ToString() ) );
         }
 
         private static string RewriteCode( string code )
@@ -54,6 +61,38 @@ namespace SqlServerStandIn
         private static string Mask( string sql )
         {
             return Literal.Replace( sql, m => new string( ' ', m.Length ) );
+        }
+
+        /// <summary>
+        /// "SELECT a, b, * FROM" becomes "SELECT *, a, b FROM": MariaDB takes a bare * only first.
+        /// </summary>
+        private static string MoveStarFirst( string sql )
+        {
+            Match star;
+            int from = 0;
+            while ( ( star = TrailingStar.Match( Mask( sql ), from ) ).Success )
+            {
+                string masked = Mask( sql );
+                int depth = 0;
+                int start = -1;
+                for ( int i = star.Index - 1; i >= 0 && start < 0; i-- )
+                {
+                    if ( masked[ i ] == ')' )
+                        depth++;
+                    else if ( masked[ i ] == '(' )
+                        depth--;
+                    else if ( depth == 0 && SelectKeyword.IsMatch( masked.Substring( 0, i + 1 ) ) )
+                        start = i + 1;
+                    if ( depth < 0 )
+                        break;
+                }
+                from = star.Index + star.Length;
+                if ( start < 0 )
+                    continue;
+                string items = sql.Substring( start, star.Index - start );
+                sql = sql.Substring( 0, start ) + "*, " + items + " FROM" + sql.Substring( star.Index + star.Length );
+            }
+            return sql;
         }
 
         /// <summary>

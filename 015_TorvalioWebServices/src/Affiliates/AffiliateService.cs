@@ -8,7 +8,6 @@ using Torvalio.WebServices.Security;
 using Torvalio.WebServices.Base;
 using Torvalio.Deluxe.Domain.Marketing;
 using Torvalio.Base.Domain;
-using WebAppLib;
 
 namespace Torvalio.WebServices.Affiliates
 {

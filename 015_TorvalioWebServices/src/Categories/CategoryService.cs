@@ -6,7 +6,6 @@ using Torvalio.WebServices.Categories;
 using Torvalio.WebServices.SearchFilters;
 using Torvalio.WebServices.Security;
 using Torvalio.WebServices.Base;
-using WebAppLib;
 using Torvalio.Domain.Products;
 using Torvalio.Domain;
 using Torvalio.Base.Domain;

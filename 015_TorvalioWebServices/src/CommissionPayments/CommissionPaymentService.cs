@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using WebAppLib;
 using Torvalio.WebAppLib;
 using Torvalio.WebServices.Base;
 using Torvalio.WebServices.CommissionPayments;

@@ -7,7 +7,6 @@ using Torvalio.Domain;
 using Torvalio.Domain.Users;
 using Torvalio.WebAppLib;
 using Torvalio.WebServices.Base;
-using Torvalio.WebServices.Packages;
 using Torvalio.WebServices.SearchFilters;
 using Torvalio.WebServices.Security;
 using Torvalio.WebUI;

@@ -6,7 +6,7 @@ using Torvalio.Deluxe.Domain;
 using Torvalio.WebServices.Security;
 using Torvalio.Domain.Orders;
 using Torvalio.Domain.Stores;
-using Torvalio.Domain.Cultures;
+using Torvalio.Base.Domain;
 using Torvalio.WebServices.Products;
 using Torvalio.WebServices.Base;
 using Torvalio.WebServices.SearchFilters;

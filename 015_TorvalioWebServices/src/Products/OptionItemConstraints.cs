@@ -1,6 +1,5 @@
 using System.Runtime.Serialization;
 using System.Collections.Generic;
-using Torvalio.Domain.Cultures;
 using Torvalio.Domain.Products;
 using Torvalio.WebServices.Products;
 using Torvalio.WebServices.Cultures;

@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using Torvalio.Domain.Products;
 using Torvalio.WebServices.Cultures;
-using Torvalio.WebServices.ProductOptions;
-using Torvalio.WebUI.Products;
 using Torvalio.Domain;
 using Torvalio.Domain.DataInterfaces;
 using System.Data.Common;
-using Torvalio.Domain.DataAccess;
 using Torvalio.Data;
 
 using System.Web;

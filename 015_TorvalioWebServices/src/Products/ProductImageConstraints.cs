@@ -1,13 +1,11 @@
 using System;
 using System.Runtime.Serialization;
 using Torvalio.Domain.Products;
-using Torvalio.WebUI.Products;
 using Torvalio.Domain;
 using System.Web;
 using System.Data.Common;
 using Torvalio.Domain.DataInterfaces;
 using Torvalio.Data;
-using Torvalio.Domain.DataAccess;
 using Torvalio.Deluxe.Domain;
 
 namespace Torvalio.WebServices.Products

@@ -5,7 +5,6 @@ using Torvalio.Domain;
 using System.Data.Common;
 using Torvalio.Domain.DataInterfaces;
 using Torvalio.Data;
-using Torvalio.Domain.DataAccess;
 
 namespace Torvalio.WebServices.Products
 {

@@ -1,13 +1,11 @@
 using System;
 using System.Runtime.Serialization;
 using Torvalio.Domain.Products;
-using Torvalio.WebServices.ProductOptions;
 using Torvalio.Domain;
 using Torvalio.WebServices.Cultures;
 using System.Data.Common;
 using Torvalio.Domain.DataInterfaces;
 using Torvalio.Data;
-using Torvalio.Domain.DataAccess;
 
 namespace Torvalio.WebServices.Products
 {

@@ -3,7 +3,6 @@ using Torvalio.Domain;
 using Torvalio.Domain.Products;
 using Torvalio.Domain.DataInterfaces;
 using Torvalio.Data;
-using Torvalio.Domain.DataAccess;
 using System.Data.Common;
 
 namespace Torvalio.WebServices.Products

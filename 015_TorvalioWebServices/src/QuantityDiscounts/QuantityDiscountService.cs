@@ -4,11 +4,9 @@ using Torvalio.Domain;
 using Torvalio.Domain.Discounts;
 using Torvalio.WebAppLib;
 using Torvalio.WebServices.Cultures;
-using Torvalio.WebServices.General;
 using Torvalio.WebServices.Products;
 using Torvalio.WebServices.Security;
 using Torvalio.WebServices.SearchFilters;
-using Torvalio.WebUI.Products;
 
 namespace Torvalio.WebServices.QuantityDiscounts
 {

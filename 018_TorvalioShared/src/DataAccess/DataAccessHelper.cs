@@ -45,6 +45,23 @@ namespace Torvalio.Shared.DataAccess
             SecretKey = secretKey;
         }
 
+        /// <summary>
+        /// The connection string to use with the DBConnectionStringPrefix setting. With no prefix
+        /// the configured connection string is used as it is; otherwise the prefix's settings come
+        /// first and the configured ones follow. providerName and appPath are not needed to build
+        /// the string for the SQL Server provider.
+        /// </summary>
+        public static string CreateConnectionStringFromPrefix( string prefix, string connectionString,
+            string providerName, string appPath )
+        {
+            if ( String.IsNullOrEmpty( prefix ) )
+                return connectionString;
+
+            if ( prefix.EndsWith( ";" ) )
+                return prefix + connectionString;
+            return prefix + ";" + connectionString;
+        }
+
         internal static DbProviderFactory Factory
         {
             get
