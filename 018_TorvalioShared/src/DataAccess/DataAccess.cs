@@ -110,13 +110,38 @@ namespace Torvalio.Shared.DataAccess
         {
             return Execute( sql, parameters, delegate( DbCommand command )
             {
-                DataTable table = new DataTable();
                 using ( DbDataReader reader = command.ExecuteReader() )
                 {
-                    table.Load( reader );
+                    return ReadTable( reader );
                 }
-                return table;
             } );
+        }
+
+        /// <summary>
+        /// Every row of the first result, with no key taken from the database, so rows that share
+        /// a source table's key are all kept. A repeated column name gets a number, as "ProductID1".
+        /// </summary>
+        private static DataTable ReadTable( DbDataReader reader )
+        {
+            DataTable table = new DataTable();
+            for ( int i = 0; i < reader.FieldCount; i++ )
+            {
+                string name = reader.GetName( i );
+                string unique = name;
+                for ( int n = 1; table.Columns.Contains( unique ); n++ )
+                    unique = name + n;
+                table.Columns.Add( unique, reader.GetFieldType( i ) );
+            }
+
+            object[] values = new object[ reader.FieldCount ];
+            table.BeginLoadData();
+            while ( reader.Read() )
+            {
+                reader.GetValues( values );
+                table.LoadDataRow( values, true );
+            }
+            table.EndLoadData();
+            return table;
         }
 
         /// <summary>
