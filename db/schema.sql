@@ -483,7 +483,8 @@ CREATE TABLE DiscountGroup (
   DiscountGroupID INT AUTO_INCREMENT,
   GroupName VARCHAR(255) NULL DEFAULT '',
   DiscountType VARCHAR(255) NULL DEFAULT '',
-  ProductOptionDiscount BOOLEAN NOT NULL DEFAULT 0,
+  -- Written as the text of a bool ('True'/'False'), which SQL Server's bit column converts and MariaDB's BOOLEAN does not.
+  ProductOptionDiscount VARCHAR(5) NOT NULL DEFAULT 'False',
   PRIMARY KEY (DiscountGroupID)
 );
 
@@ -1351,3 +1352,11 @@ CREATE TABLE EBayListOrder (
 INSERT INTO Culture (CultureID, Name, DisplayName, Enabled) VALUES (1, 'en-US', 'English (United States)', 1);
 INSERT INTO Configuration (ConfigID, Name, ConfigType) VALUES (1, 'UrlCultureName', 'TextBox');
 INSERT INTO ConfigurationValue (ConfigID, CultureID, StoreID, ItemValue) VALUES (1, 0, 0, 'en-US');
+-- Read by ListOrders through the eBay order update (004 EBayOrderUpdater); an empty token leaves it off.
+INSERT INTO Configuration (Name, ConfigType) VALUES ('eBayConfigToken', 'TextBox'), ('eBayOrderLastestUpdateTime', 'TextBox');
+INSERT INTO ConfigurationValue (ConfigID, CultureID, StoreID, ItemValue)
+  SELECT ConfigID, 0, 0, '' FROM Configuration WHERE Name IN ('eBayConfigToken', 'eBayOrderLastestUpdateTime');
+-- Read by ListCategories and ListDepartments for the default meta text (Category/Department.GetMetaDescription,
+-- GetMetaKeyword, and the [SiteName] of SeoVariable).
+INSERT INTO Configuration (Name, ConfigType) VALUES ('DefaultCategoryMetaDescription', 'TextBox'), ('DefaultCategoryMetaKeyword', 'TextBox'),
+  ('DefaultDepartmentMetaDescription', 'TextBox'), ('DefaultDepartmentMetaKeyword', 'TextBox'), ('SiteName', 'TextBox');

@@ -36,7 +36,7 @@ namespace Torvalio.Data
             string sqlCommand =
 		    	"INSERT INTO Orders " +
 			    "( " +
-			    "CustomerID, UserName, FirstName, LastName, Address1, Address2, City, State, Zip, " +
+			    "CustomerID, UserName, FirstName, LastName, Company, Address1, Address2, City, State, Zip, " +
 			    "Country, Phone, Fax, Email, ShippingFirstName, ShippingLastName, " +
 				"ShippingCompany, ShippingAddress1, ShippingAddress2, " +
 				"ShippingCity, ShippingState, ShippingZip, ShippingCountry, ShippingPhone, ShippingFax, ShippingResidential, CustomerComments, PaymentMethod, GatewayPaymentStatus, GatewayOrderID, " +
@@ -48,7 +48,7 @@ namespace Torvalio.Data
 			    " ) " +
 			    "VALUES " +
                 "(" +
-                 "@CustomerID, @UserName, @FirstName, @LastName, @Address1, @Address2, @City, @State, @Zip, " +
+                 "@CustomerID, @UserName, @FirstName, @LastName, @Company, @Address1, @Address2, @City, @State, @Zip, " +
                  "@Country, @Phone, @Fax, @Email, @ShippingFirstName, @ShippingLastName, " +
                 "@ShippingCompany, @ShippingAddress1, @ShippingAddress2, " +
                 "@ShippingCity, @ShippingState, @ShippingZip, @ShippingCountry, @ShippingPhone, @ShippingFax, @ShippingResidential, @CustomerComments, @PaymentMethod, @GatewayPaymentStatus, @GatewayOrderID, " +
@@ -65,6 +65,7 @@ namespace Torvalio.Data
                     DataAccess.CreateParameterString( order.UserName ),
                     DataAccess.CreateParameterString( order.Billing.FirstName ),
 				    DataAccess.CreateParameterString( order.Billing.LastName ),
+				    DataAccess.CreateParameterString( order.Billing.Company ),
 				    DataAccess.CreateParameterString( order.Billing.Address1 ),
 				    DataAccess.CreateParameterString( order.Billing.Address2 ),
 				    DataAccess.CreateParameterString( order.Billing.City ),

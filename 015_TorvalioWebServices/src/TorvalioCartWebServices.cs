@@ -248,6 +248,10 @@ namespace Torvalio.WebServices
             DataAccessContext.SetUpRepository( typeof( Domain.DataInterfaces.IProductRepository ),
                 new Data.ProductRepository(), new Data.ProductRepositoryNoCache() );
 
+            // Register nocache repository class to ProductSubscription
+            DataAccessContextDeluxe.SetUpRepository( typeof( Deluxe.Domain.DataInterfaces.IProductSubscriptionRepository ),
+                new Deluxe.Data.ProductSubscriptionRepository(), new Deluxe.Data.ProductSubscriptionRepositoryNoCache() );
+
             // Register nocache repository class to PromotionGroup
             DataAccessContextDeluxe.SetUpRepository( typeof( Deluxe.Domain.DataInterfaces.IPromotionGroupRepository ),
                 new Deluxe.Data.PromotionGroupRepository(), new Deluxe.Data.PromotionGroupRepositoryNoCache() );

@@ -327,11 +327,12 @@ namespace Torvalio.Data.Implementation
             out int howManyItems )
         {
             ArrayList parList = new ArrayList();
-            // The customer parameter goes in first, ahead of any the search filter adds.
-            parList.Add( DataAccess.CreateParameterString( customerID) );
 
             SearchFilterHelperNew helper = new SearchFilterHelperNew();
             string where = helper.CreateCommandWithWhere( searchfilter,searchfilter.FieldName, parList );
+            // The customer parameter goes after the search filter's, as @CustomerID follows the
+            // filter in the SQL text.
+            parList.Add( DataAccess.CreateParameterString( customerID) );
 						
             // ROW_NUMBER numbers the filtered rows by the requested sort, and the outer query
             // keeps one page of them.

@@ -357,9 +357,10 @@ namespace Torvalio.WebServices.Orders
 
             // A non-null item list replaces all existing items, and an empty list removes them
             // all. A null list leaves the items untouched.
+            List<OrderItem> items = null;
             if ( constraints.OrderItems != null )
             {
-                order.OrderItems.Clear();
+                items = new List<OrderItem>();
                 foreach ( OrderItemConstraints orderitem in constraints.OrderItems )
                 {
                     OrderItem item = new OrderItem();
@@ -385,10 +386,24 @@ namespace Torvalio.WebServices.Orders
                         item.OrderItemRecurring.RecurringStatus = orderitem.OrderItemRecurring.RecurringStatus;
                         item.OrderItemRecurring.UpdateTime = orderitem.OrderItemRecurring.UpdateTime;
                     }
-                    order.OrderItems.Add( item );
+                    items.Add( item );
                 }
             }
-            return DataAccessContext.OrderRepository.Save( order );
+            // Order.OrderItems is read from the repository, so the items are saved after the order,
+            // which gives a new order its ID: items missing from the list go, the rest are saved.
+            order = DataAccessContext.OrderRepository.Save( order );
+            if ( items != null )
+            {
+                foreach ( OrderItem existing in order.OrderItems )
+                    if ( !items.Exists( item => item.OrderItemID == existing.OrderItemID ) )
+                        DataAccessContext.OrderItemRepository.Delete( existing.OrderItemID );
+                foreach ( OrderItem item in items )
+                {
+                    item.OrderID = order.OrderID;
+                    DataAccessContext.OrderItemRepository.Save( item );
+                }
+            }
+            return order;
         }
         /// <summary>
         /// Runs the marketplace import before checking the ticket, so even a rejected call triggers
