@@ -1360,3 +1360,7 @@ INSERT INTO ConfigurationValue (ConfigID, CultureID, StoreID, ItemValue)
 -- GetMetaKeyword, and the [SiteName] of SeoVariable).
 INSERT INTO Configuration (Name, ConfigType) VALUES ('DefaultCategoryMetaDescription', 'TextBox'), ('DefaultCategoryMetaKeyword', 'TextBox'),
   ('DefaultDepartmentMetaDescription', 'TextBox'), ('DefaultDepartmentMetaKeyword', 'TextBox'), ('SiteName', 'TextBox');
+-- Read by the low-stock report (007 StockReportBuilder); SystemConfig's default, 2.
+INSERT INTO Configuration (Name, ConfigType) VALUES ('OutOfStockValue', 'TextBox');
+INSERT INTO ConfigurationValue (ConfigID, CultureID, StoreID, ItemValue)
+  SELECT ConfigID, 0, 0, '2' FROM Configuration WHERE Name = 'OutOfStockValue';

@@ -22,6 +22,8 @@ namespace SqlServerStandIn
             new[] { @"\bDATEDIFF\s*\(\s*day\s*,\s*([^,()]+?)\s*,\s*([^,()]+?(?:\(\))?)\s*\)", "DATEDIFF($2, $1)" },
             new[] { @"([^;\s])(\s*)(SELECT\s+@@Identity)", "$1;$2$3" },
             new[] { @"(\bSELECT\s+(?:DISTINCT\s+)?(?:TOP\s*\(?\s*[\w@]+\s*\)?\s+)?)(\w+)\s*=\s*(\w+\s*\(\s*\))", "$1$3 AS $2" },
+            new[] { @"\bDATEPART\s*\(\s*(?:hour|hh)\s*,", "HOUR(" },
+            new[] { @"\bDATENAME\s*\(\s*(?:month|mm|m)\s*,", "MONTHNAME(" },
         };
 
         private static readonly Regex TrailingStar = new Regex( @",\s*\*\s+FROM\b", Options );
