@@ -201,7 +201,7 @@ namespace Torvalio.Tests
             Assert.Equal( new[] { "\"Date/Time\",\"Register Customer\"", "\"Total\",3" }, new[] { lines[ 0 ], lines[ 3 ] } );
             link = exporter.ExportCustomerReportData( CustomerReportType.TopProductTotalPriceBuyer, PeriodType.Custom, "10", _folder, From, To,
                 out _message, out _message1, out _linkText );
-            lines = Lines( link, "Customer_Top10_roductTotalPriceBuyer Report_from_1_1_2020_to_2_29_2020.csv" );
+            lines = Lines( link, "Customer_Top10_ProductTotalPriceBuyer Report_from_1_1_2020_to_2_29_2020.csv" );
             Assert.Equal( new[] { "bob", "ann" }, lines.Skip( 1 ).Select( l => l.Split( ',' )[ 0 ] ) );
         }
 

@@ -184,14 +184,13 @@ namespace Torvalio.Reports.Exporters
                 startDate,
                 endDate );
 
-            // Substring(4) drops the first four characters of the enum name, so every type passed
-            // here needs a name longer than four characters, or it throws.
+            // Substring(3) drops the enum name's "Top", which the file name already holds.
             string filePathName =
                 "Export/" +
                 "Customer_Top" +
                 numDisplay +
                 "_" +
-                customerReportType.ToString().Substring( 4 ) +
+                customerReportType.ToString().Substring( 3 ) +
                 " Report_from_" +
                 startDate.Month +
                 "_" +
