@@ -137,7 +137,7 @@ namespace Torvalio.Domain.ImportExport
 
         /// <summary>
         /// A category ID passes only when it is in the table loaded at construction, has no child
-        /// categories, and has RootID "0".
+        /// categories, and is not a root (RootID "0").
         /// </summary>
         private bool IsCategoryIDValid( string categoryID )
         {
@@ -151,7 +151,7 @@ namespace Torvalio.Domain.ImportExport
                     if( categeryTable.Count != 0 )
                         return false;
 
-                    if( eachCategory.RootID != "0" )
+                    if( eachCategory.RootID == "0" )
                         return false;
 
                     return true;
@@ -163,7 +163,7 @@ namespace Torvalio.Domain.ImportExport
 
         /// <summary>
         /// Same rule as for categories: the department must be known, have no sub-departments, and
-        /// have RootID "0".
+        /// not be a root (RootID "0").
         /// </summary>
         private bool IsDepartmentIDValid( string departmentID )
         {
@@ -177,7 +177,7 @@ namespace Torvalio.Domain.ImportExport
                     if( subDepartmentList.Count != 0 )
                         return false;
 
-                    if( eachDepartment.RootID != "0" )
+                    if( eachDepartment.RootID == "0" )
                         return false;
 
                     return true;

@@ -188,9 +188,9 @@ namespace Torvalio.Domain.Products
         {
             // Stays true unless a branch returns a store-specific price.
             isUseDefaultPrice = true;
-            // When this record belongs to the viewed store, the stored flag and stored price
-            // decide. Otherwise the entered flag decides.
-            if ( storeID == storeViewID )
+            // When this record belongs to another store than the viewed one, the stored flag and
+            // stored price decide. Otherwise the entered flag decides.
+            if ( storeID != storeViewID )
             {
                 if ( useDefaultPrice )
                 {
@@ -213,7 +213,7 @@ namespace Torvalio.Domain.Products
             }
             else
             {
-                // Example: storeID "1", storeViewID "2", enteredUseDefaultPrice false gives
+                // Example: storeID "1", storeViewID "1", enteredUseDefaultPrice false gives
                 // enteredPrice, with isUseDefaultPrice false.
                 if ( enteredUseDefaultPrice )
                 {
