@@ -24,6 +24,10 @@ namespace SqlServerStandIn
             new[] { @"(\bSELECT\s+(?:DISTINCT\s+)?(?:TOP\s*\(?\s*[\w@]+\s*\)?\s+)?)(\w+)\s*=\s*(\w+\s*\(\s*\))", "$1$3 AS $2" },
         };
 
+        // A '+' beside a quoted string joins strings, as || does in MariaDB's MSSQL mode.
+        private static readonly Regex PlusBeforeString = new Regex( @"\+(\s*)$", Options );
+        private static readonly Regex PlusAfterString = new Regex( @"^(\s*)\+", Options );
+
         private static readonly Regex TrailingStar = new Regex( @",\s*\*\s+FROM\b", Options );
         private static readonly Regex SelectKeyword = new Regex( @"\bSELECT\s+(?:DISTINCT\s+)?$", Options );
 
@@ -39,11 +43,11 @@ namespace SqlServerStandIn
             int last = 0;
             foreach ( Match literal in Literal.Matches( sql ) )
             {
-                builder.Append( RewriteCode( sql.Substring( last, literal.Index - last ) ) );
+                builder.Append( JoinStrings( RewriteCode( sql.Substring( last, literal.Index - last ) ), last > 0, true ) );
                 builder.Append( literal.Value );
                 last = literal.Index + literal.Length;
             }
-            builder.Append( RewriteCode( sql.Substring( last ) ) );
+            builder.Append( JoinStrings( RewriteCode( sql.Substring( last ) ), last > 0, false ) );
 
             return RewriteTop( MoveStarFirst( builder.ToString() ) );
         }
@@ -52,6 +56,19 @@ namespace SqlServerStandIn
         {
             foreach ( string[] replacement in Replacements )
                 code = Regex.Replace( code, replacement[ 0 ], replacement[ 1 ], Options );
+            return code;
+        }
+
+        /// <summary>
+        /// FirstName + ' ' + LastName becomes FirstName || ' ' || LastName; code is the text
+        /// between quoted strings, with one before it and/or after it.
+        /// </summary>
+        private static string JoinStrings( string code, bool stringBefore, bool stringAfter )
+        {
+            if ( stringBefore )
+                code = PlusAfterString.Replace( code, "$1||" );
+            if ( stringAfter )
+                code = PlusBeforeString.Replace( code, "||$1" );
             return code;
         }
 
