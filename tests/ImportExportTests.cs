@@ -11,6 +11,7 @@ using Torvalio.Domain.Products;
 using Torvalio.Domain.Tax;
 using Torvalio.Domain.Users;
 using Torvalio.WebServices;
+using Torvalio.Shared.SystemServices;
 using Xunit;
 
 namespace Torvalio.Tests
@@ -22,7 +23,8 @@ namespace Torvalio.Tests
     public class ImportExportTests : IDisposable
     {
         private readonly Culture _culture;
-        private readonly TempFileManager _files = new TempFileManager();
+        private readonly TestSite _site = new TestSite();
+        private readonly FileManager _files = new FileManager();
         private TimeSpan _time;
 
         public ImportExportTests()
@@ -33,7 +35,7 @@ namespace Torvalio.Tests
 
         public void Dispose()
         {
-            _files.Dispose();
+            _site.Dispose();
         }
 
         /// <summary>
@@ -139,7 +141,7 @@ namespace Torvalio.Tests
             string header = Header( ProductColumns, ',' );
 
             ProductImportStatus status = new ProductImporter( _culture, _files ).ImportProductPurgeAll(
-                _files.Write( "products.csv", header,
+                _site.Write( "products.csv", header,
                     ProductLine( leaf, scarf, "Scarf", "Soft, \"warm\" wool", "12.50", "5" ),
                     ProductLine( leaf, hat, "Hat", "Felt", "twelve", "3" ) ),
                 false, false, out _time, "0" );
@@ -150,7 +152,7 @@ namespace Torvalio.Tests
             // Overwrite updates the scarf and adds the hat; the image column is not read when
             // images are not processed, so a file that is not there fails nothing.
             status = new ProductImporter( _culture, _files ).ImportProductOverwrite(
-                _files.Write( "products2.csv", header,
+                _site.Write( "products2.csv", header,
                     ProductLine( leaf, scarf, "Scarf", "Soft, \"warm\" wool", "14", "6" ),
                     Line( ProductColumns, ',', "CategoryID", leaf, "Sku", hat, "Name", "Hat", "Price", "20",
                         "UseInventory", "No", "Stock", "0", "LargeImage1", "missing.jpg" ) ),
@@ -183,7 +185,7 @@ namespace Torvalio.Tests
             string sock = Unique( "SOCK" );
 
             ProductImportStatus status = new LargeImporter( _culture, _files ).ImportProductOverwrite(
-                _files.Write( "large.csv", Header( ProductColumns, ',' ),
+                _site.Write( "large.csv", Header( ProductColumns, ',' ),
                     ProductLine( leaf, boot, "Boot", "Leather, brown", "80.25", "4" ),
                     ProductLine( leaf, sock, "Sock", "Cotton", "3", "40" ),
                     ProductLine( leaf, Unique( "BELT" ), "Belt", "", "n/a", "1" ) ),
@@ -232,7 +234,7 @@ namespace Torvalio.Tests
             string[] columns = { "ProductKitGroupID", "Sku", "Quantity", "IsUserDefinedQuantity", "IsDefault" };
 
             ProductImportStatus status = new ProductKitGroupItemImporter( _culture, _files ).ImportProductKitItemOverwrite(
-                _files.Write( "kits.csv", Header( columns, ',' ),
+                _site.Write( "kits.csv", Header( columns, ',' ),
                     Line( columns, ',', "ProductKitGroupID", group.ProductKitGroupID, "Sku", first.Sku, "Quantity", "2", "IsUserDefinedQuantity", "Yes", "IsDefault", "No" ),
                     Line( columns, ',', "ProductKitGroupID", group.ProductKitGroupID, "Sku", second.Sku, "Quantity", "1", "IsUserDefinedQuantity", "No", "IsDefault", "Yes" ),
                     Line( columns, ',', "ProductKitGroupID", group.ProductKitGroupID, "Sku", second.Sku, "Quantity", "many" ) ),
@@ -261,7 +263,7 @@ namespace Torvalio.Tests
             string childID = ( root + 1 ).ToString();
 
             CategoryImportHelper importer = new CategoryImportHelper( _culture, _files, tableName );
-            string path = _files.Write( tableName + ".txt", Header( columns, '\t' ),
+            string path = _site.Write( tableName + ".txt", Header( columns, '\t' ),
                 Line( columns, '\t', tableName + "id", rootID, "parentid", "0", "rootid", "0", "name", "Clothing", "isenabled", "True" ),
                 Line( columns, '\t', tableName + "id", childID, "parentid", rootID, "rootid", rootID, "name", "Coats",
                     "description", "Warm, \"dry\"", "isenabled", "True", "newarrivalamount", "6" ),
@@ -316,7 +318,7 @@ namespace Torvalio.Tests
             string bob = Unique( "bob" );
 
             CustomerImportStatus status = new CustomerImporter( _files ).ImportCustomerOverWrite(
-                _files.Write( "customers.txt", Header( CustomerColumns, '\t' ), CustomerLine( ann, "Ann" ), CustomerLine( bob, "Bob" ),
+                _site.Write( "customers.txt", Header( CustomerColumns, '\t' ), CustomerLine( ann, "Ann" ), CustomerLine( bob, "Bob" ),
                     Line( CustomerColumns, '\t', "UserName", Unique( "cy" ), "FirstName", "Cy" ) ),
                 out _time );
 
@@ -328,7 +330,7 @@ namespace Torvalio.Tests
             Assert.True( Roles.IsUserInRole( bob, "Customers" ) );
 
             status = new CustomerImporter( _files ).ImportShippingAddressOverWrite(
-                _files.Write( "addresses.txt", Header( ShippingColumns, '\t' ), ShippingLine( ann ), ShippingLine( Unique( "nobody" ) ) ),
+                _site.Write( "addresses.txt", Header( ShippingColumns, '\t' ), ShippingLine( ann ), ShippingLine( Unique( "nobody" ) ) ),
                 out _time );
 
             Assert.Equal( 1, status.ImportedCount );

@@ -24,34 +24,29 @@ using Xunit;
 namespace Torvalio.Tests
 {
     /// <summary>
-    /// The file jobs run inside a page request of a site in a folder of its own, as ASP.NET runs
+    /// The file jobs run inside a page request of a site in a folder of its own (TestSite), as ASP.NET runs
     /// them: HttpContext.Current is set for the test and cleared after it.
     /// </summary>
     public class SiteUtilitiesTests : IDisposable
     {
-        private static readonly string SiteFolder = Path.Combine( Path.GetTempPath(), "torvalio-site-" + Guid.NewGuid().ToString( "N" ) );
+        private readonly TestSite _site = new TestSite();
 
         public SiteUtilitiesTests()
         {
             new TorvalioCartWebServices();
-            Directory.CreateDirectory( Path.Combine( SiteFolder, "App_Data", "Logs" ) );
-            AppDomain.CurrentDomain.SetData( ".appVPath", "/" );
-            AppDomain.CurrentDomain.SetData( ".appPath", SiteFolder + "/" );
-            HttpContext.Current = new HttpContext( new SimpleWorkerRequest( "default.aspx", "", TextWriter.Null ) );
         }
 
         public void Dispose()
         {
-            HttpContext.Current = null;
-            Directory.Delete( SiteFolder, true );
+            _site.Dispose();
         }
 
-        private static string SitePath( params string[] parts )
+        private string SitePath( params string[] parts )
         {
-            return Path.Combine( new[] { SiteFolder }.Concat( parts ).ToArray() );
+            return _site.PathOf( parts );
         }
 
-        private static string LogName( DateTime date )
+        private string LogName( DateTime date )
         {
             return SitePath( "App_Data", "Logs", date.ToString( "'log_'yyyy-MM-dd'.txt'" ) );
         }
