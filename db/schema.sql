@@ -1360,3 +1360,7 @@ INSERT INTO ConfigurationValue (ConfigID, CultureID, StoreID, ItemValue)
 -- GetMetaKeyword, and the [SiteName] of SeoVariable).
 INSERT INTO Configuration (Name, ConfigType) VALUES ('DefaultCategoryMetaDescription', 'TextBox'), ('DefaultCategoryMetaKeyword', 'TextBox'),
   ('DefaultDepartmentMetaDescription', 'TextBox'), ('DefaultDepartmentMetaKeyword', 'TextBox'), ('SiteName', 'TextBox');
+-- Read by UrlManager's storefront links (009): friendly addresses from the outgoing rules.
+INSERT INTO Configuration (Name, ConfigType) VALUES ('UseSimpleCatalogUrl', 'RadioButton');
+INSERT INTO ConfigurationValue (ConfigID, CultureID, StoreID, ItemValue)
+  SELECT ConfigID, 0, 0, 'True' FROM Configuration WHERE Name = 'UseSimpleCatalogUrl';

@@ -67,9 +67,9 @@ namespace Torvalio.WebServices
         /// Registers, for each repository interface, a cached and a no-cache implementation with
         /// the data access context. Entries that use DataAccessContextDeluxe go to that context
         /// instead. Every repository a forwarded service uses must be registered here before the
-        /// first call reaches it.
+        /// first call reaches it. The storefront's start (StorefrontApplication) calls it too.
         /// </summary>
-        private void SetUpDataContext()
+        internal static void SetUpDataContext()
         {
             // Register nocache repository class to Admin
             DataAccessContext.SetUpRepository( typeof( Domain.DataInterfaces.IAdminRepository ),
