@@ -1364,3 +1364,7 @@ INSERT INTO Configuration (Name, ConfigType) VALUES ('DefaultCategoryMetaDescrip
 INSERT INTO Configuration (Name, ConfigType) VALUES ('OutOfStockValue', 'TextBox');
 INSERT INTO ConfigurationValue (ConfigID, CultureID, StoreID, ItemValue)
   SELECT ConfigID, 0, 0, '2' FROM Configuration WHERE Name = 'OutOfStockValue';
+-- Read by UrlManager's storefront links (009): friendly addresses from the outgoing rules.
+INSERT INTO Configuration (Name, ConfigType) VALUES ('UseSimpleCatalogUrl', 'RadioButton');
+INSERT INTO ConfigurationValue (ConfigID, CultureID, StoreID, ItemValue)
+  SELECT ConfigID, 0, 0, 'True' FROM Configuration WHERE Name = 'UseSimpleCatalogUrl';
