@@ -1360,3 +1360,48 @@ INSERT INTO ConfigurationValue (ConfigID, CultureID, StoreID, ItemValue)
 -- GetMetaKeyword, and the [SiteName] of SeoVariable).
 INSERT INTO Configuration (Name, ConfigType) VALUES ('DefaultCategoryMetaDescription', 'TextBox'), ('DefaultCategoryMetaKeyword', 'TextBox'),
   ('DefaultDepartmentMetaDescription', 'TextBox'), ('DefaultDepartmentMetaKeyword', 'TextBox'), ('SiteName', 'TextBox');
+
+-- QuickBooks export (014): one log per Web Connector session, with a summary per export step and an
+-- item per request QuickBooks answered with an error status (019/020 QuickBooksLog).
+CREATE TABLE QuickBooksLog (
+  QBLogID INT AUTO_INCREMENT PRIMARY KEY,
+  LogDate DATETIME NULL
+);
+
+CREATE TABLE QuickBooksLogSummary (
+  QBLogSummaryID INT AUTO_INCREMENT PRIMARY KEY,
+  QBLogID INT NOT NULL,
+  QBExportType VARCHAR(50) NOT NULL DEFAULT '',
+  SuccessCount INT NOT NULL DEFAULT 0,
+  FailureCount INT NOT NULL DEFAULT 0,
+  KEY IX_QuickBooksLogSummary_QBLogID (QBLogID)
+);
+
+CREATE TABLE QuickBooksLogItem (
+  QBLogItemID INT AUTO_INCREMENT PRIMARY KEY,
+  QBLogID INT NOT NULL,
+  StatusCode VARCHAR(50) NOT NULL DEFAULT '',
+  StatusSeverity VARCHAR(50) NOT NULL DEFAULT '',
+  StatusMessage TEXT NULL,
+  QBExportType VARCHAR(50) NOT NULL DEFAULT '',
+  KEY IX_QuickBooksLogItem_QBLogID (QBLogID)
+);
+
+-- Read by the QuickBooks export (014 QBWCServices and its states), with the values the configuration
+-- seeding (017 SystemConfig) gives them.
+INSERT INTO Configuration (Name, ConfigType) VALUES ('QBIncomeAccountName', 'TextBox'), ('QBTaxItem', 'TextBox'),
+  ('QBDiscountItem', 'TextBox'), ('QBShippingItem', 'TextBox'), ('QBCustomerNameFormat', 'Dropdown'),
+  ('QBTorvalioAdminUser', 'TextBox'), ('QBSelectStoreExport', 'Dropdown'), ('QBEnableCustomerModify', 'Dropdown'),
+  ('QBEnableProductModify', 'Dropdown'), ('QBAnonymousListID', 'TextBox'), ('DefaultWebsiteLanguage', 'Dropdown'),
+  ('RootCategory', 'Dropdown');
+INSERT INTO ConfigurationValue (ConfigID, CultureID, StoreID, ItemValue)
+  SELECT c.ConfigID, 0, 0, v.ItemValue FROM Configuration c JOIN (
+    SELECT 'QBIncomeAccountName' AS Name, 'Sales' AS ItemValue UNION ALL SELECT 'QBTaxItem', 'Online Tax'
+    UNION ALL SELECT 'QBDiscountItem', 'Discounts' UNION ALL SELECT 'QBShippingItem', 'Shipping Charges'
+    UNION ALL SELECT 'QBCustomerNameFormat', 'firstlast' UNION ALL SELECT 'QBTorvalioAdminUser', 'admin'
+    UNION ALL SELECT 'QBSelectStoreExport', '' UNION ALL SELECT 'QBEnableCustomerModify', 'False'
+    UNION ALL SELECT 'QBEnableProductModify', 'False' UNION ALL SELECT 'QBAnonymousListID', ''
+    UNION ALL SELECT 'DefaultWebsiteLanguage', 'en-US' UNION ALL SELECT 'RootCategory', '1' ) v ON c.Name = v.Name;
+-- Without a multistore licence multi-store settings are read for the regular store (1), which holds its copy.
+INSERT INTO ConfigurationValue (ConfigID, CultureID, StoreID, ItemValue)
+  SELECT ConfigID, 0, 1, 'en-US' FROM Configuration WHERE Name = 'DefaultWebsiteLanguage';

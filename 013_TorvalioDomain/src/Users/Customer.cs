@@ -257,5 +257,19 @@ namespace Torvalio.Domain.Users
                 return _shippingAddresses;
             }
         }
+
+        /// <summary>
+        /// The address the customer's goods go to: the billing address when UseBillingAsShipping
+        /// is set or no shipping address is stored, otherwise the first stored shipping address.
+        /// </summary>
+        public Address ShippingAddress
+        {
+            get
+            {
+                if ( UseBillingAsShipping || ShippingAddresses.Count == 0 )
+                    return BillingAddress;
+                return ShippingAddresses[0];
+            }
+        }
     }
 }

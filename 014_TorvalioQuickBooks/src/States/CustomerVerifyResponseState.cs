@@ -4,7 +4,6 @@ using Torvalio.Domain.Users;
 using Torvalio.Domain;
 using Torvalio.Domain.Orders;
 using Torvalio.QuickBooks.Qbxml70;
-using Torvalio.Shared.QuickBooks;
 using Torvalio.Domain.Configurations;
 
 namespace Torvalio.QuickBooks.States

@@ -2,7 +2,6 @@ using System;
 using Torvalio.Domain.Orders;
 using Torvalio.Domain;
 using Torvalio.QuickBooks.Qbxml70;
-using Torvalio.Shared.QuickBooks;
 
 namespace Torvalio.QuickBooks.States
 {

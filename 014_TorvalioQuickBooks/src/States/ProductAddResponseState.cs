@@ -1,6 +1,5 @@
 using System;
 using Torvalio.QuickBooks.Qbxml70;
-using Torvalio.Shared.QuickBooks;
 using Torvalio.Domain;
 
 namespace Torvalio.QuickBooks.States
