@@ -1,8 +1,10 @@
 // Stand-in for the ASP.NET membership store (SqlMembershipProvider), which opens SQL Server
 // itself and so can't run here. Users live in the running process only; passwords are checked
-// as given. Members that no caller uses are not supported.
+// as given. The configuration entry's "users" attribute ("name:password;...") gives the users a
+// process starts with. Members that no caller uses are not supported.
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Web.Security;
 
 namespace MembershipStandIn
@@ -21,6 +23,21 @@ namespace MembershipStandIn
             new Dictionary<string, StoredUser>( StringComparer.OrdinalIgnoreCase );
 
         public override string ApplicationName { get; set; }
+
+        public override void Initialize( string name, NameValueCollection config )
+        {
+            string users = config[ "users" ];
+            config.Remove( "users" );
+            base.Initialize( name, config );
+            if ( String.IsNullOrEmpty( users ) )
+                return;
+            foreach ( string entry in users.Split( new[] { ';' }, StringSplitOptions.RemoveEmptyEntries ) )
+            {
+                string[] user = entry.Split( new[] { ':' }, 2 );
+                MembershipCreateStatus status;
+                CreateUser( user[ 0 ].Trim(), user[ 1 ], "", null, null, true, null, out status );
+            }
+        }
         public override int MinRequiredPasswordLength { get { return 7; } }
         public override int MinRequiredNonAlphanumericCharacters { get { return 1; } }
         public override bool EnablePasswordReset { get { return true; } }

@@ -1,8 +1,11 @@
 // Stand-in for the ASP.NET role store (SqlRoleProvider), which opens SQL Server itself and so
 // can't run here. Roles and their members live in the running process only; adding a user to a
-// role that is not there yet creates it. Members that no caller uses are not supported.
+// role that is not there yet creates it. The configuration entry's "roles" attribute
+// ("role:user,user;...") gives the members a process starts with. Members that no caller uses
+// are not supported.
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Web.Security;
 
@@ -14,6 +17,20 @@ namespace MembershipStandIn
             new Dictionary<string, HashSet<string>>( StringComparer.OrdinalIgnoreCase );
 
         public override string ApplicationName { get; set; }
+
+        public override void Initialize( string name, NameValueCollection config )
+        {
+            string roles = config[ "roles" ];
+            config.Remove( "roles" );
+            base.Initialize( name, config );
+            if ( String.IsNullOrEmpty( roles ) )
+                return;
+            foreach ( string entry in roles.Split( new[] { ';' }, StringSplitOptions.RemoveEmptyEntries ) )
+            {
+                string[] role = entry.Split( new[] { ':' }, 2 );
+                AddUsersToRoles( role[ 1 ].Split( new[] { ',' }, StringSplitOptions.RemoveEmptyEntries ), new[] { role[ 0 ].Trim() } );
+            }
+        }
 
         public override void AddUsersToRoles( string[] usernames, string[] roleNames )
         {
