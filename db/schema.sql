@@ -1296,7 +1296,9 @@ CREATE TABLE AffiliatePayment (
 
 CREATE TABLE CustomerRewardPoint (
   CustomerRewardPointID INT AUTO_INCREMENT PRIMARY KEY,
+  CustomerID INT NOT NULL DEFAULT 0,
   OrderID INT NOT NULL DEFAULT 0,
+  Point INT NOT NULL DEFAULT 0,
   Details TEXT
 );
 
@@ -1319,6 +1321,36 @@ CREATE TABLE ProductSubscription (
 CREATE TABLE PromotionProduct (
   PromotionProductID INT AUTO_INCREMENT PRIMARY KEY,
   ProductID INT NOT NULL
+);
+
+CREATE TABLE PromotionGroupSubGroup (
+  PromotionGroupID INT NOT NULL,
+  PromotionSubGroupID INT NOT NULL,
+  PRIMARY KEY (PromotionGroupID, PromotionSubGroupID)
+);
+
+CREATE TABLE SubscriptionLevel (
+  SubscriptionLevelID INT AUTO_INCREMENT PRIMARY KEY,
+  `Level` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE GiftRegistry (
+  GiftRegistryID INT AUTO_INCREMENT PRIMARY KEY,
+  CustomerID INT NOT NULL,
+  EventName VARCHAR(255) NOT NULL DEFAULT '',
+  EventDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  NotifyNewOrder BOOLEAN NOT NULL DEFAULT 0,
+  FirstName VARCHAR(100) NOT NULL DEFAULT '',
+  LastName VARCHAR(100) NOT NULL DEFAULT '',
+  Company VARCHAR(255) NOT NULL DEFAULT '',
+  Address1 VARCHAR(255) NOT NULL DEFAULT '',
+  Address2 VARCHAR(255) NOT NULL DEFAULT '',
+  City VARCHAR(100) NOT NULL DEFAULT '',
+  State VARCHAR(100) NOT NULL DEFAULT '',
+  Zip VARCHAR(50) NOT NULL DEFAULT '',
+  Country VARCHAR(100) NOT NULL DEFAULT '',
+  Phone VARCHAR(50) NOT NULL DEFAULT '',
+  Fax VARCHAR(50) NOT NULL DEFAULT ''
 );
 
 -- The eBay listing tables (Torvalio.Deluxe.Data.EBayListRepository), as plain SQL that MariaDB runs.
@@ -1360,3 +1392,17 @@ INSERT INTO ConfigurationValue (ConfigID, CultureID, StoreID, ItemValue)
 -- GetMetaKeyword, and the [SiteName] of SeoVariable).
 INSERT INTO Configuration (Name, ConfigType) VALUES ('DefaultCategoryMetaDescription', 'TextBox'), ('DefaultCategoryMetaKeyword', 'TextBox'),
   ('DefaultDepartmentMetaDescription', 'TextBox'), ('DefaultDepartmentMetaKeyword', 'TextBox'), ('SiteName', 'TextBox');
+-- The custom shipping option types (ShippingOption creates each type's ProviderClassName) and the payment
+-- options that need no outside service (PaymentOption.CreatePaymentMethod creates each ProviderClassName).
+INSERT INTO ShippingOptionType (TypeName, DisplayName, IsRealTime, ProviderClassName) VALUES
+  ('Fixed', 'Fixed', 0, 'Torvalio.Domain.Shipping.Custom.FixedShippingMethod'),
+  ('PerItem', 'Per Item', 0, 'Torvalio.Domain.Shipping.Custom.PerItemShippingMethod'),
+  ('ByWeight', 'By Weight', 0, 'Torvalio.Domain.Shipping.Custom.ByWeightShippingMethod'),
+  ('ByOrderTotal', 'By Order Total', 0, 'Torvalio.Domain.Shipping.Custom.ByOrderTotalShippingMethod');
+INSERT INTO PaymentOption (Name, SortOrder, IsEnabled, ShowPayment, ProviderClassName, PaymentMethodSelectionAllowed,
+  AnonymousCheckoutAllowed, BillingAddressRequired, CreditCardRequired, ShownAsCreditCard) VALUES
+  ('Bank Transfer', 1, 1, 1, 'Torvalio.Domain.Payments.BankTransfer.BankTransferPaymentMethod', 1, 1, 1, 0, 0),
+  ('Purchase Order', 2, 1, 1, 'Torvalio.Domain.Payments.PurchaseOrder.PurchaseOrderPaymentMethod', 1, 1, 1, 0, 0),
+  ('OfflineCreditCard', 3, 1, 1, 'Torvalio.Domain.Payments.OfflineCreditCard.OfflineCreditCardPaymentMethod', 1, 1, 1, 1, 1),
+  ('Custom', 4, 1, 1, 'Torvalio.Domain.Payments.Custom.CustomPaymentMethod', 1, 1, 1, 0, 0),
+  ('No Payment', 5, 1, 0, 'Torvalio.Domain.Payments.Zero.ZeroPaymentMethod', 0, 1, 0, 0, 0);

@@ -19,5 +19,11 @@ namespace Torvalio.Deluxe.Data
             _repository.UpdateDeletedCustomerRewardPointDetails( orderID );
             _dataCache.ClearRepositoryCache();
         }
+
+        public void AddPoint( string customerID, string orderID, int point, string details )
+        {
+            _repository.AddPoint( customerID, orderID, point, details );
+            _dataCache.ClearRepositoryCache();
+        }
     }
 }

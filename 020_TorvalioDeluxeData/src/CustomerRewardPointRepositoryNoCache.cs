@@ -28,5 +28,20 @@ namespace Torvalio.Deluxe.Data
 
             DataAccess.ExecuteNonQuery( textCommand, parameters );
         }
+
+        public void AddPoint( string customerID, string orderID, int point, string details )
+        {
+            string textCommand =
+                "INSERT INTO [CustomerRewardPoint] ( CustomerID, OrderID, Point, Details ) " +
+                "VALUES ( @CustomerID, @OrderID, @Point, @Details );";
+
+            DbParameter[] parameters = new DbParameter[4];
+            parameters[0] = DataAccess.CreateParameterString( customerID );
+            parameters[1] = DataAccess.CreateParameterString( orderID );
+            parameters[2] = DataAccess.CreateParameterInt32( point );
+            parameters[3] = DataAccess.CreateParameterString( details );
+
+            DataAccess.ExecuteNonQuery( textCommand, parameters );
+        }
     }
 }

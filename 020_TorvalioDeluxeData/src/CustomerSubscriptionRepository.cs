@@ -37,5 +37,11 @@ namespace Torvalio.Deluxe.Data
 
             return result;
         }
+
+        public void Save( string customerID, IList<CustomerSubscription> customerSubscriptions )
+        {
+            _repository.Save( customerID, customerSubscriptions );
+            _dataCache.ClearRepositoryCache();
+        }
     }
 }

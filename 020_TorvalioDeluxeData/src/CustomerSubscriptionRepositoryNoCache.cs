@@ -45,5 +45,27 @@ namespace Torvalio.Deluxe.Data
 
             return list;
         }
+
+        public void Save( string customerID, IList<CustomerSubscription> customerSubscriptions )
+        {
+            DbParameter[] parameters = new DbParameter[1];
+            parameters[0] = DataAccess.CreateParameterString( customerID );
+            DataAccess.ExecuteNonQuery( "DELETE FROM [CustomerSubscription] WHERE CustomerID = @CustomerID;", parameters );
+
+            string textCommand =
+                "INSERT INTO [CustomerSubscription] ( CustomerID, SubscriptionLevelID, StartDate, EndDate, IsActive ) " +
+                "VALUES ( @CustomerID, @SubscriptionLevelID, @StartDate, @EndDate, @IsActive );";
+
+            foreach ( CustomerSubscription subscription in customerSubscriptions )
+            {
+                parameters = new DbParameter[5];
+                parameters[0] = DataAccess.CreateParameterString( customerID );
+                parameters[1] = DataAccess.CreateParameterString( subscription.SubscriptionLevelID );
+                parameters[2] = DataAccess.CreateParameterDateTime( subscription.StartDate );
+                parameters[3] = DataAccess.CreateParameterDateTime( subscription.EndDate );
+                parameters[4] = DataAccess.CreateParameterBool( subscription.IsActive );
+                DataAccess.ExecuteNonQuery( textCommand, parameters );
+            }
+        }
     }
 }

@@ -164,6 +164,64 @@ namespace Torvalio.Domain.Orders
         }
 
         /// <summary>
+        /// The options whose group tracks stock, as a new collection.
+        /// </summary>
+        public OptionItemValueCollection GetUseStockOptionItems()
+        {
+            OptionItemValueCollection result = new OptionItemValueCollection();
+            foreach (OptionItemValue value in this)
+            {
+                if (value.UseStock)
+                    result.Add( value );
+            }
+
+            return result;
+        }
+
+        public string[] ConvertToIDArray()
+        {
+            List<string> optionItemIDs = new List<string>();
+            foreach (OptionItemValue value in this)
+                optionItemIDs.Add( value.OptionItemID );
+
+            return optionItemIDs.ToArray();
+        }
+
+        public OptionItemValueCollection GetOptionItemsByGroupType( OptionGroup.OptionGroupType groupType )
+        {
+            OptionItemValueCollection result = new OptionItemValueCollection();
+            foreach (OptionItemValue value in this)
+            {
+                if (value.GroupType == groupType)
+                    result.Add( value );
+            }
+
+            return result;
+        }
+
+        public OptionItemValueCollection GetOptionItemsNotInGroupType( OptionGroup.OptionGroupType groupType )
+        {
+            OptionItemValueCollection result = new OptionItemValueCollection();
+            foreach (OptionItemValue value in this)
+            {
+                if (value.GroupType != groupType)
+                    result.Add( value );
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// A new collection holding the same option values.
+        /// </summary>
+        public OptionItemValueCollection Clone()
+        {
+            OptionItemValueCollection result = new OptionItemValueCollection();
+            result.AddRange( this );
+            return result;
+        }
+
+        /// <summary>
         /// Displayed names of the options that carry an uploaded file, joined by ", ", as stored
         /// in OrderItem.UploadFile; OrderItem.GetUploadedOptionNames splits it again. For example,
         /// "Logo : a.png, Back : b.png". Empty when nothing was uploaded.

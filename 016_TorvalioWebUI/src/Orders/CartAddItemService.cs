@@ -7,7 +7,6 @@ using Torvalio.Domain.Orders;
 using Torvalio.Domain.Stores;
 using Torvalio.Deluxe.Domain;
 using Torvalio.Deluxe.Domain.Products;
-using Torvalio.Deluxe.Domain.DigitalDelivery;
 using Torvalio.Deluxe.Domain.BundlePromotion;
 using Torvalio.Shared.Utilities;
 using Torvalio.Shared.DataAccess;
@@ -205,7 +204,7 @@ namespace Torvalio.WebUI.Orders
             }
             else
             {
-                OptionItemValueCollection selectOptionValuesInputList = selectedOptions.GetOptionItemsByGroupType( OptionGroup.OptionGroupType.Input );
+                OptionItemValueCollection selectOptionValuesInputList = selectedOptions.GetOptionItemsByGroupType( OptionGroup.OptionGroupType.InputList );
 
                 if (selectOptionValuesInputList.Count == 0)
                 {
@@ -229,7 +228,7 @@ namespace Torvalio.WebUI.Orders
                 }
                 else
                 {
-                    OptionItemValueCollection optionsWithoutInputList = selectedOptions.GetOptionItemsNotInGroupType( OptionGroup.OptionGroupType.Input );
+                    OptionItemValueCollection optionsWithoutInputList = selectedOptions.GetOptionItemsNotInGroupType( OptionGroup.OptionGroupType.InputList );
                     success = VerifyStockOptionWithInputList( product.ProductID, selectOptionValuesInputList, optionsWithoutInputList, out errorCurrentStock, out currentStock );
 
                     if (success)
@@ -300,7 +299,7 @@ namespace Torvalio.WebUI.Orders
             }
             else
             {
-                OptionItemValueCollection selectOptionValuesInputList = selectedOptions.GetOptionItemsByGroupType( OptionGroup.OptionGroupType.Input );
+                OptionItemValueCollection selectOptionValuesInputList = selectedOptions.GetOptionItemsByGroupType( OptionGroup.OptionGroupType.InputList );
 
                 if (selectOptionValuesInputList.Count == 0)
                 {
@@ -322,7 +321,7 @@ namespace Torvalio.WebUI.Orders
                 }
                 else
                 {
-                    OptionItemValueCollection optionWithoutInputList = selectedOptions.GetOptionItemsNotInGroupType( OptionGroup.OptionGroupType.Input );
+                    OptionItemValueCollection optionWithoutInputList = selectedOptions.GetOptionItemsNotInGroupType( OptionGroup.OptionGroupType.InputList );
                     success = VerifyStockOptionWithInputList( product.ProductID, selectOptionValuesInputList, optionWithoutInputList, out errorCurrentStock, out currentStock );
 
                     if (success)

@@ -12,7 +12,6 @@ using System.Web.UI.WebControls.WebParts;
 using Torvalio;
 using Torvalio.Data;
 using Torvalio.Domain;
-using Torvalio.Domain.Cultures;
 using Torvalio.Domain.DataInterfaces;
 using Torvalio.Domain.Orders;
 using Torvalio.Domain.SystemServices;
@@ -27,14 +26,9 @@ using Torvalio.Base.Domain;
 using Torvalio.Domain.Products;
 using Torvalio.Deluxe.Domain.GiftRegistry;
 using Torvalio.Deluxe.Domain;
-using Torvalio.Deluxe.Domain.ContentManagement.ContentAccess;
 using Torvalio.Deluxe.Domain.Users;
-using Torvalio.Deluxe.WebUI.ContentManagement.UserAccess;
-using Torvalio.Deluxe.Domain.ContentManagement.Renderer;
 using Torvalio.Deluxe.Domain.Products;
-using Torvalio.Deluxe.WebUI.ContentManagement.Renderer;
 using Torvalio.Deluxe.Domain.CustomerReward;
-using Torvalio.Deluxe.WebUI.ContentManagement.ContentAccess;
 
 namespace Torvalio.WebUI.Orders
 {

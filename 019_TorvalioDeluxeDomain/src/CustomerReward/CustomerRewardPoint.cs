@@ -25,5 +25,18 @@ namespace Torvalio.Deluxe.Domain.CustomerReward
                 .WithGiftCertificate( orderAmount.GiftCertificate )
                 .Create();
         }
+
+        /// <summary>
+        /// Credits the customer with the points the order earned, once: an order whose points are
+        /// already applied, or that earned none, adds nothing.
+        /// </summary>
+        public static void UpdateRewardPoint( Order order )
+        {
+            if ( order.IsPointApplied || order.PointEarned <= 0 )
+                return;
+
+            DataAccessContextDeluxe.CustomerRewardPointRepository.AddPoint(
+                order.CustomerID, order.OrderID, order.PointEarned, "Earned by order ID " + order.OrderID + "." );
+        }
     }
 }

@@ -1,18 +1,39 @@
 using System;
 using System.Collections.Generic;
+using Torvalio.Deluxe.Domain.BundlePromotion;
 using Torvalio.Domain.Discounts;
 using Torvalio.Domain.Orders;
+using Torvalio.Domain.Products;
 using Torvalio.Domain.Tax;
 using Torvalio.Domain.Users;
 
 namespace Torvalio.Deluxe.Domain.Orders
 {
     /// <summary>
-    /// Promotion (bundle) lines of the cart. OrderCalculator leaves promotion items out of
-    /// shipping, handling and tax; their shipping and tax are added here.
+    /// A promotion (bundle) line of the cart: the bundles chosen in PromotionSelected, Quantity
+    /// times. OrderCalculator leaves promotion items out of shipping, handling and tax; their
+    /// shipping and tax are added here.
     /// </summary>
-    public class CartItemPromotion
+    public class CartItemPromotion : CartItem, ICartItem
     {
+        private PromotionSelected _promotionSelected;
+
+        public CartItemPromotion( string cartID, Product product, int quantity, PromotionSelected promotionSelected )
+            : base( cartID, product, quantity )
+        {
+            _promotionSelected = promotionSelected;
+        }
+
+        public new bool IsPromotion
+        {
+            get { return true; }
+        }
+
+        public PromotionSelected PromotionSelected
+        {
+            get { return _promotionSelected; }
+        }
+
         /// <summary>
         /// For each group, the promotion items alone are priced for shipping by the checkout's
         /// shipping method (nothing under a free-shipping coupon) and then taxed, shipping
@@ -58,6 +79,14 @@ namespace Torvalio.Deluxe.Domain.Orders
             }
 
             return result;
+        }
+
+        public static OrderAmount CalculatePromotionShippingAndTax(
+            CheckoutDetails checkoutDetails,
+            CartItemGroup cartItemGroup,
+            Customer customer )
+        {
+            return CalculatePromotionShippingAndTax( checkoutDetails, new List<CartItemGroup> { cartItemGroup }, customer );
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Torvalio.Deluxe.Domain.Products
 {
@@ -10,6 +11,19 @@ namespace Torvalio.Deluxe.Domain.Products
     {
         private string _subscriptionLevelID = "0";
         private int _range = 0;
+        private IList<ProductSubscription> _productSubscriptions = new List<ProductSubscription>();
+
+        public ProductSubscription()
+        {
+        }
+
+        /// <summary>
+        /// Loads the product's subscription entries into ProductSubscriptions.
+        /// </summary>
+        public ProductSubscription( string productID )
+        {
+            _productSubscriptions = DataAccessContextDeluxe.ProductSubscriptionRepository.GetProductSubscriptions( productID );
+        }
 
         public string SubscriptionLevelID
         {
@@ -21,6 +35,19 @@ namespace Torvalio.Deluxe.Domain.Products
         {
             get { return _range; }
             set { _range = value; }
+        }
+
+        public IList<ProductSubscription> ProductSubscriptions
+        {
+            get { return _productSubscriptions; }
+        }
+
+        /// <summary>
+        /// True when buying the product grants at least one subscription level.
+        /// </summary>
+        public bool IsSubscriptionProduct()
+        {
+            return _productSubscriptions.Count > 0;
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Torvalio.Deluxe.Domain.Users
 {
@@ -7,10 +8,18 @@ namespace Torvalio.Deluxe.Domain.Users
     /// </summary>
     public class CustomerSubscription
     {
+        private string _customerID = "0";
         private string _subscriptionLevelID = "0";
         private DateTime _startDate = DateTime.Now;
         private DateTime _endDate = DateTime.Now;
         private bool _isActive = false;
+        private IList<CustomerSubscription> _customerSubscriptions = new List<CustomerSubscription>();
+
+        public string CustomerID
+        {
+            get { return _customerID; }
+            set { _customerID = value; }
+        }
 
         public string SubscriptionLevelID
         {
@@ -34,6 +43,52 @@ namespace Torvalio.Deluxe.Domain.Users
         {
             get { return _isActive; }
             set { _isActive = value; }
+        }
+
+        /// <summary>
+        /// The customer's subscriptions as SetCustomerSubscription leaves them, to be saved as a
+        /// whole.
+        /// </summary>
+        public IList<CustomerSubscription> CustomerSubscriptions
+        {
+            get { return _customerSubscriptions; }
+        }
+
+        /// <summary>
+        /// The customer's stored subscription to the level, or null when there is none.
+        /// </summary>
+        public CustomerSubscription GetCustomerSubscriptionByLevelID( string subscriptionLevelID, string customerID )
+        {
+            foreach ( CustomerSubscription subscription in
+                DataAccessContextDeluxe.CustomerSubscriptionRepository.GetCustomerSubscriptionsByCustomerID( customerID ) )
+            {
+                if ( subscription.SubscriptionLevelID == subscriptionLevelID )
+                    return subscription;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Fills CustomerSubscriptions with subscription's customer's stored subscriptions, with
+        /// subscription added (a new record) or put in place of the one of its level.
+        /// </summary>
+        public void SetCustomerSubscription( CustomerSubscription subscription, bool isNewRecord )
+        {
+            _customerSubscriptions = new List<CustomerSubscription>(
+                DataAccessContextDeluxe.CustomerSubscriptionRepository.GetCustomerSubscriptionsByCustomerID( subscription.CustomerID ) );
+
+            if ( !isNewRecord )
+            {
+                for ( int i = 0; i < _customerSubscriptions.Count; i++ )
+                {
+                    if ( _customerSubscriptions[i].SubscriptionLevelID == subscription.SubscriptionLevelID )
+                    {
+                        _customerSubscriptions[i] = subscription;
+                        return;
+                    }
+                }
+            }
+            _customerSubscriptions.Add( subscription );
         }
     }
 }

@@ -32,6 +32,9 @@ namespace Torvalio.Domain.Shipping.Custom
                     case "ByWeight":
                         return new ByWeightShippingMethod( shippingOption, null );
 
+                    case "ByOrderTotal":
+                        return new ByOrderTotalShippingMethod( shippingOption, null );
+
                     default:
                         return ShippingMethod.Null;
                 }
