@@ -68,7 +68,7 @@ namespace Torvalio.Tests
                 "CompanyEmail", "shop@example.com", "SiteName", "Test Shop", "DownloadExpirePeriod", "7",
                 "IsUnlimitDownload", "True", "NumberOfDownloadCount", "3", "SmtpServer", "127.0.0.1",
                 "SmtpPort", "25", "SmtpAuthenRequired", "False", "SmtpSslRequired", "False",
-                "SmtpUserName", "", "SmtpPassword", "" );
+                "SmtpUserName", "", "SmtpPassword", "", "GiftRedeemProductOnly", "False" );
             if ( DataAccessContext.CurrencyRepository.GetOne( "USD" ).IsNull )
             {
                 Currency currency = new Currency();
@@ -162,8 +162,13 @@ namespace Torvalio.Tests
 
         public static ShippingAddress Address( string state )
         {
+            return Address( "US", state );
+        }
+
+        public static ShippingAddress Address( string country, string state )
+        {
             return new ShippingAddress(
-                new Address( "Ann", "Lee", "", "1 Main St", "", "Fresno", state, "93650", "US", "555-0100", "" ), true );
+                new Address( "Ann", "Lee", "", "1 Main St", "", "Fresno", state, "93650", country, "555-0100", "" ), true );
         }
 
         public static Customer SaveCustomer()
