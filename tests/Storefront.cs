@@ -11,13 +11,16 @@ using Torvalio.Domain.Configurations;
 using Torvalio.Domain.Discounts;
 using Torvalio.Domain.EmailTemplates;
 using Torvalio.Domain.Orders;
+using Torvalio.Domain.Payments;
 using Torvalio.Domain.Products;
 using Torvalio.Domain.Shipping;
+using Torvalio.Domain.Shipping.Custom;
 using Torvalio.Domain.Stores;
 using Torvalio.Domain.Tax;
 using Torvalio.Domain.Users;
 using Torvalio.Shared.DataAccess;
 using Torvalio.WebServices;
+using Torvalio.WebUI;
 
 namespace Torvalio.Tests
 {
@@ -193,6 +196,22 @@ namespace Torvalio.Tests
             option.ShippingCostFirstItem = firstItem;
             option.ShippingCostNextItem = nextItem;
             return DataAccessContext.ShippingOptionRepository.Save( option );
+        }
+
+        /// <summary>
+        /// Checks the session's cart out as the storefront does: shipping and billing to California,
+        /// the given shipping option and payment option, then PlaceOrder for the customer.
+        /// </summary>
+        public static Order CheckOut( Customer customer, ShippingOption shipping, string paymentOptionName )
+        {
+            CheckoutDetails checkout = StoreContext.CheckoutDetails;
+            checkout.SetShippingDetails( Address( StateTaxed ) );
+            checkout.SetBillingDetails( Address( StateTaxed ), customer.Email );
+            checkout.SetShipping( ShippingFactory.CreateShipping( shipping.ShippingID ) );
+            checkout.SetPaymentMethod( DataAccessContext.PaymentOptionRepository.GetOne( Culture, paymentOptionName ).CreatePaymentMethod() );
+            OrderCreateService service = new OrderCreateService(
+                StoreContext.ShoppingCart, checkout, StoreContext.Culture, StoreContext.Currency, "", "127.0.0.1" );
+            return service.PlaceOrder( service.GetOrderAmount( customer ), customer, new StoreRetriever(), StoreContext.Culture );
         }
     }
 }
