@@ -5,6 +5,7 @@ using System.Security.Principal;
 using System.Web;
 using System.Web.Hosting;
 using System.Web.SessionState;
+using Torvalio.Base.Data.Caching;
 using Torvalio.Base.Domain;
 using Torvalio.Domain;
 using Torvalio.Domain.Configurations;
@@ -72,6 +73,10 @@ namespace Torvalio.Tests
                 "IsUnlimitDownload", "True", "NumberOfDownloadCount", "3", "SmtpServer", "127.0.0.1",
                 "SmtpPort", "25", "SmtpAuthenRequired", "False", "SmtpSslRequired", "False",
                 "SmtpUserName", "", "SmtpPassword", "", "GiftRedeemProductOnly", "False" );
+            // The regular store with its storefront's host name, as every shop has it.
+            DataAccess.ExecuteNonQuery( "INSERT IGNORE INTO Store ( StoreID, StoreName, UrlName, IsEnabled ) VALUES ( 1, 'Test Shop', 'localhost', 1 );" );
+            DataAccess.ExecuteNonQuery( "UPDATE Store SET UrlName = 'localhost' WHERE StoreID = 1 AND UrlName = '';" );
+            new DataCache( "StoreRepository" ).ClearRepositoryCache();
             if ( DataAccessContext.CurrencyRepository.GetOne( "USD" ).IsNull )
             {
                 Currency currency = new Currency();

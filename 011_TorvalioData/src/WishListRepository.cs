@@ -78,9 +78,8 @@ namespace Torvalio.Data
                 _dataCache.SetValue( GetWishListIDFromCustomerIDSignature, wishListID, customerID );
             }
 
-            // If the inner lookup yields null for a customer with no list, this throws; callers
-            // can check IsExistCustomer first.
-            return wishListID.ToString();
+            // A customer with no list gets an empty ID, which GetOne answers with WishList.Null.
+            return Convert.ToString( wishListID );
         }
 
         public bool IsExistCustomer( string customerID )
