@@ -120,9 +120,38 @@ namespace Torvalio.Tests
 
             string body = display.GetCheckoutTooltipBody( checkout, _cart.SeparateCartItemGroups()[ 0 ], Customer.Null, StoreContext.Currency );
 
+            OrderAmountPackage package = new OrderCalculator().CalculatePackage( checkout, _cart.SeparateCartItemGroups()[ 0 ], Customer.Null );
+            Assert.Equal( new[] { 7m, 15m }, new[] { package.RecurringTrialAmount.Total, package.RecurringRegularAmount.Total } );
             Assert.Equal( "[$RecurringTooltipMainText]", display.GetCheckoutTooltipMainText() );
             Assert.Equal( "[$RecurringProductDescription]\n[$RecurringOrderPriceDescription]\n\n" +
                 "[$TrialShippingCostLabel] $5.00\n\n[$RegularShippingCostLabel] $5.00\n", body.Replace( Environment.NewLine, "\n" ) );
+        }
+
+        [Fact]
+        public void EachInputListValueBecomesALineOfItsOwnQuantity()
+        {
+            OptionGroup colors = new OptionGroup( Storefront.Culture );
+            colors.Name = Storefront.Unique( "Colors" );
+            colors.Type = OptionGroup.OptionGroupType.InputList;
+            colors = DataAccessContext.OptionGroupRepository.Save( colors );
+            OptionItemValueCollection options = new OptionItemValueCollection();
+            foreach ( string[] entry in new[] { new[] { "Red", "2" }, new[] { "Blue", "3" } } )
+            {
+                OptionItem item = new OptionItem( Storefront.Culture );
+                item.OptionGroupID = colors.OptionGroupID;
+                item.Name = entry[ 0 ];
+                options.Add( new OptionItemValue( DataAccessContext.OptionItemRepository.Save( item ),
+                    OptionGroup.OptionGroupType.InputList, entry[ 1 ], false ) );
+            }
+            Product pen = Storefront.SaveProduct( Storefront.Unique( "Pen" ), 4, 10, 0, "0" );
+            pen.AddOptionGroup( colors, false );
+            pen = DataAccessContext.ProductRepository.Save( pen );
+
+            Assert.True( _adder.AddToCart( Storefront.Reload( pen ), options, ProductKitItemValueCollection.Null, 1,
+                CartItemGiftDetails.Null, 0, out _error, out _stock ) );
+
+            Assert.Equal( new[] { 2, 3 }, _cart.CartItems.Select( i => i.Quantity ) );
+            Assert.Equal( new[] { "Red", "Blue" }, _cart.CartItems.Select( i => i.Options.Single().Name ) );
         }
     }
 }
