@@ -249,6 +249,7 @@ namespace Torvalio.Tests
         [Fact]
         public void StockAllAndLowArePaged()
         {
+            Storefront.SetConfigs( "OutOfStockValue", "2" );
             StockReportBuilder builder = new StockReportBuilder();
             int total;
             Assert.Equal( new[] { "90002|Product 90002|2|Red" }, Text( builder.GetAllStockReport( "7", 1, 1, out total ), "ProductID", "Name", "Stock", "Option" ) );
