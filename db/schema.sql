@@ -1353,6 +1353,13 @@ CREATE TABLE GiftRegistry (
   Fax VARCHAR(50) NOT NULL DEFAULT ''
 );
 
+-- A gift registry's items; an order bought for the registry adds to HasQuantity.
+CREATE TABLE GiftRegistryItem (
+  GiftRegistryItemID INT AUTO_INCREMENT PRIMARY KEY,
+  GiftRegistryID INT NOT NULL,
+  HasQuantity INT NOT NULL DEFAULT 0
+);
+
 -- The eBay listing tables (Torvalio.Deluxe.Data.EBayListRepository), as plain SQL that MariaDB runs.
 -- A listing the shop put on eBay, and the store orders made from eBay orders for it.
 
@@ -1459,3 +1466,28 @@ INSERT INTO PaymentOption (Name, SortOrder, IsEnabled, ShowPayment, ProviderClas
   ('OfflineCreditCard', 3, 1, 1, 'Torvalio.Domain.Payments.OfflineCreditCard.OfflineCreditCardPaymentMethod', 1, 1, 1, 1, 1),
   ('Custom', 4, 1, 1, 'Torvalio.Domain.Payments.Custom.CustomPaymentMethod', 1, 1, 1, 0, 0),
   ('No Payment', 5, 1, 0, 'Torvalio.Domain.Payments.Zero.ZeroPaymentMethod', 0, 1, 0, 0, 0);
+-- Read by name by the storefront's base pages and master pages (016 BasePage, BaseMasterPage,
+-- BaseMobileMasterPage, 012 BaseFacebookMasterPage, the language tokens' base culture) and by its widgets
+-- (016 WidgetDirector's settings: each disabled, its code type Default), with the values the configuration
+-- seeding gives them; as store settings, each is also held for the regular store (1).
+INSERT INTO Configuration (Name, ConfigType) VALUES ('StoreTheme', 'TextBox'), ('MobileTheme', 'TextBox'),
+  ('MobileView', 'YesNo'), ('EnableSSL', 'YesNo'), ('SiteDescription', 'TextBox'), ('SiteKeyword', 'TextBox'),
+  ('GoogleAnalyticsEnabled', 'YesNo'), ('LanguageKeywordBaseCulture', 'DropDown'), ('AdminAdvancedFolder', 'TextBox'),
+  ('WidgetAddThisIsEnabled', 'YesNo'), ('WidgetAddThisType', 'SelectOne'), ('WidgetAddThisCode', 'Unknow'),
+  ('WidgetAddThisParameterValue', 'Unknow'), ('WidgetLivePersonIsEnabled', 'YesNo'), ('WidgetLivePersonType', 'SelectOne'),
+  ('WidgetLivePersonCode', 'Unknow'), ('WidgetLivePersonParameterValue', 'Unknow'), ('WidgetLikeBoxIsEnabled', 'YesNo'),
+  ('WidgetLikeBoxType', 'SelectOne'), ('WidgetLikeBoxCode', 'Unknow'), ('WidgetLikeBoxParameterValue', 'Unknow');
+INSERT INTO ConfigurationValue (ConfigID, CultureID, StoreID, ItemValue)
+  SELECT c.ConfigID, 0, s.StoreID, v.ItemValue FROM Configuration c JOIN (
+    SELECT 'StoreTheme' AS Name, 'Default' AS ItemValue UNION ALL SELECT 'MobileTheme', 'MobileTheme'
+    UNION ALL SELECT 'MobileView', 'True' UNION ALL SELECT 'EnableSSL', 'False'
+    UNION ALL SELECT 'SiteDescription', 'E-Commerce Solution' UNION ALL SELECT 'SiteKeyword', ''
+    UNION ALL SELECT 'GoogleAnalyticsEnabled', 'False' UNION ALL SELECT 'LanguageKeywordBaseCulture', 'en-US'
+    UNION ALL SELECT 'AdminAdvancedFolder', 'AdminAdvanced'
+    UNION ALL SELECT 'WidgetAddThisIsEnabled', 'False' UNION ALL SELECT 'WidgetAddThisType', 'Default'
+    UNION ALL SELECT 'WidgetAddThisCode', '' UNION ALL SELECT 'WidgetAddThisParameterValue', ''
+    UNION ALL SELECT 'WidgetLivePersonIsEnabled', 'False' UNION ALL SELECT 'WidgetLivePersonType', 'Default'
+    UNION ALL SELECT 'WidgetLivePersonCode', '' UNION ALL SELECT 'WidgetLivePersonParameterValue', ''
+    UNION ALL SELECT 'WidgetLikeBoxIsEnabled', 'False' UNION ALL SELECT 'WidgetLikeBoxType', 'Default'
+    UNION ALL SELECT 'WidgetLikeBoxCode', '' UNION ALL SELECT 'WidgetLikeBoxParameterValue', '' ) v ON c.Name = v.Name
+  JOIN ( SELECT 0 AS StoreID UNION ALL SELECT 1 ) s;

@@ -74,7 +74,7 @@ namespace Torvalio.Tests
         public string Get( string address )
         {
             Answer answer = Host.Process( address );
-            Assert.True( answer.Status == 200, address + " -> " + answer.Status + " " + answer.Title );
+            Assert.True( answer.Status == 200, address + " -> " + answer.Status + " " + answer.Title + " " + answer.Location );
             return answer.Body;
         }
 

@@ -36,6 +36,8 @@ namespace Torvalio.Tests
         public ReportData()
         {
             new TorvalioCartWebServices();
+            // The low-stock bound these rows are made for (the schema's; storefront tests set their own).
+            Storefront.SetConfigs( "OutOfStockValue", "2" );
             string[] keys = { "Orders.OrderID", "OrderItem.OrderID", "Customer.CustomerID", "Product.ProductID",
                 "ProductLocale.ProductID", "ProductPrice.ProductID", "ProductStock.ProductID",
                 "OptionItem.OptionItemID", "OptionItemLocale.OptionItemID", "OptionCombination.ProductOptionItemID" };

@@ -3,7 +3,6 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Torvalio.Domain;
-using Torvalio.Domain.Http;
 using Torvalio.Domain.Stores;
 
 namespace Torvalio.WebUI.ServerControls

@@ -14,6 +14,7 @@ using Torvalio.Domain.Security;
 using Torvalio.Shared.Utilities;
 using Torvalio.Domain.Contents;
 using Torvalio.WebAppLib;
+using Torvalio.Deluxe.Domain;
 
 namespace Torvalio.Deluxe.WebUI.Facebook
 {

@@ -105,6 +105,15 @@ namespace Torvalio.Deluxe.Domain
             }
         }
 
+        public static DataInterfaces.IGiftRegistryItemRepository GiftRegistryItemRepository
+        {
+            get
+            {
+                return (DataInterfaces.IGiftRegistryItemRepository)DataAccessContextUtility.GetValue( typeof( DataInterfaces.IGiftRegistryItemRepository ),
+                                                 DataAccessContextUtility.GetCacheEnabled( typeof( DataInterfaces.IGiftRegistryItemRepository ) ) );
+            }
+        }
+
         public static DataInterfaces.IPromotionProductRepository PromotionProductRepository
         {
             get

@@ -2,8 +2,6 @@ using System;
 using Torvalio.WebUI.Ajax;
 using Torvalio.WebUI.International;
 using Torvalio.Domain;
-using Torvalio.Domain.DataAccess;
-using Torvalio.Domain.DataAccess.Handlers;
 using Torvalio.Domain.Security;
 using Torvalio.Shared.DataAccess;
 using Torvalio.Shared.Utilities;
@@ -13,6 +11,7 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using Torvalio.Domain.Configurations;
 using Torvalio.Shared.Domain;
+using Torvalio.Deluxe.Domain;
 
 namespace Torvalio.WebUI.BaseControls
 {

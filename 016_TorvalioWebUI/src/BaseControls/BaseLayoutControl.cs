@@ -9,8 +9,8 @@ using System.Web.UI.WebControls.WebParts;
 using Torvalio.Shared.WebUI;
 using Torvalio.WebAppLib;
 using Torvalio.WebUI.International;
-using Torvalio.WebUI.Widgets.Sliders;
 using Torvalio.Domain;
+using Torvalio.Deluxe.Domain;
 
 namespace Torvalio.WebUI.BaseControls
 {

@@ -3,7 +3,6 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using Torvalio.Domain;
-using Torvalio.Domain.DataAccess.Handlers;
 using Torvalio.Domain.Security;
 using Torvalio.Domain.Stores;
 using Torvalio.Shared.DataAccess;
@@ -11,6 +10,7 @@ using Torvalio.Shared.Utilities;
 using Torvalio.Shared.WebUI;
 using Torvalio.WebAppLib;
 using Torvalio.WebUI.International;
+using Torvalio.Deluxe.Domain;
 
 namespace Torvalio.WebUI.BaseControls
 {

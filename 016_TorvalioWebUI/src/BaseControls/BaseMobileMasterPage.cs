@@ -16,6 +16,7 @@ using Torvalio.Domain.Stores;
 using Torvalio.Domain.Security;
 using Torvalio.Shared.WebUI;
 using Torvalio.Shared.Utilities;
+using Torvalio.Deluxe.Domain;
 
 namespace Torvalio.WebUI.BaseControls
 {

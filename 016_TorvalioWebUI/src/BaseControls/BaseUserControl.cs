@@ -9,9 +9,6 @@ using Torvalio.Domain.Products;
 using Torvalio.Domain.Stores;
 using Torvalio.Domain;
 using Torvalio.WebAppLib;
-using Torvalio.Deluxe.WebUI.BaseClasses;
-using Torvalio.Data.Products;
-using Torvalio.Data.Orders;
 using Torvalio.Deluxe.Domain.Orders;
 
 namespace Torvalio.WebUI.BaseControls

@@ -11,6 +11,7 @@ using Torvalio;
 using Torvalio.Shared;
 using Torvalio.Shared.Utilities;
 using Torvalio.Domain.Contents;
+using Content = Torvalio.Domain.Contents.Content;
 using Torvalio.Domain;
 using Torvalio.WebUI.International;
 

@@ -2,7 +2,6 @@ using System;
 using Torvalio;
 using Torvalio.Domain;
 using Torvalio.Domain.Configurations;
-using Torvalio.Domain.Currencies;
 using Torvalio.WebAppLib;
 
 namespace Torvalio.WebUI.International

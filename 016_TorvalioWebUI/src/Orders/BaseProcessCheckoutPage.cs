@@ -9,7 +9,6 @@ using Torvalio.WebUI.Orders;
 using Torvalio.WebUI.Products;
 using Torvalio;
 using Torvalio.WebAppLib;
-using Torvalio.WebUI.Ordering;
 using Torvalio.WebUI.International;
 using Torvalio.Domain.Products;
 using Torvalio.Domain;

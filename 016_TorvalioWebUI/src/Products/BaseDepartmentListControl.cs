@@ -8,7 +8,6 @@ using Torvalio;
 using Torvalio.Domain;
 using Torvalio.Domain.Products;
 using Torvalio.WebUI.International;
-using Torvalio.WebUI.Layouts;
 
 namespace Torvalio.WebUI.Products
 {

@@ -10,7 +10,6 @@ using Torvalio.Domain;
 using Torvalio.Domain.Products;
 using Torvalio.WebUI.International;
 using Torvalio.WebUI.Products;
-using Torvalio.WebUI.Shipping;
 using Torvalio.WebUI.Users;
 using Torvalio.Shared.Utilities;
 using Torvalio.Shared.WebUI;

@@ -14,7 +14,6 @@ using Torvalio.Domain.Products;
 using Torvalio.WebUI.Orders;
 using Torvalio.Domain.Users;
 using Torvalio.WebUI.Contents;
-using Torvalio.WebUI.Layouts;
 using Torvalio.Shared.Utilities;
 using Torvalio.Deluxe.Domain.Products;
 

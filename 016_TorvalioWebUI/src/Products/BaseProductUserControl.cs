@@ -10,7 +10,6 @@ using Torvalio.Domain;
 using Torvalio.Domain.Products;
 using Torvalio.Domain.Users;
 using Torvalio.WebUI.International;
-using Torvalio.WebUI.Layouts;
 using Torvalio.WebUI.Users;
 using Torvalio.Shared.Utilities;
 

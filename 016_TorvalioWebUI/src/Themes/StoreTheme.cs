@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Web.UI;
 using System.Xml.Serialization;
-using Torvalio.Domain.Pages;
 
 namespace Torvalio.WebUI.Themes
 {

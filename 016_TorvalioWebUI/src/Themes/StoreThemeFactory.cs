@@ -1,7 +1,6 @@
 using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
-using Torvalio.Domain.Pages;
 
 namespace Torvalio.WebUI.Themes
 {

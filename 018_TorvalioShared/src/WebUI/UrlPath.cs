@@ -43,6 +43,27 @@ namespace Torvalio.Shared.WebUI
         }
 
         /// <summary>
+        /// The address the visitor sees: the request's own URL before any rewriting.
+        /// </summary>
+        public static string GetDisplayedUrl()
+        {
+            HttpRequest request = HttpContext.Current.Request;
+            return request.Url.GetLeftPart( UriPartial.Authority ) + request.RawUrl;
+        }
+
+        /// <summary>
+        /// The path and query below the application root, e.g. "Mobile/Catalog.aspx?CategoryID=1".
+        /// </summary>
+        public string ExtractRelativePathFromApplicationFolder()
+        {
+            string path = _uri.PathAndQuery;
+            string applicationPath = ( HttpContext.Current == null ) ? "/" : HttpContext.Current.Request.ApplicationPath;
+            if ( path.StartsWith( applicationPath, StringComparison.OrdinalIgnoreCase ) )
+                path = path.Substring( applicationPath.Length );
+            return path.TrimStart( '/' );
+        }
+
+        /// <summary>
         /// The first folder below the application root, or "" for a page in the root itself.
         /// </summary>
         public string ExtractFirstApplicationSubfolder()

@@ -1,5 +1,6 @@
 using System;
 using Torvalio.Domain.Orders;
+using Torvalio.Domain.Users;
 
 namespace Torvalio.Deluxe.Domain.CustomerReward
 {
@@ -37,6 +38,18 @@ namespace Torvalio.Deluxe.Domain.CustomerReward
 
             DataAccessContextDeluxe.CustomerRewardPointRepository.AddPoint(
                 order.CustomerID, order.OrderID, order.PointEarned, "Earned by order ID " + order.OrderID + "." );
+        }
+
+        /// <summary>
+        /// Takes the points the customer redeemed at checkout from the customer's balance.
+        /// </summary>
+        public static void UpdateRedeemPoint( CheckoutDetails checkoutDetails, Customer customer, Order order )
+        {
+            if ( customer.IsNull || checkoutDetails.RedeemPoint <= 0 )
+                return;
+
+            DataAccessContextDeluxe.CustomerRewardPointRepository.AddPoint(
+                customer.CustomerID, order.OrderID, -checkoutDetails.RedeemPoint, "Redeemed by order ID " + order.OrderID + "." );
         }
     }
 }

@@ -1,5 +1,7 @@
 using System;
 using Torvalio.Base.Domain;
+using Torvalio.Domain.Orders;
+using Torvalio.Shared.Utilities;
 
 namespace Torvalio.Deluxe.Domain.GiftRegistry
 {
@@ -53,6 +55,23 @@ namespace Torvalio.Deluxe.Domain.GiftRegistry
         {
             get { return _notifyNewOrder; }
             set { _notifyNewOrder = value; }
+        }
+
+        /// <summary>
+        /// After an order for a gift registry: each cart item bought for a registry item adds its
+        /// quantity to the quantity the item already has.
+        /// </summary>
+        public static void UpdateGiftRegistryQuantity( Cart cart, CheckoutDetails checkout )
+        {
+            if ( !checkout.ContainsGiftRegistry() )
+                return;
+
+            foreach ( ICartItem item in cart.CartItems )
+            {
+                string giftRegistryItemID = checkout.CartItemIDToGiftRegistryIDMap[item.CartItemID];
+                if ( ConvertUtilities.ToInt32( giftRegistryItemID ) != 0 )
+                    DataAccessContextDeluxe.GiftRegistryItemRepository.AddHasQuantity( giftRegistryItemID, item.Quantity );
+            }
         }
     }
 

@@ -55,6 +55,22 @@ namespace Torvalio.Deluxe.Domain.Users
         }
 
         /// <summary>
+        /// True when one of the active subscriptions is of a higher level than the given one, so
+        /// buying that level would step the customer down.
+        /// </summary>
+        public static bool IsContainsProductSubscriptionHigherLevel( string subscriptionLevelID, IList<CustomerSubscription> customerSubscriptions )
+        {
+            int level = DataAccessContextDeluxe.SubscriptionLevelRepository.GetOne( subscriptionLevelID ).Level;
+            foreach ( CustomerSubscription subscription in customerSubscriptions )
+            {
+                if ( subscription.IsActive &&
+                    DataAccessContextDeluxe.SubscriptionLevelRepository.GetOne( subscription.SubscriptionLevelID ).Level > level )
+                    return true;
+            }
+            return false;
+        }
+
+        /// <summary>
         /// The customer's stored subscription to the level, or null when there is none.
         /// </summary>
         public CustomerSubscription GetCustomerSubscriptionByLevelID( string subscriptionLevelID, string customerID )

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="Torvalio.WebUI.BaseControls.BaseLayoutControl" %>
+<div class="Header">[$SiteTitle]</div>
