@@ -11,12 +11,14 @@ INSERT IGNORE INTO ProductStock (ProductID, OptionCombinationID, Stock) VALUES (
 INSERT IGNORE INTO Content (ContentID, ContentName, IsEnabled) VALUES (1, 'About', 1), (2, 'Shipping', 1);
 INSERT IGNORE INTO ContentLocale (ContentID, CultureID, UrlName, Title, Body) VALUES
   (1, 1, 'about-us', 'About us', 'Who we are.'), (2, 1, 'shipping', 'Shipping', 'How we ship.');
--- The shop's regular store, the products' prices in it, and a second culture (th-TH).
+-- The shop's regular store, the products' prices in it, and a second culture (th-TH) with their names.
 INSERT IGNORE INTO Store (StoreID, StoreName, UrlName, IsEnabled) VALUES (1, 'Example shop', 'localhost', 1);
 INSERT IGNORE INTO ProductPrice (ProductID, StoreID, Price) VALUES (1, 1, 59.90), (2, 1, 12.50);
 INSERT IGNORE INTO Culture (CultureID, Name, DisplayName, Enabled) VALUES (2, 'th-TH', 'Thai (Thailand)', 1);
 INSERT IGNORE INTO CategoryLocale (CategoryID, CultureID, UrlName, Name) VALUES
   (1, 2, 'shoes', 'รองเท้า'), (2, 2, 'hats', 'หมวก');
+INSERT IGNORE INTO ProductLocale (ProductID, CultureID, UrlName, Name) VALUES
+  (1, 2, 'walking-boots', 'รองเท้าเดินป่า'), (2, 2, 'wool-cap', 'หมวกไหมพรม');
 -- The language texts of Default.aspx's tokens, [$Welcome] for that page and the others for every page
 -- (page 0), in both cultures.
 INSERT IGNORE INTO Page (PageID, Path) VALUES ('Default', '/Default.aspx');
