@@ -1459,3 +1459,15 @@ INSERT INTO PaymentOption (Name, SortOrder, IsEnabled, ShowPayment, ProviderClas
   ('OfflineCreditCard', 3, 1, 1, 'Torvalio.Domain.Payments.OfflineCreditCard.OfflineCreditCardPaymentMethod', 1, 1, 1, 1, 1),
   ('Custom', 4, 1, 1, 'Torvalio.Domain.Payments.Custom.CustomPaymentMethod', 1, 1, 1, 0, 0),
   ('No Payment', 5, 1, 0, 'Torvalio.Domain.Payments.Zero.ZeroPaymentMethod', 0, 1, 0, 0, 0);
+-- The payment options on outside services (008 and 013). PayPal Pro charges cards through the payment
+-- application (PaymentAppUrl) with the PayPal API settings named in AuthenticationConfigs; outside the
+-- PA-DSS mode, which needs a Deluxe licence, CreatePaymentMethod makes its integrated provider.
+INSERT INTO PaymentOption (Name, SortOrder, IsEnabled, ShowPayment, ShowButton, ProviderClassName,
+  IntegratedProviderClassName, AuthenticationConfigs, CanUseRecurring, PaymentMethodSelectionAllowed,
+  AnonymousCheckoutAllowed, BillingAddressRequired, CreditCardRequired, ShownAsCreditCard) VALUES
+  ('PayPal Pro', 6, 1, 1, 0, 'Torvalio.Domain.Payments.PayPalProUS.PayPalProUSPaymentMethod',
+    'Torvalio.Domain.Payments.OnWebsitePaymentMethod', 'PayPalAPIUserName,PayPalAPIPassword,PayPalAPISignature', 1, 1, 1, 1, 1, 1),
+  ('PayPal Pro Express', 7, 1, 0, 1, 'Torvalio.Domain.Payments.PayPalProExpress.PayPalProExpressPaymentMethod', '', '', 0, 0, 1, 0, 0, 0),
+  ('Google CheckOut', 8, 1, 0, 1, 'Torvalio.Domain.Payments.Google.GoogleCheckoutPaymentMethod', '', '', 0, 0, 1, 0, 0, 0),
+  ('PayPal', 9, 1, 1, 0, 'Torvalio.Domain.Payments.PayPal.PayPalRedirectPaymentMethod', '', '', 0, 1, 1, 1, 0, 0),
+  ('2Checkout', 10, 1, 1, 0, 'Torvalio.Domain.Payments.TwoCheckout.TwoCheckoutRedirectPaymentMethod', '', '', 0, 1, 1, 1, 0, 0);

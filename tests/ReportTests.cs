@@ -42,6 +42,8 @@ namespace Torvalio.Tests
             foreach ( string key in keys )
                 Run( "DELETE FROM " + key.Split( '.' )[ 0 ] + " WHERE " + key + " BETWEEN 90001 AND 90099" );
             Run( "DELETE FROM SearchLog WHERE SearchDate < @Date", new DateTime( 2021, 1, 1 ) );
+            // The seeded low-stock level, which the storefront tests set to 0.
+            Storefront.SetConfigs( "OutOfStockValue", "2" );
 
             string customer = "INSERT INTO Customer ( CustomerID, UserName, RegisterDate, WholesaleLevel ) VALUES ( @ID, @UserName, @RegisterDate, 0 )";
             Run( customer, 90001, "ann", Jan10.AddHours( 9.25 ) );

@@ -80,9 +80,8 @@ namespace Torvalio.Data
                 obj = _repository.GetIpnIDByReferenceID( referenceID );
             }
 
-            // If both the cache and the database return null, for example when no row matches
-            // referenceID, this line throws NullReferenceException.
-            return obj.ToString();
+            // No row for referenceID (no IPN yet) gives an empty ID.
+            return System.Convert.ToString( obj );
         }
 
         public void Delete( string ipnID )

@@ -77,7 +77,8 @@ namespace Torvalio.Data
                 returnObject = _repository.GetOrderItemIDByReferenceID( referenceID );                
             }
 
-            return returnObject.ToString();
+            // No profile with referenceID gives an empty ID.
+            return System.Convert.ToString( returnObject );
         }
 
         public void Delete( string recurringID )

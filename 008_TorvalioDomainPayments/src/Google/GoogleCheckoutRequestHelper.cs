@@ -192,7 +192,7 @@ namespace Torvalio.Domain.Payments.Google
                                         shippingRestrictions.AddAllowedPostalArea( countryCode );
 
                             break;
-                        case ShippingOption.ShippingZoneAllowedType.Exclude:
+                        case ShippingOption.ShippingZoneAllowedType.Deny:
 
                             if( !String.IsNullOrEmpty( zipCode ) )
                                 shippingRestrictions.AddExcludedPostalArea( countryCode, zipCode );
@@ -225,7 +225,7 @@ namespace Torvalio.Domain.Payments.Google
             Culture culture,
             Users.WholesaleStatus wholesaleStatus )
         {
-            IList<ShippingOption> shippingOptionCollection = DataAccessContext.ShippingOptionRepository.GetShipping( culture, BoolFilter.ShowTrue );
+            IList<ShippingOption> shippingOptionCollection = DataAccessContext.ShippingOptionRepository.GetShipping( culture, BoolFilter.ShowFalse );
 
             for( int i = 0; i < shippingOptionCollection.Count; i++ )
             {

@@ -16,6 +16,7 @@ using Torvalio.Domain.Users;
 using Torvalio.Domain.Payments.SessionState;
 using Torvalio.Base.Domain;
 using Torvalio.Deluxe.Domain.Orders;
+using Order = GCheckout.MerchantCalculation.Order;
 
 namespace Torvalio.Domain.Payments.Google
 {
@@ -136,7 +137,7 @@ namespace Torvalio.Domain.Payments.Google
         {
             Coupon coupon = DataAccessContext.CouponRepository.GetOne( merchantCode );
 
-            return !( coupon.ExpirationStatus == Coupon.ExpirationStatusEnum.NoCouponWithSuchCode );
+            return !coupon.IsNull;
         }
 
         private bool IsGiftCertificate( string merchantCode )
@@ -149,7 +150,7 @@ namespace Torvalio.Domain.Payments.Google
         {
             Coupon coupon = DataAccessContext.CouponRepository.GetOne( merchantCode );
 
-            return !( coupon.ExpirationStatus == Coupon.ExpirationStatusEnum.Active );
+            return !( coupon.ExpirationStatus == Coupon.ExpirationStatusEnum.NotExpired );
         }
 
         private ShippingAddress ConvertToAddress( AnonymousAddress address )
@@ -182,7 +183,7 @@ namespace Torvalio.Domain.Payments.Google
 
             // A shipping-discount coupon is worth the current method's shipping rate, which relies
             // on ShippingName having been set by an earlier shipping callback.
-            if ( checkoutDetails.Coupon.DiscountType == Coupon.DiscountTypeEnum.ShippingDiscount )
+            if ( checkoutDetails.Coupon.DiscountType == Coupon.DiscountTypeEnum.FreeShipping )
             {
                 couponDiscount = this.GetShippingResult( this.ShippingName, thisOrder, null ).ShippingRate;
             }

@@ -4,7 +4,6 @@ using Torvalio.Domain;
 using com.paypal.sdk.services;
 using System.IO;
 using Torvalio.Domain.Orders;
-using com.paypal.sdk.services.PayPalDevelopment.Payment;
 using com.paypal.sdk.util;
 using Torvalio;
 using System.Web;

@@ -310,9 +310,9 @@ namespace Torvalio.Domain.Payments
         public enum PaymentStatus
         {
             Unknown = -1,
-            OK = 0,
+            Success = 0,
             Error,
-            Fail
+            Failure
         }
 
         #region Private Fields

@@ -4,6 +4,7 @@ using Torvalio.Deluxe.Domain.BundlePromotion;
 using Torvalio.Domain.Discounts;
 using Torvalio.Domain.Orders;
 using Torvalio.Domain.Products;
+using Torvalio.Domain.Shipping;
 using Torvalio.Domain.Tax;
 using Torvalio.Domain.Users;
 
@@ -87,6 +88,42 @@ namespace Torvalio.Deluxe.Domain.Orders
             Customer customer )
         {
             return CalculatePromotionShippingAndTax( checkoutDetails, new List<CartItemGroup> { cartItemGroup }, customer );
+        }
+
+        /// <summary>
+        /// The shipping of the promotion items alone, group by group, by the given shipping method
+        /// (OrderCalculator.GetShippingCost leaves them out); a cart without promotion items gives 0.
+        /// </summary>
+        public static decimal GetShippingCostFromPromotion(
+            ShippingMethod shippingMethod,
+            IList<CartItemGroup> cartItemGroups,
+            WholesaleStatus wholesaleStatus,
+            decimal discount )
+        {
+            decimal shippingCost = 0;
+            foreach ( CartItemGroup cartItemGroup in cartItemGroups )
+            {
+                IList<ICartItem> promotionItems = new List<ICartItem>();
+                foreach ( ICartItem cartItem in cartItemGroup.CartItems )
+                {
+                    if ( cartItem.IsPromotion )
+                        promotionItems.Add( cartItem );
+                }
+
+                if ( promotionItems.Count > 0 )
+                    shippingCost += shippingMethod.GetShippingCost( new CartItemGroup( promotionItems ), wholesaleStatus, discount );
+            }
+
+            return shippingCost;
+        }
+
+        public static decimal GetShippingCostFromPromotion(
+            ShippingMethod shippingMethod,
+            CartItemGroup cartItemGroup,
+            WholesaleStatus wholesaleStatus,
+            decimal discount )
+        {
+            return GetShippingCostFromPromotion( shippingMethod, new List<CartItemGroup> { cartItemGroup }, wholesaleStatus, discount );
         }
     }
 }
