@@ -1491,3 +1491,15 @@ INSERT INTO ConfigurationValue (ConfigID, CultureID, StoreID, ItemValue)
     UNION ALL SELECT 'WidgetLikeBoxIsEnabled', 'False' UNION ALL SELECT 'WidgetLikeBoxType', 'Default'
     UNION ALL SELECT 'WidgetLikeBoxCode', '' UNION ALL SELECT 'WidgetLikeBoxParameterValue', '' ) v ON c.Name = v.Name
   JOIN ( SELECT 0 AS StoreID UNION ALL SELECT 1 ) s;
+-- The payment options on outside services (008 and 013). PayPal Pro charges cards through the payment
+-- application (PaymentAppUrl) with the PayPal API settings named in AuthenticationConfigs; outside the
+-- PA-DSS mode, which needs a Deluxe licence, CreatePaymentMethod makes its integrated provider.
+INSERT INTO PaymentOption (Name, SortOrder, IsEnabled, ShowPayment, ShowButton, ProviderClassName,
+  IntegratedProviderClassName, AuthenticationConfigs, CanUseRecurring, PaymentMethodSelectionAllowed,
+  AnonymousCheckoutAllowed, BillingAddressRequired, CreditCardRequired, ShownAsCreditCard) VALUES
+  ('PayPal Pro', 6, 1, 1, 0, 'Torvalio.Domain.Payments.PayPalProUS.PayPalProUSPaymentMethod',
+    'Torvalio.Domain.Payments.OnWebsitePaymentMethod', 'PayPalAPIUserName,PayPalAPIPassword,PayPalAPISignature', 1, 1, 1, 1, 1, 1),
+  ('PayPal Pro Express', 7, 1, 0, 1, 'Torvalio.Domain.Payments.PayPalProExpress.PayPalProExpressPaymentMethod', '', '', 0, 0, 1, 0, 0, 0),
+  ('Google CheckOut', 8, 1, 0, 1, 'Torvalio.Domain.Payments.Google.GoogleCheckoutPaymentMethod', '', '', 0, 0, 1, 0, 0, 0),
+  ('PayPal', 9, 1, 1, 0, 'Torvalio.Domain.Payments.PayPal.PayPalRedirectPaymentMethod', '', '', 0, 1, 1, 1, 0, 0),
+  ('2Checkout', 10, 1, 1, 0, 'Torvalio.Domain.Payments.TwoCheckout.TwoCheckoutRedirectPaymentMethod', '', '', 0, 1, 1, 1, 0, 0);
