@@ -7,14 +7,17 @@ namespace Torvalio.WebUI
     /// <summary>
     /// The storefront's start, named in the site's Global.asax: registers the repositories as the
     /// back-office service does, sets the data layer up as the master pages do and hands the
-    /// domain registration key to it.
+    /// domain registration key to it; the payment module (where one is installed) hears of each step.
     /// </summary>
     public class StorefrontApplication : HttpApplication
     {
         protected void Application_Start( object sender, EventArgs e )
         {
+            PaymentModuleSetup paymentModule = new PaymentModuleSetup();
+            paymentModule.ProcessApplicationStarted();
             TorvalioCartWebServices.SetUpDataContext();
-            new DatabaseConnectionService().TryConnect();
+            if ( new DatabaseConnectionService().TryConnect() )
+                paymentModule.ProcessDatabaseConnected();
             ConfigurationHelper.SetDomainRegistrationKey();
         }
     }
