@@ -144,7 +144,7 @@ namespace Torvalio.Tests
             RecurringPaymentResult recurring;
 
             Assert.False( PayByCard( out result, out recurring ) );
-            Assert.Equal( PaymentAppResult.PaymentStatus.Failure, result.Status );
+            Assert.Equal( PaymentAppResult.PaymentStatus.Fail, result.Status );
             Assert.Equal( "The card was declined.", result.ErrorMessage );
             XmlDocument request = new XmlDocument();
             request.LoadXml( _paymentApp.Requests.Single() );
@@ -176,7 +176,7 @@ namespace Torvalio.Tests
 
             // The plan is charged first; its refusal stops the checkout before anything else.
             Assert.False( PayByCard( out result, out recurring ) );
-            Assert.Equal( new[] { "Failure", "The card was declined." }, new[] { result.Status.ToString(), result.ErrorMessage } );
+            Assert.Equal( new[] { "Fail", "The card was declined." }, new[] { result.Status.ToString(), result.ErrorMessage } );
             Assert.Contains( "<RecurringRegularTotal>10", _paymentApp.Requests.Single() );
             Assert.Equal( 2, StoreContext.ShoppingCart.CartItems.Count );
 

@@ -72,7 +72,7 @@ namespace Torvalio.Domain.Payments
 
             paymentResult = paymentGateway.PostCommand( HttpService, responseText, storefrontUrl );
 
-            if (paymentResult.Status == PaymentAppResult.PaymentStatus.Success)
+            if (paymentResult.Status == PaymentAppResult.PaymentStatus.OK)
             {
                 return true;
             }
@@ -130,7 +130,7 @@ namespace Torvalio.Domain.Payments
 
             paymentLog = paymentResult.PaymentLog;
             errorMessage = paymentResult.ErrorMessage;
-            if (paymentResult.Status == PaymentAppResult.PaymentStatus.Success)
+            if (paymentResult.Status == PaymentAppResult.PaymentStatus.OK)
             {
                 recurringPaymentResult.AddRecurringID( cartItem.CartItemID, paymentResult.ReferenceID );
                 return true;
@@ -184,7 +184,7 @@ namespace Torvalio.Domain.Payments
                         // the first group in the cart, not the first recurring one.
                         if (index == 0)
                         {
-                            paymentResult = new PaymentAppResult( PaymentAppResult.PaymentStatus.Failure, string.Empty, errorMessage, paymentLog, string.Empty );
+                            paymentResult = new PaymentAppResult( PaymentAppResult.PaymentStatus.Fail, string.Empty, errorMessage, paymentLog, string.Empty );
                             return false;
                         }
                         else

@@ -2,7 +2,7 @@
 // charge to its /Charge.aspx (the PaymentAppUrl setting) as a ChargeRequest and reads back a
 // result. This one listens on 127.0.0.1 at a free port, reads each request (the card token, the
 // amount and currency, a recurring profile's terms) and answers as a payment service that declines:
-// Status Failure with its error and log. Only a test's own call, setting Approves, makes it approve;
+// Status Fail with its error and log. Only a test's own call, setting Approves, makes it approve;
 // no setting or key does.
 using System;
 using System.Collections.Generic;
@@ -161,9 +161,9 @@ namespace PaymentAppStandIn
             if ( amount <= 0 )
                 return Result( "Error", "", "The amount must be positive.", charge + ": no amount", "" );
             if ( !Approves )
-                return Result( "Failure", "", "The card was declined.", charge + ": declined", "" );
+                return Result( "Fail", "", "The card was declined.", charge + ": declined", "" );
             string id = Guid.NewGuid().ToString( "N" ).Substring( 0, 12 ).ToUpperInvariant();
-            return Result( "Success", "T" + id, "", charge + ": approved as T" + id, recurring ? "I-" + id : "" );
+            return Result( "OK", "T" + id, "", charge + ": approved as T" + id, recurring ? "I-" + id : "" );
         }
 
         private static decimal Amount( string text )

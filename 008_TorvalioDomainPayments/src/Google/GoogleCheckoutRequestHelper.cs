@@ -216,7 +216,7 @@ namespace Torvalio.Domain.Payments.Google
         }
 
         /// <summary>
-        /// Adds one merchant-calculated method per visible shipping option, priced as base shipping
+        /// Adds one merchant-calculated method per custom (not real-time) shipping option, priced as base shipping
         /// plus promotion shipping plus handling fee, e.g. 5.00 + 0 + 1.50 = 6.50.
         /// </summary>
         private void AddMerchantCalculatedShipping(

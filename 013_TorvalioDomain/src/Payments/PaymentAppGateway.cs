@@ -310,9 +310,9 @@ namespace Torvalio.Domain.Payments
         public enum PaymentStatus
         {
             Unknown = -1,
-            Success = 0,
+            OK = 0,
             Error,
-            Failure
+            Fail
         }
 
         #region Private Fields
