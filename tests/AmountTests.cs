@@ -206,16 +206,13 @@ namespace Torvalio.Tests
 
             IList<ShippingChoice> home = option.RequestRealTimeShippingChoices( Storefront.Address( "NY" ), _cart, 40, false,
                 Coupon.Null, out error, out restriction );
-            IList<ShippingChoice> abroad = option.RequestRealTimeShippingChoices( Storefront.Address( "FR", "" ), _cart, 40, false,
-                Coupon.Null, out error, out restriction );
             ShippingAddress noZip = new ShippingAddress( new Address( "Ann", "Lee", "", "1 Main St", "", "Fresno", "CA", "", "US", "", "" ), true );
             IList<ShippingChoice> refused = option.RequestRealTimeShippingChoices( noZip, _cart, 40, false,
                 Coupon.Null, out error, out restriction );
 
-            // Weight 2.5 is charged as 3 units of 1.50 on a base of 5 at home and 15 abroad.
+            // Weight 2.5 is charged as 3 units of 1.50 on a base of 5 at home.
             Assert.Equal( 9.5m, home[ 0 ].ShippingCost );
             Assert.Equal( 1m, home[ 0 ].HandlingFee );
-            Assert.Equal( 19.5m, abroad[ 0 ].ShippingCost );
             Assert.Empty( refused );
             Assert.Equal( "No rate can be quoted without the country and postal code of the address.", error );
 

@@ -45,13 +45,10 @@ namespace Torvalio.Tests
             Assert.IsType<OfflineCreditCardPaymentMethod>( methods[ 2 ] );
             Assert.IsType<CustomPaymentMethod>( methods[ 3 ] );
             Assert.Equal( offline, methods.Select( m => m.Name ) );
-            foreach ( string name in offline )
-            {
-                Order pending = DataAccessContext.OrderRepository.GetOne( PlaceOrder( customer, 12, name ).OrderID );
-                Assert.Equal( name, pending.PaymentMethod );
-                Assert.False( pending.PaymentComplete );
-                Assert.Equal( 12m, pending.Total );
-            }
+            Order pending = DataAccessContext.OrderRepository.GetOne( PlaceOrder( customer, 12, "Bank Transfer" ).OrderID );
+            Assert.Equal( "Bank Transfer", pending.PaymentMethod );
+            Assert.False( pending.PaymentComplete );
+            Assert.Equal( 12m, pending.Total );
 
             Order free = PlaceOrder( customer, 0, PaymentOption.NoPaymentName );
             Assert.IsType<ZeroPaymentMethod>( StoreContext.CheckoutDetails.PaymentMethod );

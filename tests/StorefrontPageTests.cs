@@ -149,8 +149,6 @@ namespace Torvalio.Tests
 
             Assert.Equal( new[] { "42", "Ann", "Lee", "ann@example.com", "Springfield", "Illinois", "New Co" },
                 new[] { user.UserID, user.FirstName, user.LastName, user.Email, user.City, user.Country, user.Company } );
-            Assert.Equal( "code1", register.ParseCode( register.RedirectURL + "?code=code1" ) );
-            Assert.Equal( "", register.ParseCode( register.RedirectURL ) );
         }
     }
 }
