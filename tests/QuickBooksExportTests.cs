@@ -234,6 +234,7 @@ namespace Torvalio.Tests
             Assert.True( order.IsQBExported );
             XElement receipt = _quickBooks.Find( order.QBTxnID );
             Assert.Equal( "Cy " + last, (string)_quickBooks.Find( (string)receipt.Element( "CustomerRef" ).Element( "ListID" ) ).Element( "Name" ) );
+            Assert.True( receipt.Element( "ItemSalesTaxRef" ).IsBefore( receipt.Element( "Memo" ) ) );
             XElement[] lines = receipt.Elements( "SalesReceiptLineAdd" ).ToArray();
             Assert.Equal( pen.Name, (string)_quickBooks.Find( (string)lines[ 0 ].Element( "ItemRef" ).Element( "ListID" ) ).Element( "Name" ) );
             Assert.Equal( new[] { "20.00", "0.00", "4.00" }, lines.Select( l => (string)l.Element( "Amount" ) ) );

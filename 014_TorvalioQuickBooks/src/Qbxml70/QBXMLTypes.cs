@@ -233,8 +233,8 @@ namespace Torvalio.QuickBooks.Qbxml70 {
         public string RefNumber;
         public BillAddress BillAddress;
         public ShipAddress ShipAddress;
-        public string Memo;
         public ItemSalesTaxRef ItemSalesTaxRef;
+        public string Memo;
         public CustomerMsgRef CustomerMsgRef;
         public CustomerSalesTaxCodeRef CustomerSalesTaxCodeRef;
         [XmlElement("SalesReceiptLineAdd", typeof(SalesReceiptLineAdd))]
