@@ -1481,7 +1481,6 @@ INSERT INTO ConfigurationValue (ConfigID, CultureID, StoreID, ItemValue)
   SELECT c.ConfigID, 0, s.StoreID, v.ItemValue FROM Configuration c JOIN (
     SELECT 'StoreTheme' AS Name, 'Default' AS ItemValue UNION ALL SELECT 'MobileTheme', 'MobileTheme'
     UNION ALL SELECT 'MobileView', 'True' UNION ALL SELECT 'EnableSSL', 'False'
-    UNION ALL SELECT 'SiteDescription', 'E-Commerce Solution' UNION ALL SELECT 'SiteKeyword', ''
     UNION ALL SELECT 'GoogleAnalyticsEnabled', 'False' UNION ALL SELECT 'LanguageKeywordBaseCulture', 'en-US'
     UNION ALL SELECT 'AdminAdvancedFolder', 'AdminAdvanced'
     UNION ALL SELECT 'WidgetAddThisIsEnabled', 'False' UNION ALL SELECT 'WidgetAddThisType', 'Default'
@@ -1490,6 +1489,13 @@ INSERT INTO ConfigurationValue (ConfigID, CultureID, StoreID, ItemValue)
     UNION ALL SELECT 'WidgetLivePersonCode', '' UNION ALL SELECT 'WidgetLivePersonParameterValue', ''
     UNION ALL SELECT 'WidgetLikeBoxIsEnabled', 'False' UNION ALL SELECT 'WidgetLikeBoxType', 'Default'
     UNION ALL SELECT 'WidgetLikeBoxCode', '' UNION ALL SELECT 'WidgetLikeBoxParameterValue', '' ) v ON c.Name = v.Name
+  JOIN ( SELECT 0 AS StoreID UNION ALL SELECT 1 ) s;
+-- The store's name, description and keywords, read in the store's culture: the configuration seeding
+-- (017 SystemConfig.CreateMerchantDetails) writes them as multi-culture settings in en-US (1).
+INSERT INTO ConfigurationValue (ConfigID, CultureID, StoreID, ItemValue)
+  SELECT c.ConfigID, 1, s.StoreID, v.ItemValue FROM Configuration c JOIN (
+    SELECT 'SiteName' AS Name, 'TorvalioCart' AS ItemValue UNION ALL SELECT 'SiteDescription', 'E-Commerce Solution'
+    UNION ALL SELECT 'SiteKeyword', '' ) v ON c.Name = v.Name
   JOIN ( SELECT 0 AS StoreID UNION ALL SELECT 1 ) s;
 -- The payment options on outside services (008 and 013). PayPal Pro charges cards through the payment
 -- application (PaymentAppUrl) with the PayPal API settings named in AuthenticationConfigs; outside the
@@ -1503,3 +1509,6 @@ INSERT INTO PaymentOption (Name, SortOrder, IsEnabled, ShowPayment, ShowButton, 
   ('Google CheckOut', 8, 1, 0, 1, 'Torvalio.Domain.Payments.Google.GoogleCheckoutPaymentMethod', '', '', 0, 0, 1, 0, 0, 0),
   ('PayPal', 9, 1, 1, 0, 'Torvalio.Domain.Payments.PayPal.PayPalRedirectPaymentMethod', '', '', 0, 1, 1, 1, 0, 0),
   ('2Checkout', 10, 1, 1, 0, 'Torvalio.Domain.Payments.TwoCheckout.TwoCheckoutRedirectPaymentMethod', '', '', 0, 1, 1, 1, 0, 0);
+-- Each start-up setting's description in the culture the configuration seeding describes it in (en-US, 1):
+-- its upgrade (017 SystemConfig.UpdateNewConfigValue) refreshes that description of every setting it finds.
+INSERT INTO ConfigurationDescription (ConfigID, CultureID) SELECT ConfigID, 1 FROM Configuration;

@@ -42,6 +42,7 @@ namespace Torvalio.Tests
             Configuration setting = new Configuration( settingName );
             setting.Values.Add( new ConfigurationValue( "0", "0" ) );
             setting.Values[ 0 ].ItemValue = "True";
+            setting.Descriptions.Add( new ConfigurationDescription( "1" ) );
             DataAccessContext.ConfigurationRepository.Save( setting );
             DataAccessContext.ClearConfigurationCache();
         }

@@ -380,8 +380,9 @@ namespace Torvalio.Tests
                 StoreContext.ShoppingCart, StorefrontUrl, order.OrderID, order.Total, Customer.Null.GetWholesaleStatus(), "127.0.0.1" );
 
             Assert.Equal( new[] { "PayPal", "https://www.sandbox.paypal.com/cgi-bin/webscr" }, new[] { payPal.Name, payPal.GetPostedUrl() } );
-            Assert.Equal( new[] { "_xclick", "pay@example.com", "20.00", "USD", order.OrderID, StorefrontUrl + "Gateway/PayPalReturn.aspx?OrderID=" + order.OrderID },
-                new[] { "cmd", "business", "amount", "currency_code", "invoice", "return" }.Select( n => payPalPost[ n ] ) );
+            Assert.Equal( new[] { "_xclick", "pay@example.com", "Payment for TorvalioCart", "20.00", "USD", order.OrderID,
+                StorefrontUrl + "Gateway/PayPalReturn.aspx?OrderID=" + order.OrderID },
+                new[] { "cmd", "business", "item_name", "amount", "currency_code", "invoice", "return" }.Select( n => payPalPost[ n ] ) );
             Assert.Equal( new[] { "2Checkout", "https://www.2checkout.com/2co/buyer/purchase" }, new[] { twoCheckout.Name, twoCheckout.GetPostedUrl() } );
             Assert.Equal( new[] { "1303908", "20.00", order.OrderID, pen.ProductID + ",2", "10.00", "Y" },
                 new[] { "sid", "total", "cart_order_id", "c_prod_1", "c_price_1", "demo" }.Select( n => twoCheckoutPost[ n ] ) );

@@ -69,7 +69,7 @@ namespace Torvalio.Tests
                 "GiftCertificateEnabled", "False", "OrderStatusList", "New,Processing,Shipped",
                 "OrderMinimumEnabled", "False", "OrderMaximumEnabled", "False", "OrderMinimumAmount", "0",
                 "OrderMaximumAmount", "0", "TorvalioPayPADSSMode", "False", "ShippingAddressMode", "False",
-                "CompanyEmail", "shop@example.com", "SiteName", "Test Shop", "DownloadExpirePeriod", "7",
+                "CompanyEmail", "shop@example.com", "DownloadExpirePeriod", "7",
                 "IsUnlimitDownload", "True", "NumberOfDownloadCount", "3", "SmtpServer", "127.0.0.1",
                 "SmtpPort", "25", "SmtpAuthenRequired", "False", "SmtpSslRequired", "False",
                 "SmtpUserName", "", "SmtpPassword", "", "GiftRedeemProductOnly", "False" );
@@ -88,8 +88,8 @@ namespace Torvalio.Tests
         }
 
         /// <summary>
-        /// Name/value pairs, each stored for no store and for the regular store, as the shop's
-        /// configuration seeding would.
+        /// Name/value pairs, each stored for no store and for the regular store, with a description in
+        /// en-US, as the shop's configuration seeding would.
         /// </summary>
         public static void SetConfigs( params string[] namesAndValues )
         {
@@ -105,6 +105,7 @@ namespace Torvalio.Tests
                     configuration.ConfigType = Configuration.ConfigurationType.TextBox;
                     configuration.SetValue( value );
                     configuration.SetValue( value, store );
+                    configuration.Descriptions.Add( new ConfigurationDescription( "1" ) );
                     DataAccessContext.ConfigurationRepository.Save( configuration );
                     DataAccessContext.ClearConfigurationCache();
                 }

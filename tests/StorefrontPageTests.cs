@@ -73,6 +73,7 @@ namespace Torvalio.Tests
             string thai = _site.Get( "/Default.aspx?Culture=th-TH" );
 
             Assert.Contains( "<div id=\"Front\">", english );
+            Assert.Contains( "<meta name=\"description\" content=\"E-Commerce Solution\"/>", english );
             Assert.Contains( "<h1>Welcome to the shop</h1>", english );
             Assert.Contains( "<p>Thank you</p>", english );
             Assert.Contains( "<h1>ยินดีต้อนรับ</h1>", thai );

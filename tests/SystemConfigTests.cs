@@ -48,6 +48,15 @@ namespace Torvalio.Tests
                 custom.Descriptions.Add( new ConfigurationDescription( "1" ) );
                 custom.ConfigType = Configuration.ConfigurationType.TextBox;
 
+                // An upgrade of the rows the database starts with keeps their values and adds the
+                // entries that are missing.
+                DataAccessContext.ConfigurationRepository.UpdateValue( DataAccessContext.Configurations[ "QBTaxItem" ], "Sales Tax" );
+                DataAccessContext.ClearConfigurationCache();
+                SystemConfig.UpdateNewConfigValue( null );
+                Assert.Equal( "Sales Tax", DataAccessContext.Configurations.GetValue( "QBTaxItem" ) );
+                Assert.Equal( "E-Commerce Solution", DataAccessContext.Configurations.GetValue( "1", "SiteDescription", Store.Null ) );
+                Assert.Equal( "Check,Cash", DataAccessContext.Configurations.GetValue( "PaymentByCustomList" ) );
+
                 // A fresh database: no configuration rows, and none cached from before.
                 DataAccessContext.ConfigurationRepository.DeleteAll();
                 DataAccessContext.ClearConfigurationCache();
@@ -61,14 +70,6 @@ namespace Torvalio.Tests
                 SystemConfig.ResetToDefaultValues();
                 Assert.Equal( "Check,COD", DataAccessContext.Configurations.GetValue( "PaymentByCustomList" ) );
                 Assert.Equal( "TorvalioCart", DataAccessContext.Configurations.GetValue( "1", "CompanyName", Store.Null ) );
-
-                // An upgrade keeps the values set before it and adds the entries that are missing.
-                DataAccessContext.ConfigurationRepository.UpdateValue( DataAccessContext.Configurations[ "SmtpServer" ], "mail.test" );
-                DataAccess.ExecuteNonQuery( "DELETE FROM Configuration WHERE Name = 'PaymentByCustomList'" );
-                DataAccessContext.ClearConfigurationCache();
-                SystemConfig.UpdateNewConfigValue( null );
-                Assert.Equal( "mail.test", DataAccessContext.Configurations.GetValue( "SmtpServer", Store.Null ) );
-                Assert.Equal( "Check,Cash", DataAccessContext.Configurations.GetValue( "PaymentByCustomList" ) );
             }
             finally
             {
