@@ -151,6 +151,31 @@ namespace Torvalio.Tests
         }
 
         [Fact]
+        public void NewArrivalsAreTheNewestProductsUnderTheRootCategory()
+        {
+            Category root = SaveCategory( Unique( "Root" ), "0", "0", true );
+            Category category = SaveCategory( Unique( "Cat" ), root.CategoryID, root.CategoryID, true );
+            string[] ids = Enumerable.Range( 1, 3 ).Select( year =>
+            {
+                Product product = new Product( _culture );
+                product.Name = Unique( "Prod" );
+                product.Sku = product.Name;
+                product.CategoryIDs = new List<string> { category.CategoryID };
+                product.CreateDate = new DateTime( 2000 + year, 1, 1 );
+                product.SetPrice( "0", 5, 0, 0, 0, 0 );
+                product.SetStockWithNoOption( 1 );
+                return DataAccessContext.ProductRepository.Save( product ).ProductID;
+            } ).ToArray();
+            int total;
+
+            IList<Product> newest = DataAccessContext.ProductRepository.GetProductNewArrival( _culture, "0", 2,
+                "CreateDate", BoolFilter.ShowAll, 0, 9, root.CategoryID, out total );
+
+            Assert.Equal( new[] { ids[ 2 ], ids[ 1 ] }, newest.Select( p => p.ProductID ).ToArray() );
+            Assert.Equal( 2, total );
+        }
+
+        [Fact]
         public void ProductSearchAppliesTextRangeAndDateFilters()
         {
             Category category = SaveCategory( Unique( "Cat" ), "0", "0", true );

@@ -51,7 +51,7 @@ namespace SqlServerStandIn
             }
             builder.Append( JoinStrings( RewriteCode( sql.Substring( last ) ), last > 0, false ) );
 
-            return RewriteTop( MoveStarFirst( builder.ToString() ) );
+            return MoveStarFirst( RewriteTop( builder.ToString() ) );
         }
 
         private static string RewriteCode( string code )
