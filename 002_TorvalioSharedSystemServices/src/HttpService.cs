@@ -20,15 +20,14 @@ namespace Torvalio.Shared.SystemServices
             string returnValue = "";
             HttpWebRequest httpRequest = (HttpWebRequest)WebRequest.Create( url );
             httpRequest.Method = "POST";
-            // ContentLength counts characters, and the body is written as ASCII, one byte per
-            // character, so the two only agree for ASCII data; non-ASCII characters are written as
-            // '?'.
-            httpRequest.ContentLength = data.Length;
+            // ContentLength counts the bytes of the body, which is written as UTF-8 without a
+            // byte order mark.
+            httpRequest.ContentLength = Encoding.UTF8.GetByteCount( data );
             httpRequest.ContentType = contentType;
 
             // The writer must be disposed before GetResponse so the body is flushed and the
             // request stream closed.
-            using( StreamWriter requestStream = new StreamWriter( httpRequest.GetRequestStream(), Encoding.ASCII ) )
+            using( StreamWriter requestStream = new StreamWriter( httpRequest.GetRequestStream(), new UTF8Encoding( false ) ) )
             {
                 requestStream.Write( data );
             }
