@@ -10,8 +10,12 @@ namespace Torvalio.Shared.SystemServices
         public IMembershipUser GetUser( string userName )
         {
             // Passing false leaves the user's last-activity time unchanged. An unknown name
-            // returns null, which is still wrapped here.
+            // returns null, which is passed on to the caller unwrapped.
             MembershipUser accountUser = Membership.GetUser(userName,false);
+            if (accountUser == null)
+            {
+                return null;
+            }
 
             return new SystemMembershipUser(accountUser);
         }

@@ -9,8 +9,8 @@ namespace Torvalio.Shared.SystemServices
 
         public SystemMembershipUser( MembershipUser user )
         {
-            // The user may be null, as SystemMembership passes unknown names through; every member
-            // then throws NullReferenceException.
+            // SystemMembership wraps only users it found; a null user makes every member throw
+            // NullReferenceException.
             _user = user;
         }
 
