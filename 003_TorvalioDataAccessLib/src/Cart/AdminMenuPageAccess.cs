@@ -33,7 +33,8 @@ namespace Torvalio.DataAccessLib.Cart
         public static DataTable GetTableSchema()
         {
             // WHERE 1 = 0 returns no rows, giving only the column layout.
-            string sql = "SELECT " + AllMenuPageFields + " FROM AdminMenuPage WHERE  1 = 0 ";
+            string sql = "SELECT " + AllMenuPageFields + " FROM AdminMenuPage LEFT JOIN AdminMenuPageLocale AS L " +
+                "ON AdminMenuPage.MenuPageName = L.MenuPageName WHERE  1 = 0 ";
 
             DataTable table =  DataAccess.ExecuteSelect( sql );
             // Keyed on MenuPageName so callers can look up or merge rows by page name.
