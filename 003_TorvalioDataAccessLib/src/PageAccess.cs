@@ -46,6 +46,23 @@ namespace Torvalio.DataAccessLib
             return Int32.Parse( result ) > 0;
         }
 
+        /// <summary>
+        /// True when another page than pageID already uses the new ID or the new path.
+        /// </summary>
+        private static bool IsExistingOtherData( string pageID, string newPageID, string newPath )
+        {
+            string commandText =
+                "SELECT COUNT(*) FROM Page WHERE (PageID = @NewPageID OR Path = @NewPath) AND PageID <> @PageID";
+
+            string result = DataAccess.ExecuteScalar(
+                commandText,
+                DataAccess.CreateParameterString( newPageID ),
+                DataAccess.CreateParameterString( newPath ),
+                DataAccess.CreateParameterString( pageID ) );
+
+            return Int32.Parse( result ) > 0;
+        }
+
         public static void Create( string pageID, string path )
         {
             if (IsExistingData( pageID, path ))
@@ -63,9 +80,9 @@ namespace Torvalio.DataAccessLib
 
         public static void Update( string pageID, string newPageID, string newPath )
         {
-            // The check runs only when the ID changes. If it does, a clash on the new path alone
-            // also blocks the update.
-            if (pageID != newPageID && IsExistingData( newPageID, newPath ))
+            // The check ignores the page's own row; a clash with another page on the new ID or the
+            // new path blocks the update.
+            if (IsExistingOtherData( pageID, newPageID, newPath ))
                 throw new DuplicatedPrimaryKeyException( "Table: Page, PageID: " + pageID );
 
             string commandText =
