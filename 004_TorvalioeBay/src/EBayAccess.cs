@@ -1025,9 +1025,9 @@ namespace Torvalio.eBay
             {
                 addItem.AddItem( item );
             }
-            catch
+            catch (Exception caught)
             {
-                Exception ex = new Exception(addItem.AbstractResponse.Message);
+                Exception ex = addItem.AbstractResponse != null ? new Exception(addItem.AbstractResponse.Message) : caught;
                 SaveLogFile.SaveLog( ex );
 
                 _eBayHasError = addItem.HasError;
@@ -1036,6 +1036,7 @@ namespace Torvalio.eBay
                 ApiException Eex = addItem.ApiException;
                 _eBayErrorTypeList = new List<EBayErrorType>();
 
+                if (Eex != null)
                 foreach (ErrorType error in Eex.Errors)
                 {
                     EBayErrorType errorType = new EBayErrorType();
@@ -1139,6 +1140,8 @@ namespace Torvalio.eBay
             // A separate EBayAccess is created only to build a default-site context. Errors from
             // this lookup are recorded on this instance.
             outItem = GetItemDetail( inList.ItemNumber, new EBayAccess().GetApiContext() );
+            if (outItem == EBayItem.Null)
+                return EBayList.Null;
 
             EBayList outList = (EBayList) inList.Clone();
             outList.ItemName = outItem.Title;
