@@ -181,7 +181,7 @@ namespace Torvalio.eBay
                 Currency currency = DataAccessContext.CurrencyRepository.GetOne(order.Currency);
 
                 OrderCreateService orderCreateService = new OrderCreateService(Cart.Null, details, StoreContext.Culture, currency, String.Empty, String.Empty);
-                OrderAmount orderAmount = orderCreateService.GetOrderAmount(Customer.Null).Add(CartItemPromotion.CalculatePromotionShippingAndTax(StoreContext.CheckoutDetails, Cart.Null.SeparateCartItemGroups(), Customer.Null));
+                OrderAmount orderAmount = orderCreateService.GetOrderAmount(Customer.Null).Add(CartItemPromotion.CalculatePromotionShippingAndTax(details, Cart.Null.SeparateCartItemGroups(), Customer.Null));
                 Order newOrder = orderCreateService.PlaceOrder(orderAmount, Customer.Null, DataAccessContext.StoreRetriever, StoreContext.Culture);
                 newOrder.PaymentMethod = "eBay Payment";
                 newOrder.UserName = order.BuyerID + " (eBay user)";
