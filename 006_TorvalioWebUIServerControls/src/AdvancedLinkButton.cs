@@ -191,27 +191,30 @@ namespace Torvalio.WebUI.ServerControls
             }
 
             string onClickAttr = "javascript:";
-            string onclickScript = string.Empty;
+            string onclickScript = OnClientClick ?? string.Empty;
+            if ( onclickScript.Length > 0 && !onclickScript.TrimEnd().EndsWith( ";" ) )
+                onclickScript += ";";
 
             // A disabled control, or one not yet on a page, gets no onclick from here.
             if ( Enabled && Page != null )
             {
-                // With DisablePostBack set, only the custom script runs and the click never posts
-                // back.
+                // With DisablePostBack set, only the client and custom scripts run and the click
+                // never posts back.
+                onClickAttr += onclickScript;
                 if ( !DisablePostBack )
-                    onClickAttr += onclickScript + Page.ClientScript.GetPostBackEventReference( this, "" );
+                    onClickAttr += Page.ClientScript.GetPostBackEventReference( this, "" );
 
                 if ( !String.IsNullOrEmpty( CustomAddOnClickScript ) )
                 {
                     // The semicolon separates the postback call from the custom script; without a
-                    // postback call the script follows "javascript:" directly.
+                    // postback call the script follows "javascript:" and any OnClientClick script directly.
                     if ( !DisablePostBack )
                         onClickAttr += String.Format( ";{0}", CustomAddOnClickScript );
                     else
                         onClickAttr += String.Format( "{0}", CustomAddOnClickScript );
                 }
                 // When enabled, onclick is always written, even as a bare "javascript:" if
-                // postback is disabled and no custom script is set.
+                // postback is disabled and no client or custom script is set.
                 writer.AddAttribute(
                     System.Web.UI.HtmlTextWriterAttribute.Onclick, onClickAttr );
             }
