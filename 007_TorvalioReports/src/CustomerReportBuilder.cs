@@ -230,8 +230,9 @@ namespace Torvalio.Reports
         }
 
         /// <summary>
-        /// The paging wrappers set RegisterPeriod as the primary key. This relies on each period
-        /// label occurring once in the grouped result. howManyItems is the count before paging.
+        /// The paging wrappers set RegisterPeriod as the primary key (the 24-hour one RegisterDate
+        /// and RegisterPeriod). This relies on each key occurring once in the grouped result.
+        /// howManyItems is the count before paging.
         /// </summary>
         private DataTable GetCustomerReport( string sortBy, DateTime startDate, DateTime endDate, int startIndex, int endIndex, out int howManyItems )
         {
@@ -382,8 +383,9 @@ namespace Torvalio.Reports
         {
             DataTable table = Get24HoursCustomerReport( sortBy, startDate, endDate );
             howManyItems = table.Rows.Count;
-            DataColumn[] keys = new DataColumn[1];
-            keys[0] = table.Columns["RegisterPeriod"];
+            DataColumn[] keys = new DataColumn[2];
+            keys[0] = table.Columns["RegisterDate"];
+            keys[1] = table.Columns["RegisterPeriod"];
             table.PrimaryKey = keys;
             return DataAccess.CopyTableRows( table, startIndex, endIndex );
         }
