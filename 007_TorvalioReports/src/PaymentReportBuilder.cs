@@ -76,15 +76,15 @@ namespace Torvalio.Reports
             else
             {
                 // tokens[1] exists only if a direction was given. A sort such as
-                // "SumPaymentMethod" alone passes the regex and then throws
-                // IndexOutOfRangeException.
+                // "SumPaymentMethod" alone passes the regex and uses the default direction.
                 string[] tokens = sortBy.Split( ' ' );
+                string direction = tokens.Length > 1 ? tokens[1] : "";
                 if( sortBy.Contains( "SumPaymentMethod" ) )
-                    orderBy = "ORDER BY COUNT(PaymentMethod) " + tokens[1];
+                    orderBy = "ORDER BY COUNT(PaymentMethod) " + direction;
                 else if( sortBy.Contains( "Percentage" ) )
                     orderBy = "ORDER BY " +
                         DbImplementation.Sql.CreateDivideFucntion( "(COUNT(PaymentMethod)*100)", "TotalPaymentMethod" )  + 
-                        tokens[1];
+                        direction;
                 else
                     orderBy = "ORDER BY " + sortBy;
             }
