@@ -247,8 +247,8 @@ namespace Torvalio.Reports
             }
             else if ( period == PeriodType.YearToDate )
             {
-                // Goes back a full year from now, not from 1 January of this year.
-                startOrderDate = now.AddYears( -1 );
+                // Starts from 1 January of this year.
+                startOrderDate = new DateTime( now.Year, 1, 1 );
                 endOrderDate = now;
             }
         }
