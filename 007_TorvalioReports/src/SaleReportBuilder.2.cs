@@ -432,7 +432,7 @@ namespace Torvalio.Reports
             DataTable data = Get24HoursSaleReportTable(
                sortBy, startOrderDate, endOrderDate, storeID );
             howManyItems = data.Rows.Count;
-            data.PrimaryKey = new DataColumn[] { data.Columns[ "Period" ] };
+            data.PrimaryKey = new DataColumn[] { data.Columns[ "OrderDate" ], data.Columns[ "Period" ] };
             return DataAccess.CopyTableRows( data, startIndex, endIndex );
         }
 
