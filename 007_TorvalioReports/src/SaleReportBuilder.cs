@@ -121,7 +121,9 @@ namespace Torvalio.Reports
                 "SELECT SUM(Total) AS Total, " +
                 "Format(OrderDate, 'mm/dd/yyyy') AS Period," +
                 "SUM(Quantity) AS Quantity " +
-                "FROM (Orders INNER JOIN OrderItem ON Orders.OrderID = OrderItem.OrderID) " +
+                "FROM (Orders INNER JOIN " +
+                "(SELECT OrderID, SUM(Quantity) AS Quantity FROM OrderItem GROUP BY OrderID) AS OrderQuantity " +
+                "ON Orders.OrderID = OrderQuantity.OrderID) " +
                 "WHERE " +
                 "PaymentComplete = @PaymentComplete " +
                 "and PaymentStatus = 'Completed' " +
@@ -163,15 +165,18 @@ namespace Torvalio.Reports
             string from = DateFilterHelper.CreateFromDateWithAnd( startOrderDate, parameters, "from", "Orders.OrderDate" );
             string to = DateFilterHelper.CreateToDateWithAnd( endOrderDate, parameters, "to", "Orders.OrderDate" );
 
-            // Joining OrderItem repeats each order once per line, so COUNT(Orders.OrderID) counts
-            // lines and SUM(Orders.Total) adds each order's total once per line.
+            // OrderItem quantities are summed per order before the join, so each order appears
+            // once in COUNT(Orders.OrderID) and SUM(Orders.Total).
             string sql =
                 "SELECT SUM(Orders.Total) AS Total, " +
                 "COUNT(Orders.OrderID) AS NumberOfOrder, " +
                 "Format(Orders.OrderDate, 'mm/yyyy') AS Period," +
-                "SUM(OrderItem.Quantity) AS Quantity " +
-                "FROM ((Orders INNER JOIN OrderItem ON Orders.OrderID = OrderItem.OrderID)" +
-                " INNER JOIN Product ON OrderItem.ProductID = Product.ProductID) " +
+                "SUM(OrderQuantity.Quantity) AS Quantity " +
+                "FROM (Orders INNER JOIN " +
+                "(SELECT OrderItem.OrderID, SUM(OrderItem.Quantity) AS Quantity " +
+                "FROM OrderItem INNER JOIN Product ON OrderItem.ProductID = Product.ProductID " +
+                "GROUP BY OrderItem.OrderID) AS OrderQuantity " +
+                "ON Orders.OrderID = OrderQuantity.OrderID) " +
                 "WHERE " +
                 "Orders.PaymentComplete = @PaymentComplete " +
                 "AND Orders.PaymentStatus = 'Completed' " +
@@ -204,9 +209,12 @@ namespace Torvalio.Reports
                 "SELECT SUM(Orders.Total) AS Total, " +
                 "COUNT(Orders.OrderID) AS NumberOfOrder, " +
                 "Format(Orders.OrderDate, 'yyyy') AS Period," +
-                "SUM(OrderItem.Quantity) AS Quantity " +
-                "FROM ((Orders INNER JOIN OrderItem ON Orders.OrderID = OrderItem.OrderID)" +
-                " INNER JOIN Product ON OrderItem.ProductID = Product.ProductID) " +
+                "SUM(OrderQuantity.Quantity) AS Quantity " +
+                "FROM (Orders INNER JOIN " +
+                "(SELECT OrderItem.OrderID, SUM(OrderItem.Quantity) AS Quantity " +
+                "FROM OrderItem INNER JOIN Product ON OrderItem.ProductID = Product.ProductID " +
+                "GROUP BY OrderItem.OrderID) AS OrderQuantity " +
+                "ON Orders.OrderID = OrderQuantity.OrderID) " +
                 "WHERE " +
                 "Orders.PaymentComplete = @PaymentComplete " +
                 "AND Orders.PaymentStatus = 'Completed' " +
@@ -238,9 +246,12 @@ namespace Torvalio.Reports
                 "SELECT SUM(Orders.Total) AS Total, " +
                 "COUNT(Orders.OrderID) AS NumberOfOrder, " +
                 "Format(Orders.OrderDate, 'mm/dd/yyyy hh:00 AMPM') AS Period," +
-                "SUM(OrderItem.Quantity) AS Quantity " +
-                "FROM ((Orders INNER JOIN OrderItem ON Orders.OrderID = OrderItem.OrderID)" +
-                " INNER JOIN Product ON OrderItem.ProductID = Product.ProductID) " +
+                "SUM(OrderQuantity.Quantity) AS Quantity " +
+                "FROM (Orders INNER JOIN " +
+                "(SELECT OrderItem.OrderID, SUM(OrderItem.Quantity) AS Quantity " +
+                "FROM OrderItem INNER JOIN Product ON OrderItem.ProductID = Product.ProductID " +
+                "GROUP BY OrderItem.OrderID) AS OrderQuantity " +
+                "ON Orders.OrderID = OrderQuantity.OrderID) " +
                 "WHERE " +
                 "Orders.PaymentComplete = @PaymentComplete " +
                 "AND Orders.PaymentStatus = 'Completed' " +
