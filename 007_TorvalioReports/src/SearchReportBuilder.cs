@@ -52,8 +52,8 @@ namespace Torvalio.Reports
             DateTime endSearchDate,
             PeriodType period )
         {
-            // These are added in placeholder order: Found and then the date bounds for the
-            // subquery, and the same again for the outer query.
+            // These are added in placeholder order: the two Found flags and then the date bounds
+            // for the subquery, and the same again for the outer query.
             ArrayList parameters = new ArrayList();
             parameters.Add( DataAccess.CreateParameterBool( true ) );
             parameters.Add( DataAccess.CreateParameterBool( false ) );
@@ -94,8 +94,8 @@ namespace Torvalio.Reports
                 orderBy = "";
             else
             {
-                // As written, tokens[1] throws when no direction follows the column name.
-                string[] tokens = sortBy.Split( ' ' );
+                // A trailing space keeps tokens[1] present, empty when no direction follows the column name.
+                string[] tokens = ( sortBy + " " ).Split( ' ' );
                 // The test order matters. "Total" is tested first, and "NotFound" also contains
                 // "Found", so the found branch excludes it.
                 if ( sortBy.Contains( "Total" ) )
@@ -120,9 +120,9 @@ namespace Torvalio.Reports
                 "(COUNT(Keyword) - SUM([Found])) as NotFound, " +
                 DbImplementation.Sql.CreateDivideFucntion( "(COUNT(Keyword) * 100)", "KeywordAmount" )
                 + " as Percentage From SearchReport, " +
-                "(SELECT COUNT(Keyword) as KeywordAmount FROM SearchReport WHERE [Found] = @Found and Keyword IS NOT NULL" +
+                "(SELECT COUNT(Keyword) as KeywordAmount FROM SearchReport WHERE ([Found] = @Found or [Found] = @Found1) and Keyword IS NOT NULL" +
                 from1 + to1 +
-                ") AS KS WHERE [Found] = @Found1 and Keyword IS NOT NULL" + from2 + to2 +
+                ") AS KS WHERE ([Found] = @Found2 or [Found] = @Found3) and Keyword IS NOT NULL" + from2 + to2 +
                 "GROUP BY Keyword, KeywordAmount " + orderBy;
 
             return DataAccess.ExecuteSelect( query, DataAccess.ConvertArrayListToDbParameters( parameters ) );
