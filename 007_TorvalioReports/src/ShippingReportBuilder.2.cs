@@ -84,14 +84,15 @@ namespace Torvalio.Reports
             else
             {
                 string[] arrayTemp = sortBy.Split( ' ' );
+                string direction = arrayTemp.Length > 1 ? arrayTemp[1] : "";
 
                 // Sort keys that are aliases are rewritten as aggregate expressions, and
                 // arrayTemp[1] supplies the direction; a bare "SumShippingMethod" or "Percentage"
-                // without a direction has no second element and throws.
+                // without a direction sorts in the default (ascending) direction.
                 if ( sortBy.Contains( "SumShippingMethod" ) )
-                    orderByClause = "ORDER BY COUNT(ShippingMethod) " + arrayTemp[1];
+                    orderByClause = "ORDER BY COUNT(ShippingMethod) " + direction;
                 else if ( sortBy.Contains( "Percentage" ) )
-                    orderByClause = "ORDER BY " + DbImplementation.Sql.CreateDivideFucntion("(COUNT(ShippingMethod)*100)", "TotalShippingMethod") + arrayTemp[1];
+                    orderByClause = "ORDER BY " + DbImplementation.Sql.CreateDivideFucntion("(COUNT(ShippingMethod)*100)", "TotalShippingMethod") + direction;
                 else
                     orderByClause = "ORDER BY " + sortBy;
             }            
