@@ -72,8 +72,8 @@ namespace Torvalio.Reports
                 orderBy = "";
             else
             {
-                // A sort with no ASC or DESC passes validation but makes tokens[1] throw.
-                string[] tokens = sortBy.Split( ' ' );
+                // A sort with no ASC or DESC passes validation; the appended space keeps tokens[1] present, empty.
+                string[] tokens = ( sortBy + " " ).Split( ' ' );
                 if( sortBy.Contains( "SumShippingMethod" ) )
                     orderBy = "ORDER BY COUNT(ShippingMethod) " + tokens[ 1 ];
                 else if( sortBy.Contains( "Percentage" ) )
