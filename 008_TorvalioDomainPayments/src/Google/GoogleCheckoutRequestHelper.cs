@@ -162,8 +162,8 @@ namespace Torvalio.Domain.Payments.Google
 
         /// <summary>
         /// Turns a shipping option's zone groups into allowed or excluded areas. A zip code wins
-        /// over a state, and US entries are added by country only, so US state codes are never used
-        /// here.
+        /// over a state, and state codes are used only for US entries; other countries are added
+        /// by country.
         /// </summary>
         private ShippingRestrictions GetShippingRestriction( ShippingOption shippingOption )
         {
@@ -183,7 +183,7 @@ namespace Torvalio.Domain.Payments.Google
                             if( !String.IsNullOrEmpty( zipCode ) )
                                 shippingRestrictions.AddAllowedPostalArea( countryCode, zipCode );
                             else
-                                if( countryCode.ToLower() == "us" )
+                                if( countryCode.ToLower() != "us" )
                                     shippingRestrictions.AddAllowedPostalArea( countryCode );
                                 else
                                     if( !String.IsNullOrEmpty( stateCode ) )
@@ -197,7 +197,7 @@ namespace Torvalio.Domain.Payments.Google
                             if( !String.IsNullOrEmpty( zipCode ) )
                                 shippingRestrictions.AddExcludedPostalArea( countryCode, zipCode );
                             else
-                                if( countryCode.ToLower() == "us" )
+                                if( countryCode.ToLower() != "us" )
                                     shippingRestrictions.AddExcludedPostalArea( countryCode );
                                 else
                                     if( !String.IsNullOrEmpty( stateCode ) )
