@@ -85,8 +85,8 @@ namespace Torvalio.Domain.Payments.PayPalProUS
         }
 
         /// <summary>
-        /// Sends the status change to the gateway. On success it always sends the cancel email,
-        /// even when the action is Suspend or Reactivate.
+        /// Sends the status change to the gateway. On success it sends the cancel email only when
+        /// the action is Cancel.
         /// </summary>
         public static bool ManageRecurring( string profileID, string emailCustomer, string username, string orderID, RecurringStatus action, string companyEmail, string note, out string errorMessage )
         {
@@ -109,7 +109,8 @@ namespace Torvalio.Domain.Payments.PayPalProUS
             // A missing ACK is treated as a failure, the same as any other value.
             if (ack != null && ( ack == "Success" || ack == "SuccessWithWarning" ))
             {
-                SendEmailCancelRecurring( emailCustomer, username, orderID, companyEmail );
+                if (action == RecurringStatus.Cancel)
+                    SendEmailCancelRecurring( emailCustomer, username, orderID, companyEmail );
                 return true;
             }
             else
