@@ -170,17 +170,19 @@ namespace Torvalio.UrlModuleLib.Configuration
         }
 
         /// <summary>
-        /// Uses one cache key for every instance, so a cached object is returned even if this
-        /// instance was built with different paths. No file dependency is set, so edits to the rule
+        /// Uses one cache key per host and application path, shared by every instance, so a cached
+        /// object is returned even if this instance was built with different paths. No file
+        /// dependency is set, so edits to the rule
         /// files take effect only after the cache entry is evicted.
         /// </summary>
         public UrlConfiguration GetConfig()
         {
-            UrlConfiguration _config = HttpRuntime.Cache[ "UrlConfiguration" ] as UrlConfiguration;
+            string cacheKey = "UrlConfiguration" + HttpContext.Current.Request.Url.Host + HttpContext.Current.Request.ApplicationPath;
+            UrlConfiguration _config = HttpRuntime.Cache[ cacheKey ] as UrlConfiguration;
             if ( _config == null )
             {
-                _config = Load();
-                HttpContext.Current.Cache.Insert( "UrlConfiguration", _config );
+                _config = new UrlConfiguration( _incomingRulesPath, _outgoingRulesPath ).Load();
+                HttpContext.Current.Cache.Insert( cacheKey, _config );
             }
             return _config;
         }
