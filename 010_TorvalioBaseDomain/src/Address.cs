@@ -185,7 +185,9 @@ namespace Torvalio.Base.Domain
         /// </summary>
         public override bool Equals( object obj )
         {
-            Address other = (Address) obj;
+            Address other = obj as Address;
+            if (other == null)
+                return false;
 
             return FirstName == other.FirstName &&
                 LastName == other.LastName &&
