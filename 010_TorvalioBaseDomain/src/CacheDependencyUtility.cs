@@ -70,6 +70,7 @@ namespace Torvalio.Base.Domain
             }
             catch
             {
+                _aggregateCacheDependency = null;
             }
         }
 
@@ -149,7 +150,14 @@ namespace Torvalio.Base.Domain
             {
                 if (_aggregateCacheDependency == null)
                 {
-                    SetAggregateCacheDependency();
+                    try
+                    {
+                        SetAggregateCacheDependency();
+                    }
+                    catch
+                    {
+                        _aggregateCacheDependency = null;
+                    }
                     result = true;
                 }
                 else
