@@ -110,7 +110,9 @@ namespace Torvalio.Base.Domain
             }
             set
             {
+                UpdateRemove( _list[index] );
                 _list[index] = value;
+                _addedList.Add( value );
             }
         }
 
@@ -157,8 +159,10 @@ namespace Torvalio.Base.Domain
 
         public bool Remove( T item )
         {
+            if (!_list.Remove( item ))
+                return false;
             UpdateRemove( item );
-            return _list.Remove( item );
+            return true;
         }
 
         #endregion
