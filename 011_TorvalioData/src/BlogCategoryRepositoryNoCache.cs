@@ -117,7 +117,7 @@ namespace Torvalio.Data
 
         private int GetAllCount( Culture culture, string sortBy, BoolFilter isEnabled )
         {
-            string countQuery = "SELECT ROW_NUMBER() over (" + CreateSortByText( sortBy ) + ") as rownum, * FROM ( SELECT " +
+            string countQuery = "SELECT ROW_NUMBER() over (" + ( CreateSortByText( sortBy ) == "" ? "ORDER BY BlogCategory.BlogCategoryID " : CreateSortByText( sortBy ) ) + ") as rownum, * FROM ( SELECT " +
                 AllBlogCategoryFieldsWithLocale + 
                 " FROM BlogCategory " +
                 " INNER JOIN " +
@@ -372,7 +372,7 @@ namespace Torvalio.Data
             out int howManyItems )
         {
 
-            string countQuery = "SELECT ROW_NUMBER() over (" + CreateSortByText( sortBy ) + ") as rownum, * FROM ( SELECT " +
+            string countQuery = "SELECT ROW_NUMBER() over (" + ( CreateSortByText( sortBy ) == "" ? "ORDER BY BlogCategory.BlogCategoryID " : CreateSortByText( sortBy ) ) + ") as rownum, * FROM ( SELECT " +
                 AllBlogCategoryFieldsWithLocale + 
                 " FROM BlogCategory " +
                 " INNER JOIN " +
