@@ -279,7 +279,7 @@ namespace Torvalio.Data
 
             // DISTINCT removes repeated Blog rows that come from the join with BlogStore. Rows are
             // numbered newest first, and only published posts dated before now are included.
-            string cmdText = "SELECT ROW_NUMBER() over ( ORDER BY CreateDate DESC ) as rownum, *" +
+            string cmdText = "SELECT ROW_NUMBER() over ( ORDER BY CreateDate DESC ) as rownum, COUNT(*) over () as TotalCount, *" +
                             " FROM (" +
                             "     SELECT DISTINCT Blog.* " +
                             "     FROM Blog, BlogStore " +
@@ -293,8 +293,8 @@ namespace Torvalio.Data
             string query = "with SearchResult as (" + cmdText + ") " +
                             " select * from SearchResult where rownum between " + (startIndex + 1) + " and " + ( endIndex + 1 ) + ";";
             DataTable table = DataAccess.ExecuteSelect( query, DataAccess.ConvertArrayListToDbParameters( parameters ) );
-            howManyItems = table.Rows.Count;
-            return ConvertTableToList( table, startIndex, endIndex ); ;
+            howManyItems = table.Rows.Count > 0 ? Convert.ToInt32( table.Rows[0]["TotalCount"] ) : 0;
+            return ConvertTableToList( table ); ;
         }
         #endregion
 
@@ -530,7 +530,7 @@ namespace Torvalio.Data
         {
             string cmdText = "SELECT DISTINCT " + AllFields +
                              "FROM Blog, BlogStore " +
-                             "WHERE Month(CreateDate) = @Month and YEAR(CreateDate) = @Year and StoreID = @StoreID and IsEnabled = @IsEnabled and CreateDate < GETDATE() ORDER BY CreateDate DESC; ";
+                             "WHERE Blog.BlogID = BlogStore.BlogID and Month(CreateDate) = @Month and YEAR(CreateDate) = @Year and StoreID = @StoreID and IsEnabled = @IsEnabled and CreateDate < GETDATE() ORDER BY CreateDate DESC; ";
 
             DataTable table;
 
