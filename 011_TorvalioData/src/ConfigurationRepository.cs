@@ -91,10 +91,10 @@ namespace Torvalio.Data
 
 		public IList<Configuration> SearchConfiguration( Culture culture, string sortBy, string searchTerm, string[] searchFieldList )
 		{
-			// The culture is not part of the cache key, so two searches differing only by culture
-			// share one cached entry. A null searchFieldList makes String.Join throw before any
+			// The culture is part of the cache key, so searches differing only by culture keep
+			// separate cached entries. A null searchFieldList makes String.Join throw before any
 			// lookup.
-			Pair paramsList = (Pair) _dataCache.GetValue( SearchConfigurationSignature, _cacheDependency, sortBy, searchTerm, String.Join( ",", searchFieldList ) );
+			Pair paramsList = (Pair) _dataCache.GetValue( SearchConfigurationSignature, _cacheDependency, culture.CultureID, sortBy, searchTerm, String.Join( ",", searchFieldList ) );
 
 			if ( paramsList == null )
 			{
@@ -102,7 +102,7 @@ namespace Torvalio.Data
 				// a non-null cache entry.
 				paramsList = new Pair();
 				paramsList.First = _repository.SearchConfiguration( culture, sortBy, searchTerm, searchFieldList );
-				_dataCache.SetValue( SearchConfigurationSignature, paramsList, sortBy, searchTerm, String.Join( ",", searchFieldList ) );
+				_dataCache.SetValue( SearchConfigurationSignature, paramsList, culture.CultureID, sortBy, searchTerm, String.Join( ",", searchFieldList ) );
 			}
 
 			return (IList<Configuration>) paramsList.First;
