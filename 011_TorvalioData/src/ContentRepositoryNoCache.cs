@@ -326,6 +326,8 @@ namespace Torvalio.Data
             // Spaces, '@', ';' and apostrophes act as word separators, so none of them reaches a
             // pattern.
             string[] keywords = StringUtilities.SplitString( searchTerm, new char[] { ' ', '@', ';', '\'' } );
+            if (keywords.Length == 0)
+                return "";
 
             string result = " AND (";
             for (int field = 0; field < searchFieldList.Length; field++)
@@ -447,12 +449,13 @@ namespace Torvalio.Data
         }
 
         /// <summary>
-        /// Other1-3 and IsEnabled get the Content prefix. All other names are left bare.
+        /// Other1-3, IsEnabled and ContentID get the Content prefix. All other names are left bare.
         /// </summary>
         private string CreateColumnName( string columnName )
         {
             if (String.Compare( columnName, "Other1", true ) == 0 || String.Compare( columnName, "Other2", true ) == 0 ||
-                String.Compare( columnName, "Other3", true ) == 0 || String.Compare( columnName, "IsEnabled", true ) == 0)
+                String.Compare( columnName, "Other3", true ) == 0 || String.Compare( columnName, "IsEnabled", true ) == 0 ||
+                String.Compare( columnName, "ContentID", true ) == 0)
             {
                 return "Content." + columnName;
             }
