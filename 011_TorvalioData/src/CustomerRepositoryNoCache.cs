@@ -392,8 +392,12 @@ namespace Torvalio.Data
             SearchFilterHelperNew searchFilterHelper = new SearchFilterHelperNew();
             string regularFilter = searchFilterHelper.CreateCommandWithWhere( searchFilter, searchFilter.FieldName, arrayList );
 
+            string sortByText = CreateSortByText( sortBy );
+            if ( sortByText == "" )
+                sortByText = "ORDER BY CustomerID";
+
             string searchResultCommand =
-                "SELECT ROW_NUMBER() over ( " + CreateSortByText( sortBy ) + ") as rownum,  * FROM (" +
+                "SELECT ROW_NUMBER() over ( " + sortByText + ") as rownum,  * FROM (" +
                 "SELECT " +
                 AllCustomerFields +
                 "FROM Customer " +
