@@ -32,6 +32,7 @@ namespace Torvalio.Data
         /// entry, so a new query needs its own constant.
         /// </summary>
         private const string GetOneSignature = "GetOne";
+        private const string GetOneByUrlNameSignature = "GetOneByUrlName";
         private const string GetByParentIDSignature = "GetByParentID";
         private const string GetByParentIDAndRootIDSignature = "GetByParentIDAndRootID";
         private const string GetByRootIDSignature = "GetByRootID";
@@ -460,9 +461,9 @@ namespace Torvalio.Data
 
         public Department GetOneByUrlName( Culture culture, string urlName )
         {
-            // Keyed by culture and URL name, under the same signature that GetOne uses.
+            // Keyed by culture and URL name, under its own signature.
             Department cache = (Department) _dataCache.GetValue(
-                GetOneSignature,
+                GetOneByUrlNameSignature,
                 _cacheDependency,
                 culture.CultureID, urlName );
 
@@ -471,7 +472,7 @@ namespace Torvalio.Data
                 cache = _repository.GetOneByUrlName( culture, urlName );
 
                 _dataCache.SetValue(
-                GetOneSignature, 
+                GetOneByUrlNameSignature, 
                     cache,
                     culture.CultureID, urlName );
             }
