@@ -213,9 +213,9 @@ namespace Torvalio.Data
                 return "ORDER BY GiftCertificate." + sortBy.Trim() + " ";
             else if ( sortBy.Trim().ToLower().StartsWith( "productid" ) )
                 return "ORDER BY GiftCertificate." + sortBy.Trim() + " ";
-            else if ( sortBy.Trim().ToLower() == "orderitemid" )
+            else if ( sortBy.Trim().ToLower().StartsWith( "orderitemid" ) )
                 return "ORDER BY GiftCertificate." + sortBy.Trim() + " ";
-            else if ( sortBy.Trim().ToLower() == "orderid" )
+            else if ( sortBy.Trim().ToLower().StartsWith( "orderid" ) )
                 return "ORDER BY OrderItem." + sortBy.Trim() + " ";
             else
                 return "ORDER BY " + sortBy;
