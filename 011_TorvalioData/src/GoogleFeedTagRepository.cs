@@ -114,8 +114,8 @@ namespace Torvalio.Data
         }
 
         /// <summary>
-        /// The cache entry is keyed by sortBy, but the inner call is the same unsorted GetAll(), so
-        /// every sortBy value caches the same list.
+        /// The cache entry is keyed by sortBy, and the inner call is given the same sortBy, so
+        /// each sortBy value caches its own sorted list.
         /// </summary>
         public IList<GoogleFeedTag> GetAll( string sortBy )
         {
@@ -123,7 +123,7 @@ namespace Torvalio.Data
             if (returnTemp == null)
             {
                 returnTemp = new List<GoogleFeedTag>();
-                returnTemp = _repository.GetAll();
+                returnTemp = _repository.GetAll( sortBy );
                 _dataCache.SetValue( GetAllSignature, returnTemp, sortBy );
             }
             return returnTemp;
