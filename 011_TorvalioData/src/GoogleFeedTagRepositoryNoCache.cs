@@ -70,8 +70,7 @@ namespace Torvalio.Data
         }
 
         /// <summary>
-        /// Counts every tag with no filter applied, so a filtered search still reports the full
-        /// table size.
+        /// Counts every tag with no filter applied.
         /// </summary>
         private int GetGoogleFeedTagCount()
         {
@@ -138,7 +137,7 @@ namespace Torvalio.Data
             switch ( returnString )
             {
                 // The case label must be written all lower case to match the lowered input.
-                case "googlefeedtagtypid":
+                case "googlefeedtagtypeid":
                     return "GoogleFeedTag.GoogleFeedTagTypeID";
                 default:
                     return fieldName;
@@ -261,9 +260,8 @@ namespace Torvalio.Data
                 CreateSortByText(sortBy) + "; ", 
                 DataAccess.ConvertArrayListToDbParameters(list));
 
-            // howManyItems comes from the unfiltered count, not from the number of rows this query
-            // returned.
-            howManyItems = GetGoogleFeedTagCount();
+            // howManyItems is the number of rows this filtered query returned.
+            howManyItems = table.Rows.Count;
 
             table.PrimaryKey = new DataColumn[] { table.Columns["GoogleFeedTagID"] };
 
