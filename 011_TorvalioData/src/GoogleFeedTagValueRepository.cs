@@ -132,13 +132,13 @@ namespace Torvalio.Data
         public IList<GoogleFeedTagValue> GetAllByTagID( string sortBy, string googleFeedTagID )
         {
             // Uses the same signature as the one-argument overload but adds one more key part, so
-            // the entries do not collide. The sortBy value affects only the key and is not passed
-            // on to the query.
+            // the entries do not collide. The sortBy value is part of the key and is passed on to
+            // the query.
             IList<GoogleFeedTagValue> returnGoogleFeedTagValueList = (IList<GoogleFeedTagValue>)_dataCache.GetValue( GetOneByTagIDSignature, _cacheDependency, sortBy, googleFeedTagID );
 
             if ( returnGoogleFeedTagValueList == null )
             {
-                returnGoogleFeedTagValueList = _repository.GetAllByTagID( googleFeedTagID );
+                returnGoogleFeedTagValueList = _repository.GetAllByTagID( googleFeedTagID, sortBy );
 
                 _dataCache.SetValue( GetOneByTagIDSignature, returnGoogleFeedTagValueList, sortBy, googleFeedTagID );
             }
