@@ -44,11 +44,14 @@ namespace Torvalio.Data.Implementation
 
             foreach( string blogCategoryID in blogCategoryIDs )
             {
-                // SortOrder comes from the total row count of the whole table, queried again for
+                // A category the blog already had keeps its earlier SortOrder. Otherwise SortOrder
+                // comes from the total row count of the whole table, queried again for
                 // each category, so each new row gets the count as it stood just before its
                 // insert. Example: 5 rows in the table gives sort orders 5, 6, 7 for three
                 // categories.
-                int categorySortOrder = int.Parse( DataAccess.ExecuteScalar(
+                int categorySortOrder = blogCategoryList.ContainsKey( blogCategoryID ) ?
+                    int.Parse( blogCategoryList[blogCategoryID] ) :
+                    int.Parse( DataAccess.ExecuteScalar(
                     "SELECT COUNT(*) FROM BlogCategoryItem;" ) );
 
                 insertBlog =
