@@ -87,12 +87,12 @@ namespace Torvalio.Data.Implementation
         }
 
         /// <summary>
-        /// This statement runs against the Store table, not CustomerStore.
+        /// This statement runs against the CustomerStore table.
         /// </summary>
         public void DeleteByStoreID( string storeID )
         {
             string deleteFromStore =
-                "DELETE FROM Store WHERE StoreID = @StoreID; ";
+                "DELETE FROM CustomerStore WHERE StoreID = @StoreID; ";
 
             DbParameter[] deleteStoreParameters = new DbParameter[1];
             deleteStoreParameters[0] = DataAccess.CreateParameterString( storeID );
