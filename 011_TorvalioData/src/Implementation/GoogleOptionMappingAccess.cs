@@ -82,35 +82,6 @@ namespace Torvalio.Data.Implementation
                 return GoogleOptionMapping.Null;
         }
 
-        private int GetGoogleOptionMappingCount( Culture culture )
-        {
-            // The LEFT JOINs mirror the search query, but they cannot add or drop rows from
-            // GoogleOptionMapping. Only @CultureID needs to be bound.
-            string sql = "SELECT COUNT (GoogleOptionMapping.GoogleFeedTagID) AS [RowCount] " +
-                "FROM GoogleOptionMapping " +
-                "LEFT JOIN " +
-                "    (SELECT GoogleFeedTagID, TagName FROM GoogleFeedTag) AS GoogleFeedTag " +
-                "     ON GoogleOptionMapping.GoogleFeedTagID = GoogleFeedTag.GoogleFeedTagID " +
-                "LEFT JOIN " +
-                "    (SELECT OptionGroup.OptionGroupID , GroupLocale.Name, GroupLocale.DisplayText " +
-                "FROM OptionGroup " +
-                "     LEFT JOIN " +
-                "        (SELECT OptionGroupID, Name, DisplayText FROM OptionGroupLocale WHERE CultureID = @CultureID) AS GroupLocale " +
-                "         ON OptionGroup.OptionGroupID = GroupLocale.OptionGroupID) AS OptionGroup " +
-                "ON GoogleOptionMapping.OptionGroupID = OptionGroup.OptionGroupID ";
-
-            string count;
-
-            DbParameter[] parameters = new DbParameter[]
-            {
-                DataAccess.CreateParameterString( culture.CultureID ),
-            };
-
-            count = DataAccess.ExecuteScalar( sql, parameters );
-
-            return ConvertUtilities.ToInt32( count );
-        }
-
         private string CreateSortByText( string sortBy )
         {
             // Only word characters, dots, brackets, spaces and commas are accepted, because the
@@ -197,6 +168,10 @@ namespace Torvalio.Data.Implementation
                 DataAccess.CreateParameterString( googleFeedTagID ),
                 DataAccess.CreateParameterString( optionGroupID ),
             };
+            if ( String.IsNullOrEmpty( googleFeedTagID ) )
+                parameters = new DbParameter[] { parameters[1] };
+            else if ( String.IsNullOrEmpty( optionGroupID ) )
+                parameters = new DbParameter[] { parameters[0] };
 
             DataAccess.ExecuteNonQuery( sql, parameters );
         }
@@ -335,7 +310,12 @@ namespace Torvalio.Data.Implementation
 
             DataTable table = DataAccess.ExecuteSelect( finalSqlString, DataAccess.ConvertArrayListToDbParameters( parameterList ) );
 
-            howManyItems = GetGoogleOptionMappingCount( culture );
+            ArrayList countParameterList = new ArrayList();
+            countParameterList.Add( DataAccess.CreateParameterString( RepositoryUtilities.GetCultureID( culture ) ) );
+            searchFilterHelper.CreateCommandWithWhere( searchFilter, fieldName, countParameterList );
+            howManyItems = ConvertUtilities.ToInt32( DataAccess.ExecuteScalar(
+                "SELECT COUNT(*) FROM (" + sqlSelectCommand + ") AS CountResult",
+                DataAccess.ConvertArrayListToDbParameters( countParameterList ) ) );
 
             // The index range is rebased to 0..(endIndex - startIndex) because the query already
             // returned only the page. The loop also stops at the row count, so a short last page
