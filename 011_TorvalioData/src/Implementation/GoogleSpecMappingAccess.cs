@@ -215,7 +215,7 @@ namespace Torvalio.Data.Implementation
             String sql = @"DELETE FROM GoogleSpecMapping " + DeleteCondition( googleFeedTagValueID, specificationValue );
 
             DbParameter[] dbParams = new DbParameter[ 2 ];
-            dbParams[ 0 ] = DataAccess.CreateParameterString( googleFeedTagValueID );
+            dbParams[ 0 ] = DataAccess.CreateParameterString( String.IsNullOrEmpty( googleFeedTagValueID ) ? specificationValue : googleFeedTagValueID );
             dbParams[ 1 ] = DataAccess.CreateParameterString( specificationValue );
 
             DataAccess.ExecuteNonQuery( sql, dbParams );
