@@ -124,7 +124,7 @@ namespace Torvalio.Data.Implementation
                     ");" +
                     "SELECT @@Identity; ";
 
-            // Locales of item are not written in this method.
+            // The new identity is stored on item, then each of its locales is inserted.
             string productImageID = DataAccess.DataAccess.ExecuteScalar( insertText,
                 DataAccess.DataAccess.CreateParameterString( productID ),
                 DataAccess.DataAccess.CreateParameterString( item.RegularImage ),
@@ -133,6 +133,13 @@ namespace Torvalio.Data.Implementation
                 DataAccess.DataAccess.CreateParameterInt32( item.SortOrder ),
                 DataAccess.DataAccess.CreateParameterBool( item.IsZoom ),
                 DataAccess.DataAccess.CreateParameterBool( item.IsEnlarge ) );
+
+            item.ProductImageID = productImageID;
+
+            foreach ( ProductImageLocale locale in item.Locales )
+            {
+                CreateProductImageLoale( productImageID, locale );
+            }
         }
 
         protected override void Update( string parentID, ProductImage item )
