@@ -131,8 +131,12 @@ namespace Torvalio.Data.Implementation
 				arrayParameter.Add( DataAccess.CreateParameterString( productIDs[i] ) );
 			}
 
-			// An empty productIDs list leaves nothing after WHERE, which makes the statement
-			// invalid SQL.
+			// An empty productIDs list would leave nothing after WHERE, so it returns an empty list.
+			if ( productIDs.Count == 0 )
+			{
+				return new List<string>();
+			}
+
 			DataTable table = DataAccess.ExecuteSelect( 
 				"SELECT Distinct SpecificationItemID " +
 				"FROM ProductSpecification WHERE " + CreateProductIDsQuery( productIDs ),
