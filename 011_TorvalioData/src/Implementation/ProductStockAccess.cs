@@ -69,6 +69,7 @@ namespace Torvalio.Data.Implementation
 		/// </summary>
 		private void SaveStockNoOption(string productID, ProductStock productStock)
 		{
+			productStock.OptionCombinationID = "0";
 			int result = Update( productID, productStock );
 
 			if ( result == 0 )
