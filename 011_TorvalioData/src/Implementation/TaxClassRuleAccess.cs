@@ -83,9 +83,10 @@ namespace Torvalio.Data.Implementation
             // The comma lets the fixed sort columns follow the caller's own.
             if ( !String.IsNullOrEmpty( sortBy ) )
                 sortBy += ",";
+            else
+                sortBy = String.Empty;
 
-            // A null sortBy gets past validation and the check above, and Contains then throws on
-            // null.
+            // A null sortBy gets past validation and is made empty above, before Contains runs.
             if ( sortBy.Contains( "CountryCode" ) )
                 sortBy += " IsDefaultCountry " + Sql.CreateFalseToTrueBoolSortText() + ", IsDefaultState " + Sql.CreateFalseToTrueBoolSortText() + ", StateCode, IsDefaultZip " + Sql.CreateFalseToTrueBoolSortText() + ", ZipCode";
             else if ( sortBy.Contains( "StateCode" ) )
