@@ -107,17 +107,15 @@ namespace Torvalio.Data
         
         public IList<News> GetAll( Culture culture, string sortBy, string storeID )
         {
-            // This key includes sortBy and storeID but not the culture, so the first culture to
-            // load a given sort and store fills the entry that later callers of other cultures
-            // read.
+            // This key includes the culture, sortBy and storeID, so each culture gets its own entry.
             IList<News> list =
                 (IList<News>)_dataCache.GetValue(
-                GetAllSignature, _cacheDependency, sortBy, storeID );
+                GetAllSignature, _cacheDependency, culture.CultureID, sortBy, storeID );
 
             if (list == null)
             {
                 list = _repository.GetAll( culture, sortBy, storeID );
-                _dataCache.SetValue( GetAllSignature, list, sortBy, storeID );
+                _dataCache.SetValue( GetAllSignature, list, culture.CultureID, sortBy, storeID );
             }
             return list;
         }
