@@ -407,8 +407,12 @@ namespace Torvalio.Data
 
             parameterList.Add( DataAccess.CreateParameterString( optionGroupID ) );
 
+            string sortText = CreateSortByText( sortBy );
+            if( sortText == "" )
+                sortText = "ORDER BY OptionItemID ";
+
             string sql =
-                "SELECT ROW_NUMBER() over ( " + CreateSortByText( sortBy ) +
+                "SELECT ROW_NUMBER() over ( " + sortText +
                 ") as rownum,  * FROM (SELECT OptionItem.OptionItemID, OptionGroupID, OptionItemType, Name, PriceToAdd, PercentageChange, WeightToAdd, ImageFile " +
                 "FROM OptionItem LEFT JOIN (SELECT * FROM OptionItemLocale WHERE CultureID = @CultureID) AS L ON OptionItem.OptionItemID = L.OptionItemID " +
                 cmdString +
@@ -421,8 +425,8 @@ namespace Torvalio.Data
                 " select * from SearchResult where rownum between " + ( startIndex + 1 ) + " and " + ( endIndex + 1 ) + ";";
 
             DataTable table = DataAccess.ExecuteSelect( withSql, DataAccess.ConvertArrayListToDbParameters( parameterList ) );
-            // This is the number of rows on the returned page, not the total number of matches.
-            howManyItems = table.Rows.Count;
+            // This is the total number of matches, not only the rows on the returned page.
+            howManyItems = GetCountSearchOptionItem( culture, optionGroupID, null, searchfilter );
 
             return ConvertTableToList( culture, table, 0, table.Rows.Count );
         }
