@@ -117,6 +117,7 @@ namespace Torvalio.Data
         private const string SearchProductSignature = "SearchProduct";
         private const string QuickSearchSignature = "QuickSearch";
         private const string AdvancedSearchSignature = "AdvancedSearch";
+        private const string AdvancedSearchDepartmentSignature = "AdvancedSearchDepartment";
         private const string GetStockOptionLineSignature = "GetStockOptionLine";
 
         private const string CountQuickSearchResultSignature = "CountQuickSearchResult";
@@ -1510,8 +1511,8 @@ namespace Torvalio.Data
         }
 
         /// <summary>
-        /// All AdvancedSearch overloads and AdvancedSearchDepartment share one signature. Only the
-        /// number and position of key arguments separate their entries.
+        /// All AdvancedSearch overloads share one signature. Only the number and position of key
+        /// arguments separate their entries.
         /// </summary>
         public IList<Product> AdvancedSearch( Culture culture, string categoryIDs, string sortBy, string searchTerm, string price1, string price2,
         string[] searchFieldList, int startIndex, int endIndex, out int howManyItems, string storeID, string rootCategoryID, string searchType )
@@ -1604,16 +1605,15 @@ namespace Torvalio.Data
         }
 
         /// <summary>
-        /// Shares AdvancedSearchSignature with AdvancedSearch. Its thirteen key arguments line up
-        /// in count with the first AdvancedSearch overload, with departmentIDs and rootDepartmentID
-        /// in the category positions.
+        /// Uses its own signature. Its key arguments line up in count with the first AdvancedSearch
+        /// overload, with departmentIDs and rootDepartmentID in the category positions.
         /// </summary>
         public IList<Product> AdvancedSearchDepartment( Culture culture, string departmentIDs, string sortBy, string searchTerm, string price1, string price2,
         string[] searchFieldList, int startIndex, int endIndex, out int howManyItems, string storeID, string rootDepartmentID, string searchType )
         {
             howManyItems = 0;
 
-            Pair pairValue = ( Pair )_dataCache_Product.GetValue( AdvancedSearchSignature,
+            Pair pairValue = ( Pair )_dataCache_Product.GetValue( AdvancedSearchDepartmentSignature,
             _cacheDependency, culture.CultureID, departmentIDs, sortBy, searchTerm, price1, price2,
             string.Join( ",", searchFieldList ), startIndex, endIndex, storeID, rootDepartmentID, searchType );
             if ( pairValue == null )
@@ -1624,7 +1624,7 @@ namespace Torvalio.Data
                 searchFieldList, startIndex, endIndex, out howManyItems, storeID, rootDepartmentID, searchType );
                 pairValue.Second = howManyItems;
 
-                _dataCache_Product.SetValue( AdvancedSearchSignature, pairValue,
+                _dataCache_Product.SetValue( AdvancedSearchDepartmentSignature, pairValue,
                 culture.CultureID, departmentIDs, sortBy, searchTerm, price1, price2,
                 string.Join( ",", searchFieldList ), startIndex, endIndex, storeID, rootDepartmentID, searchType );
             }
