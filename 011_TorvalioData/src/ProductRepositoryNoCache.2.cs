@@ -159,15 +159,13 @@ ConditionSearchField( searchTerm, searchFieldList, paraList, searchType ) +
             // field.
             if ( !String.IsNullOrEmpty( categoryIDs ) )
             {
-                sqlcategoryID = " AND PC.CategoryID IN (@CategoryID) ";
-                paraList.Add( DataAccess.CreateParameterString( categoryIDs ) );
+                sqlcategoryID = ConditionCategoryID( categoryIDs, paraList ).Replace( " C.CategoryID", " PC.CategoryID" );
             }
 
             string sqldepartmentID = String.Empty;
             if ( !String.IsNullOrEmpty( departmentIDs ) )
             {
-                sqldepartmentID = " AND PD.DepartmentID IN (@DepartmentID) ";
-                paraList.Add( DataAccess.CreateParameterString( departmentIDs ) );
+                sqldepartmentID = ConditionDepartmentID( departmentIDs, paraList ).Replace( " D.DepartmentID", " PD.DepartmentID" );
             }
 
             string sqlmanufacturerID = String.Empty;
