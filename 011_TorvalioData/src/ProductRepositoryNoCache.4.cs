@@ -606,7 +606,7 @@ ON  ProductByRoot.ID = Product.ProductID )  ";
                     "Category C" + " " +
                     "WHERE" + " " +
                     "PC.CategoryID=@CategoryID" + 
-                    " AND P.ProductID = PC.ProductID " +
+                    " AND P.ProductID = PC.ProductID AND PC.CategoryID = C.CategoryID " +
                     
                     // Add filter for C.IsEnabled
                     FlagFilterHelper.CreateFlagFilterWithAnd( "C.IsEnabled", isEnabled.ConvertToFlagFilter() ) +
@@ -659,7 +659,7 @@ ON  ProductByRoot.ID = Product.ProductID )  ";
                     "Department D" + " " +
                     "WHERE" + " " +
                     "PD.DepartmentID=@DepartmentID" +
-                    " AND P.ProductID = PD.ProductID " +
+                    " AND P.ProductID = PD.ProductID AND PD.DepartmentID = D.DepartmentID " +
 
                     // Add filter for D.IsEnabled
                     FlagFilterHelper.CreateFlagFilterWithAnd( "D.IsEnabled", isEnabled.ConvertToFlagFilter() ) +
