@@ -217,10 +217,10 @@ namespace Torvalio.Data
                 + "WHERE CultureID = @CultureID2 AND StoreID = @StoreID2 ) M ON Product.ProductID = M.ProductID) ";
 
             // A manufacturer ID of "0" means no manufacturer filter. In that branch the query has
-            // no WHERE and no ORDER BY, so TOP limitCount picks rows in no set order. Only the
-            // filtered branch sorts newest first by CreateDate.
+            // no WHERE. Both branches sort newest first by CreateDate.
             if (manufacturerID == "0")
             {
+                query += " ORDER BY CreateDate DESC;";
                 // Only four values are passed here because the unfiltered query has no
                 // manufacturer placeholder.
                 table = DataAccess.ExecuteSelect(query,
@@ -295,11 +295,10 @@ namespace Torvalio.Data
             DataTable table;
             string sql1;
 
-            // ROW_NUMBER is ordered by Product.ProductID through the manufacturer sort helper, so
-            // pages come back in product ID order whatever sort the caller passed; sortBy is not
-            // used in this method.
+            // ROW_NUMBER is ordered through the manufacturer sort helper by the caller's sortBy,
+            // or by Product.ProductID when sortBy is empty.
             selectStr = "SELECT DISTINCT ROW_NUMBER() over ( "
-                + CreateSortByTextGetByManufacturer( "Product.ProductID" ) +
+                + CreateSortByTextGetByManufacturer( ( sortBy == null || sortBy.Trim() == "" ) ? "Product.ProductID" : sortBy ) +
                 ") as rownum," +
                 "Product.ProductID, Name, ShortDescription, LongDescription, UrlName, Sku, FreeShippingCost, " +
                 "Model, ImageSecondary, SumStock, Weight, FixedShippingCost, " +
