@@ -436,15 +436,13 @@ namespace Torvalio.Data
             string categoryCondition = string.Empty;
             if (!string.IsNullOrEmpty( categoryIDs ))
             {
-                categoryCondition = " AND PC.CategoryID IN (@CategoryID) ";
-                parameters.Add( DataAccess.CreateParameterString( categoryIDs ) );
+                categoryCondition = ConditionCategoryID( categoryIDs, parameters ).Replace( " C.CategoryID", " PC.CategoryID" );
             }
             
             string departmentCondition = string.Empty;
             if (!string.IsNullOrEmpty( departmentIDs ))
             {
-                departmentCondition = " AND PD.DepartmentID IN (@DepartmentID) ";
-                parameters.Add( DataAccess.CreateParameterString( departmentIDs ) );
+                departmentCondition = ConditionDepartmentID( departmentIDs, parameters ).Replace( " D.DepartmentID", " PD.DepartmentID" );
             }
 
             string manufacturerCondition = string.Empty;
