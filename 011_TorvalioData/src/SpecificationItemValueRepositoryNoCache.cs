@@ -608,7 +608,7 @@ namespace Torvalio.Data
             // This is the number of rows in the returned page, not the total number of matches.
             howManyItems = dataTable.Rows.Count;
 
-            return ConvertTableToList( culture, dataTable, startIndex, endIndex );
+            return ConvertTableToList( culture, dataTable, 0, endIndex - startIndex );
         }
 
         public bool IsSpecificationItemValueExist( string value, string specificationItemID )
