@@ -165,8 +165,10 @@ namespace Torvalio.Data
 
         public IList<TaxClass> GetAll( string sortBy )
         {
-            // If sortBy is null or empty, this produces "ORDER BY" with nothing after it.
-            string commandText = @"SELECT TaxClassID, TaxClassName FROM TaxClass ORDER BY " + ValidateSortBy( sortBy );
+            // If sortBy is null or empty, no ORDER BY is added.
+            string commandText = @"SELECT TaxClassID, TaxClassName FROM TaxClass";
+            if ( !String.IsNullOrEmpty( sortBy ) )
+                commandText += " ORDER BY " + ValidateSortBy( sortBy );
 
             DataTable table = DataAccess.ExecuteSelect( commandText );
 
