@@ -241,6 +241,7 @@ namespace Torvalio.Domain.Base
 
         IEnumerator IEnumerable.GetEnumerator()
         {
+            Load();
             return InnerList.GetEnumerator();
         }
 
