@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Configuration;
+using System.Globalization;
 using System.Web;
 using System.Web.Security;
 using System.Web.UI;
@@ -217,8 +218,8 @@ namespace Torvalio.Domain.Configurations
             bool found;
             String value = GetValueNoThrowPrivate( configName, out found );
             double parsed;
-            if ( !String.IsNullOrEmpty( value ) && double.TryParse( value, out parsed ) )
-                return ConvertUtilities.EnglishStringToDouble( value );
+            if ( !String.IsNullOrEmpty( value ) && double.TryParse( value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out parsed ) )
+                return parsed;
             return 0.0;
         }
 
@@ -270,8 +271,8 @@ namespace Torvalio.Domain.Configurations
             String value = GetValueNoThrowPrivate( configName, out found );
 
             Decimal parsed;
-            if ( !String.IsNullOrEmpty( value ) && Decimal.TryParse( value, out parsed ) )
-                return ConvertUtilities.EnglishStringToDecimal( value );
+            if ( !String.IsNullOrEmpty( value ) && Decimal.TryParse( value, NumberStyles.Number, CultureInfo.InvariantCulture, out parsed ) )
+                return parsed;
 
             return 0;
         }
