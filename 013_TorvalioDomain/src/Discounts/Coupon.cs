@@ -608,12 +608,12 @@ namespace Torvalio.Domain.Discounts
 
             foreach (ICartItem item in cartItems.GetCartItemArray())
             {
-                // With CouponEligibleProducts, only lines whose product passes the full coupon
-                // check, expiration included, count towards the minimum. Recurring and promotion
+                // With CouponEligibleProducts, only lines whose product passes the coupon's
+                // product and customer checks count towards the minimum. Recurring and promotion
                 // lines are not excluded here.
                 if (ProductCostType == ProductCostTypeEnum.CouponEligibleProducts)
                 {
-                    if (VerifyCoupon( item.Product, customer ))
+                    if (VerifyCouponNoExpiration( item.Product, customer ))
                     {
                         subTotal += item.GetSubtotal( customer.GetWholesaleStatus() );
                     }
