@@ -133,7 +133,7 @@ namespace Torvalio.Domain
                 xmlWriter.WriteStartElement( "urlset", "http://www.sitemaps.org/schemas/sitemap/0.9" );
                 // Must come before the schemaLocation attribute so that the "xsi" prefix it uses
                 // is already declared.
-                xmlWriter.WriteAttributeString( "xmlns", "xsi", null, "http://base.google.com/ns/1.0" );
+                xmlWriter.WriteAttributeString( "xmlns", "xsi", null, "http://www.w3.org/2001/XMLSchema-instance" );
                 xmlWriter.WriteAttributeString( "xsi", "schemaLocation", null,
                     "http://www.sitemaps.org/schemas/sitemap/0.9 http://www.sitemaps.org/schemas/sitemap/0.9/sitemap.xsd" );
 
