@@ -140,7 +140,7 @@ namespace Torvalio.Domain.ImportExport
         {
             OtherErrorList.Add( lineNumber );
             OtherErrorExceptionList.Add( ex );
-            _status = ErrorStatus.DoneWithErrors;
+            if ( _status != ErrorStatus.Fatal ) _status = ErrorStatus.DoneWithErrors;
             AddError();
         }
         /// <summary>
@@ -150,7 +150,7 @@ namespace Torvalio.Domain.ImportExport
         public void AddFieldError( string lineNumber )
         {
             FieldErrorList.Add( lineNumber );
-            _status = ErrorStatus.DoneWithErrors;
+            if ( _status != ErrorStatus.Fatal ) _status = ErrorStatus.DoneWithErrors;
             ErrorCount = 1;
         }
         /// <summary>
@@ -166,21 +166,21 @@ namespace Torvalio.Domain.ImportExport
         public void AddRootError( string lineNumber )
         {
             RootErrorList.Add( lineNumber );
-            _status = ErrorStatus.DoneWithErrors;
+            if ( _status != ErrorStatus.Fatal ) _status = ErrorStatus.DoneWithErrors;
             AddError();
         }
 
         public void AddParentContainProductError( string lineNumber )
         {
             ParentContainProductErrorList.Add( lineNumber );
-            _status = ErrorStatus.DoneWithErrors;
+            if ( _status != ErrorStatus.Fatal ) _status = ErrorStatus.DoneWithErrors;
             AddError();
         }
 
         public void AddRootChangedError( string lineNumber )
         {
             RootChangedErrorList.Add( lineNumber );
-            _status = ErrorStatus.DoneWithErrors;
+            if ( _status != ErrorStatus.Fatal ) _status = ErrorStatus.DoneWithErrors;
             AddError();
         }
 
