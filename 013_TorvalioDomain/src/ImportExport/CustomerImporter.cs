@@ -111,8 +111,7 @@ namespace Torvalio.Domain.ImportExport
         private bool IsShippingAliasExist( CsvReader csv, Customer customer, out int shippingAddressIndex )
         {
             // Without an AliasName column the alias is "first last address1", matching what
-            // SetUpCustomer builds; that one is cut to 50 characters and this one is not, so
-            // longer values never match and a duplicate address gets added.
+            // SetUpCustomer builds; both are cut to 50 characters so they compare alike.
             string aliasName = csv[_shippingFirstName] + " " + csv[_shippingLastName] + " " + csv[_shippingAddress1];
             ArrayList list = new ArrayList();
             
@@ -121,6 +120,8 @@ namespace Torvalio.Domain.ImportExport
             {
                 aliasName = csv[_aliasName];
             }
+            if ( aliasName.Length > 50 )
+                aliasName = aliasName.Substring( 0, 50 );
 
             IList<ShippingAddress> addressList = customer.ShippingAddresses;
             for ( int i = 0; i < addressList.Count; ++i )
