@@ -430,7 +430,7 @@ namespace Torvalio.Domain.ImportExport
             {
                 string[] stringArray = new string[ImageUploadErrorList.Count];
                 ImageUploadErrorList.CopyTo( stringArray );
-                CategoryError =
+                ImageUploadError =
                 "Error(s) in image field:<br />" +
                 "Images files specified in csv do not exist for the following line number(s)<br />" +
                 string.Join( ", ", stringArray );
