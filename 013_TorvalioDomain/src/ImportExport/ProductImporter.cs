@@ -871,7 +871,10 @@ namespace Torvalio.Domain.ImportExport
                     // The image is created inside the using block, so it must not depend on the
                     // stream after the block closes. Any read failure gives null, which the
                     // callers report as an image error.
-                    return System.Drawing.Image.FromStream( fs );
+                    using( System.Drawing.Image source = System.Drawing.Image.FromStream( fs ) )
+                    {
+                        return new Bitmap( source );
+                    }
                 }
             }
             catch( Exception )
