@@ -16,7 +16,7 @@ namespace Torvalio.Domain.ImportExport
         }
 
         /// <summary>
-        /// Fields are joined with plain commas, without quoting. Each row costs one product lookup
+        /// Fields are joined with plain commas; the value is quoted. Each row costs one product lookup
         /// to find its SKU.
         /// </summary>
         private string GenerateDetail( ProductSpecification spec, Culture culture, string storeID)
@@ -28,9 +28,14 @@ namespace Torvalio.Domain.ImportExport
             string result =
                 sku + "," +
                 specificationItemID + "," +
-                value;
+                QuoteField( value );
 
             return result;
+        }
+
+        private string QuoteField( string field )
+        {
+            return "\"" + (field ?? string.Empty).Replace( "\"", "\"\"" ) + "\"";
         }
 
         public MemoryStream ExportToStream( IList<ProductSpecification> specList, Culture culture, string storeID)
