@@ -382,7 +382,7 @@ namespace Torvalio.Domain.Orders
         {
             decimal totalPrice = GetShoppingCartUnitPrice( wholesaleStatus );
             IncludedTaxCalculator taxCalculator = new IncludedTaxCalculator( DataAccessContext.Configurations );
-            decimal taxID = taxCalculator.GetAmount( totalPrice, TaxClassID != "0" );
+            decimal taxID = taxCalculator.GetAmount( totalPrice, IsTaxable );
             return totalPrice - taxID;
         }
 
@@ -396,7 +396,7 @@ namespace Torvalio.Domain.Orders
         {
             IncludedTaxCalculator taxCalculator = new IncludedTaxCalculator( DataAccessContext.Configurations );
             // Tax is computed on one unit, then multiplied by quantity.
-            return ( taxCalculator.GetAmount( GetShoppingCartUnitPrice( wholesaleStatus ), TaxClassID != "0" ) ) * Quantity;
+            return ( taxCalculator.GetAmount( GetShoppingCartUnitPrice( wholesaleStatus ), IsTaxable ) ) * Quantity;
         }
 
         public virtual decimal GetRecurringRegularUnitPrice( WholesaleStatus wholesaleStatus )
