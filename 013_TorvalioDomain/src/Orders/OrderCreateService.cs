@@ -193,8 +193,8 @@ namespace Torvalio.Domain.Orders
             orderItem.UploadFile = cartItem.Options.GetUploadedListString( _culture, _currency );
 
             // Recurring fields are set only for recurring items; RecurringProfile.Null is passed
-            // for the others, and this check relies on it being non-null.
-            if ( recurringProfile != null )
+            // for the others, so this check uses the cart item's recurring flag.
+            if ( cartItem.IsRecurring )
             {
                 orderItem.RecurringID = recurringProfile.RecurringID;
                 orderItem.OrderItemRecurring.RecurringStatus = SystemConst.RecurringStatus.New.ToString();
