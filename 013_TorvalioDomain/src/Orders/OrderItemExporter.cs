@@ -11,9 +11,16 @@ namespace Torvalio.Domain.Orders
     {
         private string GenerateHeader()
         {
-            // Fourteen columns; the values in GenerateDetail are not quoted, so a comma in Name,
-            // Sku, Model or UploadFile will shift the columns after it.
+            // Fourteen columns; GenerateDetail quotes Name, Sku, Model and UploadFile when they hold
+            // a comma, quote or line break, so such a value stays inside its field.
             return "\"OrderItemID\",\"OrderID\",\"ProductID\",\"Quantity\",\"Name\",\"Sku\",\"Model\",\"UnitPrice\",\"SecondaryUnitPrice\",\"Options\",\"GiftRegistryItemID\",\"UploadFile\",\"RecurringID\",\"DownloadCount\"";
+        }
+
+        private static string QuoteField( string value )
+        {
+            if ( value == null || value.IndexOfAny( new char[] { ',', '"', '\r', '\n' } ) < 0 )
+                return value;
+            return "\"" + value.Replace( "\"", "\"\"" ) + "\"";
         }
 
         private string GenerateDetail( OrderItem orderItem )
@@ -36,7 +43,7 @@ namespace Torvalio.Domain.Orders
             string numDownload = ConvertUtilities.ToString( orderItem.DownloadCount );
 
             string detail = orderItemID + "," + orderID + "," + productID + "," +
-                quantity + "," + name + "," + sku + "," + model + "," + unitPrice + "," + secondUnitPrice + "," + options + "," + giftRegistryItemID + "," + uploadFile + "," + recurringID + "," + numDownload;
+                quantity + "," + QuoteField( name ) + "," + QuoteField( sku ) + "," + QuoteField( model ) + "," + unitPrice + "," + secondUnitPrice + "," + options + "," + giftRegistryItemID + "," + QuoteField( uploadFile ) + "," + recurringID + "," + numDownload;
 
             return detail;
         }
