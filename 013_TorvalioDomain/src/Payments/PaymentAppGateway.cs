@@ -34,7 +34,7 @@ namespace Torvalio.Domain.Payments
                     text += @"
        <Item>
           <Name>" + name + @"</Name>
-          <Value>" + DataAccessContext.Configurations.GetValue( name ) + @"</Value>
+          <Value>" + EncodeSpecialXmlCharacters( DataAccessContext.Configurations.GetValue( name ) ) + @"</Value>
        </Item>";
                 }
             }
