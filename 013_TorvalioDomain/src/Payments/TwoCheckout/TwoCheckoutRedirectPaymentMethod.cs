@@ -51,7 +51,7 @@ namespace Torvalio.Domain.Payments.TwoCheckout
                 // This is the unit price, not the line total, and it depends on the wholesale
                 // status.
                 post.Add( "c_price_" + count.ToString(), Currency.ConvertPriceToUSFormat( item.GetCheckoutUnitPrice( wholesaleStatus ) ) );
-                post.Add( "c_tangible_" + count.ToString(), ConvertUtilities.ToYN( item.IsDownloadable ) );
+                post.Add( "c_tangible_" + count.ToString(), ConvertUtilities.ToYN( !item.IsDownloadable ) );
                 count++;
             }
             post.Add( "card_holder_name", checkoutDetails.BillingAddress.FirstName + " " + checkoutDetails.BillingAddress.LastName );
