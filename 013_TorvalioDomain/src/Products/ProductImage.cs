@@ -81,9 +81,11 @@ namespace Torvalio.Domain.Products
 
         public object Clone()
         {
-            // This is a member-wise copy only. The copy and the original share the same Locales
+            // This is a member-wise copy, except that the copy gets its own copy of the Locales
             // collection.
-            return this.MemberwiseClone();
+            ProductImage clone = (ProductImage) this.MemberwiseClone();
+            clone._locales = (Torvalio.Domain.Base.LocaleCollection<ProductImageLocale>) _locales.Clone();
+            return clone;
         }
 
         public IList<ILocale> GetLocales()
