@@ -59,8 +59,8 @@ namespace Torvalio.QuickBooks.States
             customerModifyRq.CustomerMod = new Qbxml70.CustomerMod();
 
             customerModifyRq.CustomerMod.ListID = customer.QBListID;
-            // The edit sequence comes from the query step. If no edit sequence was returned for
-            // this ListID, the indexer throws KeyNotFoundException.
+            // The edit sequence comes from the query step; CreateCustomerModify leaves out
+            // customers without one.
             customerModifyRq.CustomerMod.EditSequence = editSequenceList[customer.QBListID];
             customerModifyRq.CustomerMod.Name = GetCustomerName( customer );
             customerModifyRq.CustomerMod.FirstName = QBUtilities.LimitLength( customer.BillingAddress.FirstName, 25 );
@@ -119,9 +119,22 @@ namespace Torvalio.QuickBooks.States
 
             foreach ( Customer customer in customerCol )
             {
+                // A customer with no edit sequence from the query step is left out of the batch.
+                if ( !editSequenceList.ContainsKey( customer.QBListID ) )
+                    continue;
                 items[i] = CreateOneRequest( customer, editSequenceList );
                 i++;
             }
+
+            if ( i == 0 )
+            {
+                xmlReady = false;
+                MoveAddRqState();
+
+                return String.Empty;
+            }
+
+            Array.Resize( ref items, i );
 
             ( ( Torvalio.QuickBooks.Qbxml70.QBXMLMsgsRq )qbxml.Items[0] ).Items = items;
             xmlReady = true;
