@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Torvalio.Domain.Orders;
 using Torvalio.Domain;
 using Torvalio.Domain.Users;
@@ -102,7 +103,7 @@ namespace Torvalio.QuickBooks.States
             ItemRef item = new ItemRef();
             item.FullName = DataAccessContext.Configurations.GetValue( "QBDiscountItem" );
             discountItem.ItemRef = item;
-            discountItem.Amount = discount.ToString( "F" );
+            discountItem.Amount = discount.ToString( "F", CultureInfo.InvariantCulture );
 
             return discountItem;
         }
@@ -113,7 +114,7 @@ namespace Torvalio.QuickBooks.States
             ItemRef item = new ItemRef();
             item.FullName = DataAccessContext.Configurations.GetValue( "QBShippingItem" );
             shippingItem.ItemRef = item;
-            shippingItem.Amount = shipping.ToString( "F" );
+            shippingItem.Amount = shipping.ToString( "F", CultureInfo.InvariantCulture );
 
             return shippingItem;
         }
@@ -226,8 +227,8 @@ namespace Torvalio.QuickBooks.States
                                 product.ShortDescription, 4095 );
 
                 request.Quantity = orderItem.Quantity.ToString();
-                // Amounts use the "F" format, which gives two decimals under the current culture.
-                request.Amount = orderItem.ItemSubtotal.ToString( "F" );
+                // Amounts use the "F" format, which gives two decimals under the invariant culture.
+                request.Amount = orderItem.ItemSubtotal.ToString( "F", CultureInfo.InvariantCulture );
                 request.SalesTaxCodeRef = new SalesTaxCodeRef();
                 request.SalesTaxCodeRef.FullName = GetTaxCode( product.TaxClassID );
 
