@@ -293,10 +293,10 @@ namespace Torvalio.WebServices.Products
         /// </summary>
         private bool SaveProductItem( Product product, ProductConstraints productConstraints, string storeID, Culture culture )
         {
-            // The discount group comes from the product being saved, not from the client message,
-            // so the client cannot change it here. An empty or null group becomes "0"; for a new
-            // product that is usually the result.
-            string discountGroupID = string.IsNullOrEmpty( product.DiscountGroupID ) ? "0" : product.DiscountGroupID;
+            // The discount group comes from the client message; a null group keeps the product's
+            // own. An empty group becomes "0".
+            string discountGroupID = productConstraints.DiscountGroupID ?? product.DiscountGroupID;
+            if ( string.IsNullOrEmpty( discountGroupID ) ) discountGroupID = "0";
 
             if (productConstraints.Name != null) product.Name = productConstraints.Name;
             if (productConstraints.ShortDescription != null) product.ShortDescription = productConstraints.ShortDescription;
@@ -412,10 +412,10 @@ namespace Torvalio.WebServices.Products
                 }
             }
 
-            // Option groups are not cleared first, so on update the sent groups are added to the
-            // ones the product already has.
+            // When option groups are sent, they replace the ones the product already has.
             if (productConstraints.ProductOptionGroups != null)
             {
+                product.ProductOptionGroups.Clear();
                 foreach (ProductOptionGroupConstraints productOptionGroup in productConstraints.ProductOptionGroups)
                 {
                     // The culture is rebuilt from the client's fields rather than read from the
