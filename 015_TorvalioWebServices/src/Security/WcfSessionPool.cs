@@ -19,6 +19,7 @@ namespace Torvalio.WebServices.Security
         public const int DefaultIdleTimeoutSeconds = 60 * 60;
 
         private static Dictionary<string, WcfSession> _sessions;
+        private static readonly object _syncRoot = new object();
         private static int _idleTimeoutSeconds;
         private static DateTime _lastVerifyExpiredSessionTime;
 
@@ -86,28 +87,37 @@ namespace Torvalio.WebServices.Security
         public static string CreateSession()
         {
             WcfSession session = new WcfSession();
-            _sessions.Add( session.Ticket, session );
+            lock ( _syncRoot )
+            {
+                _sessions.Add( session.Ticket, session );
+            }
 
             return session.Ticket;
         }
 
         public static WcfSession GetSession( string ticket )
         {
-            // Expired sessions are removed only here, during lookups.
-            ClearExpiredSession();
+            lock ( _syncRoot )
+            {
+                // Expired sessions are removed only here, during lookups.
+                ClearExpiredSession();
 
-            // Tickets are stored lower-case, so lookup ignores ticket case; a null ticket throws.
-            string key = ticket.ToLower();
-            if ( !_sessions.ContainsKey( key ) )
-                return null;
+                // Tickets are stored lower-case, so lookup ignores ticket case; a null ticket throws.
+                string key = ticket.ToLower();
+                if ( !_sessions.ContainsKey( key ) )
+                    return null;
 
-            return _sessions[key];
+                return _sessions[key];
+            }
         }
 
         public static void DeleteSession( string ticket )
         {
-            if ( _sessions.ContainsKey( ticket ) )
-                _sessions.Remove( ticket );
+            lock ( _syncRoot )
+            {
+                if ( _sessions.ContainsKey( ticket ) )
+                    _sessions.Remove( ticket );
+            }
         }
     }
 }
