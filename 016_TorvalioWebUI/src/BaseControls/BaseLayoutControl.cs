@@ -179,12 +179,12 @@ namespace Torvalio.WebUI.BaseControls
 
         protected void uxSearchButton_Click( object sender, EventArgs e )
         {
-            Response.Redirect( "SearchResult.aspx?Search=" + FindSearchText() );
+            Response.Redirect( "SearchResult.aspx?Search=" + HttpUtility.UrlEncode( FindSearchText() ) );
         }
 
         protected void uxSearchImageButton_Click( object sender, ImageClickEventArgs e )
         {
-            Response.Redirect( "SearchResult.aspx?Search=" + FindSearchText() );
+            Response.Redirect( "SearchResult.aspx?Search=" + HttpUtility.UrlEncode( FindSearchText() ) );
         }
 
         protected void uxCouponImageButton_Click( object sender, ImageClickEventArgs e )
