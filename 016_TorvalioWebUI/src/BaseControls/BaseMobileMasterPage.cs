@@ -288,7 +288,7 @@ namespace Torvalio.WebUI.BaseControls
         {
             string appPath = HttpContext.Current.Request.ApplicationPath;
             string lp = HttpContext.Current.Request.Url.LocalPath;
-            string au = HttpContext.Current.Request.Url.AbsoluteUri;
+            string au = HttpContext.Current.Request.Url.GetLeftPart(UriPartial.Path);
             int LenghtOfUrl = au.Length - (lp.Length - appPath.Length);
 
             Response.Redirect(au.Substring(0, LenghtOfUrl));
