@@ -40,14 +40,17 @@ namespace Torvalio.WebUI.DataAccessCache
         /// </summary>
         private IDictionaryCache GetCachedObject( string methodName )
         {
-            if ( !_cacheObjects.ContainsKey( methodName ) )
+            lock ( _cacheObjects )
             {
-                // Runtime cache name is the class name, "Cache_" and the method name, for example
-                // "PageAccessCache_GetAll", so different classes do not share entries.
-                _cacheObjects[methodName] = new DictionaryCache<string, object>( _className + "Cache_" + methodName );
-            }
+                if ( !_cacheObjects.ContainsKey( methodName ) )
+                {
+                    // Runtime cache name is the class name, "Cache_" and the method name, for example
+                    // "PageAccessCache_GetAll", so different classes do not share entries.
+                    _cacheObjects[methodName] = new DictionaryCache<string, object>( _className + "Cache_" + methodName );
+                }
 
-            return _cacheObjects[methodName];
+                return _cacheObjects[methodName];
+            }
         }
 
         /// <summary>
@@ -79,15 +82,18 @@ namespace Torvalio.WebUI.DataAccessCache
         /// </summary>
         public virtual void ClearCache()
         {
-            IDictionaryEnumerator enumerator = (IDictionaryEnumerator)_cacheObjects.GetEnumerator();
-
-            while ( enumerator.MoveNext() )
+            lock ( _cacheObjects )
             {
-                IDictionaryCache cache = (IDictionaryCache)enumerator.Value;
-                cache.ClearCache();
-            }
+                IDictionaryEnumerator enumerator = (IDictionaryEnumerator)_cacheObjects.GetEnumerator();
 
-            _cacheObjects.Clear();
+                while ( enumerator.MoveNext() )
+                {
+                    IDictionaryCache cache = (IDictionaryCache)enumerator.Value;
+                    cache.ClearCache();
+                }
+
+                _cacheObjects.Clear();
+            }
         }
 
         /// <summary>
