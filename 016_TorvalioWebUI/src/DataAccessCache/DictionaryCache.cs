@@ -12,6 +12,8 @@ namespace Torvalio.WebUI.DataAccessCache
     {
         private String _dictionaryName;
 
+        private static readonly object _writeLock = new object();
+
         private Dictionary<TKey, TValue> DataCache
         {
             get
@@ -53,12 +55,15 @@ namespace Torvalio.WebUI.DataAccessCache
             set
             {
                 // Writes copy the dictionary and store the copy as a whole, so a reader going
-                // through the old one is not changed under it. Two writes at once can still lose
-                // one of the entries.
-                Dictionary<TKey, TValue> dictionary = new Dictionary<TKey, TValue>( DataCache );
-                dictionary[key] = value;
+                // through the old one is not changed under it. Writes and clears are serialized
+                // so no entry is lost and a clear is not undone.
+                lock ( _writeLock )
+                {
+                    Dictionary<TKey, TValue> dictionary = new Dictionary<TKey, TValue>( DataCache );
+                    dictionary[key] = value;
 
-                DataCache = dictionary;
+                    DataCache = dictionary;
+                }
             }
         }
 
@@ -72,7 +77,10 @@ namespace Torvalio.WebUI.DataAccessCache
         /// </summary>
         public void ClearCache()
         {
-            HttpRuntime.Cache.Remove( _dictionaryName );
+            lock ( _writeLock )
+            {
+                HttpRuntime.Cache.Remove( _dictionaryName );
+            }
         }
     }
 
