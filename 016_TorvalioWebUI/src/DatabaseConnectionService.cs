@@ -90,15 +90,16 @@ namespace Torvalio.WebUI
                 HttpApplication app = HttpContext.Current.ApplicationInstance;
 
                 // On the error pages and the unittest path a failed test is ignored. The
-                // connection is still marked OK, so later requests skip the test.
-                if ( !TestConnection( out errorMessage ) && !IsAtPage( app, "SystemError.aspx" ) && !IsAtPage( app, "GenericError.aspx" ) &&
+                // connection is marked OK only when the test passes, so later requests retest it.
+                bool connected = TestConnection( out errorMessage );
+                if ( !connected && !IsAtPage( app, "SystemError.aspx" ) && !IsAtPage( app, "GenericError.aspx" ) &&
                     !IsRequestingUnitTestPath( app.Request ) )
                 {
                     return false;
                 }
                 else
                 {
-                    _isConnectionOK = true;
+                    _isConnectionOK = connected;
 
                     if ( TestConfiguration() )
                     {
