@@ -638,7 +638,7 @@ namespace Torvalio.WebUI
                 string[] words = Regex.Split( content, "\\[OrderItems\\s+NoText=\"([^\\[]+)\",\\s+NameText=\"([^\\[]+)\",\\s+SkuText=\"([^\\[]+)\",\\s+QuantityText=\"([^\\[]+)\",\\s+UnitPriceText=\"([^\\[]+)\",\\s+Total=\"([^\\[]+)\"\\]" );
                 orderItemList = DataAccessContext.OrderItemRepository.GetByOrderID( order.OrderID );
                 no = 1;
-                for ( i = 0; i < orderItemList.Count; i++ )
+                for ( i = 0; words.Length > 6 && i < orderItemList.Count; i++ )
                 {
                     variables.Append( words[ 1 ] );
                     variables.Append( no++ );
