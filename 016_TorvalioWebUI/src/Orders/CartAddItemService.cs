@@ -92,7 +92,8 @@ namespace Torvalio.WebUI.Orders
 
         /// <summary>
         /// Each input option carries its own quantity in Details, so each is checked with the
-        /// shared stock options plus itself.
+        /// shared stock options plus itself; values that do not use stock are checked together
+        /// against the shared options.
         /// </summary>
         private bool VerifyStockOptionWithInputList( string productID,
                                                 OptionItemValueCollection inputList,
@@ -101,23 +102,31 @@ namespace Torvalio.WebUI.Orders
             bool success = true;
             errorCurrentStock = string.Empty;
             currentStock = 0;
+            int sharedQuantity = 0;
 
             foreach (OptionItemValue value in inputList)
             {
-                // A fresh collection each pass, so one input value never adds to the check of the
-                // next.
+                // A fresh collection each pass, so one input value's option never joins the check
+                // of the next.
                 OptionItemValueCollection itemValues = optionsWithoutInputList.GetUseStockOptionItems();
+                int checkQuantity = ConvertUtilities.ToInt32( value.Details );
 
                 if (value.UseStock == true)
                 {
                     itemValues.Add( value );
+                }
+                else
+                {
+                    // Values without stock share one combination, so their quantities add up.
+                    sharedQuantity += checkQuantity;
+                    checkQuantity = sharedQuantity;
                 }
 
                 if (itemValues.Count > 0)
                 {
                     // currentStock and errorCurrentStock reflect the first value that fails;
                     // checking stops there.
-                    if (!VerifyStockOption( productID, itemValues.ConvertToIDArray(), ConvertUtilities.ToInt32( value.Details ), value.Name, out currentStock, new StoreRetriever().GetCurrentStoreID() ))
+                    if (!VerifyStockOption( productID, itemValues.ConvertToIDArray(), checkQuantity, value.Name, out currentStock, new StoreRetriever().GetCurrentStoreID() ))
                     {
                         errorCurrentStock = value.Name;
                         success = false;
