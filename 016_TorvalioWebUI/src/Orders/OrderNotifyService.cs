@@ -286,9 +286,9 @@ namespace Torvalio.WebUI.Orders
                     CustomerSubscription customerSub;
 
                     customerSub = new CustomerSubscription();
-                    // The existing-record lookup uses the order's customer even when the
-                    // subscription is granted to a gift-list owner.
-                    customerSub = customerSub.GetCustomerSubscriptionByLevelID( productSub.ProductSubscriptions[0].SubscriptionLevelID, order.CustomerID );
+                    // The existing-record lookup uses the customer who receives the
+                    // subscription, which is the gift-list owner for gift-list orders.
+                    customerSub = customerSub.GetCustomerSubscriptionByLevelID( productSub.ProductSubscriptions[0].SubscriptionLevelID, customerInfo.CustomerID );
 
                     bool isNewRecord = false;
 
