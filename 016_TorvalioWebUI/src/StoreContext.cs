@@ -28,12 +28,7 @@ namespace Torvalio.WebUI
         const string DisplayCurrencySessionName = "Torvalio_DisplayCurrencySession";
         const string RecentlyViewedSessionName = "Torvalio_RecentlyViewedSession";
         const string CompareListSessionName = "Torvalio_CompareListSession";
-
-        /// <summary>
-        /// This field is static, so it is shared by every request and user in the application, not
-        /// kept per visitor.
-        /// </summary>
-        private static Customer _currentCustomer;
+        const string CurrentCustomerSessionName = "Torvalio_CurrentCustomerSession";
 
         #region private
 
@@ -205,7 +200,8 @@ namespace Torvalio.WebUI
 
         /// <summary>
         /// A logged-in customer is always loaded fresh from their user name. Administrators get the
-        /// customer last assigned through the setter. Everyone else gets Customer.Null.
+        /// customer last assigned through the setter in their session. Everyone else gets
+        /// Customer.Null.
         /// </summary>
         public static Customer Customer
         {
@@ -223,15 +219,15 @@ namespace Torvalio.WebUI
 
                 if ( HttpContext.Current.User.Identity.IsAuthenticated && Roles.IsUserInRole( "Administrators" ) )
                 {
-                    if ( _currentCustomer != null )
-                        return _currentCustomer;
+                    if ( Session[CurrentCustomerSessionName] != null )
+                        return (Customer) Session[CurrentCustomerSessionName];
                 }
 
                 return Customer.Null;
             }
             set
             {
-                _currentCustomer = value;
+                Session[CurrentCustomerSessionName] = value;
             }
         }
 
