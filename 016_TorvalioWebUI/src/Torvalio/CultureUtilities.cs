@@ -149,9 +149,11 @@ namespace Torvalio
         {
             get
             {
-                if ( Session["BaseCultureID"] == null || IsLanguageKeywordBaseCultureChanged() )
+                if ( Session["BaseCultureID"] == null || IsLanguageKeywordBaseCultureChanged()
+                    || (string) Session["BaseCultureIDSource"] != _languageKeywordBaseCulture )
                 {
                     _languageKeywordBaseCulture = DataAccessContext.Configurations.GetValueNoThrow( "LanguageKeywordBaseCulture" );
+                    Session["BaseCultureIDSource"] = _languageKeywordBaseCulture;
                     Session["BaseCultureID"] = DataAccessContext.CultureRepository.GetIDByName( DataAccessContext.Configurations.GetValueNoThrow("LanguageKeywordBaseCulture"));
                 }
                 return Session["BaseCultureID"].ToString();
@@ -170,10 +172,12 @@ namespace Torvalio
                     if ( Session == null )
                         return DataAccessContext.CultureRepository.GetIDByName( DataAccessContext.Configurations.GetValue( "UrlCultureName" ) );
 
-                    if ( Session["UrlCultureID"] == null || IsUrlCultureNameChanged() )
+                    if ( Session["UrlCultureID"] == null || IsUrlCultureNameChanged()
+                        || (string) Session["UrlCultureIDSource"] != _urlCultureName )
                     {
                         Session["UrlCultureID"] = DataAccessContext.CultureRepository.GetIDByName( DataAccessContext.Configurations.GetValue( "UrlCultureName" ) );
                         _urlCultureName = DataAccessContext.Configurations.GetValue( "UrlCultureName" );
+                        Session["UrlCultureIDSource"] = _urlCultureName;
                     }
                     return Session["UrlCultureID"].ToString();
                 }
