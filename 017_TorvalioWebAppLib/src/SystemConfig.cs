@@ -141,8 +141,8 @@ namespace Torvalio.WebAppLib
             string storeID )
         {
             // Existence is checked against the cached configuration table, which goes through
-            // ContainsKey and GetConfigTable. The rich overload below checks _configurations
-            // instead.
+            // ContainsKey and GetConfigTable. The rich overload below checks
+            // DataAccessContext.Configurations instead.
             if ( !ContainsKey( name ) )
             {
                 Configuration config = new Configuration( name );
@@ -215,9 +215,9 @@ namespace Torvalio.WebAppLib
             string fieldValidation,
             string storeID )
         {
-            // Existence is checked against _configurations, which is refreshed only by Load. An
-            // entry created earlier in the same pass can be missing from it.
-            if ( !_configurations.ContainsKey( name ) )
+            // Existence is checked against DataAccessContext.Configurations, so an entry created
+            // earlier in the same pass is found.
+            if ( !DataAccessContext.Configurations.ContainsKey( name ) )
             {
                 Configuration config = new Configuration( name );
 
@@ -258,7 +258,7 @@ namespace Torvalio.WebAppLib
             else
             {
                 //Search for configName in the configurations collection.
-                Configuration config = _configurations[name];
+                Configuration config = DataAccessContext.Configurations[name];
                 int index = GetDescriptionIndex( cultureID, config );
                 // Any difference in the type, selection lists, links to other entries, validation,
                 // or the culture's keyword, display name or description counts as a mismatch. A
