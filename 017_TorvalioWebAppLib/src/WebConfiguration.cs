@@ -25,7 +25,7 @@ namespace Torvalio.WebAppLib
 			if( _databaseAvailable )
 			{
 				ConnectionStringSettingsCollection conneciontSettings = ConfigurationManager.ConnectionStrings;
-				ConnectionStringSettings mainConnection = conneciontSettings[0];
+				ConnectionStringSettings mainConnection = conneciontSettings["StoreConnection"] ?? conneciontSettings["MainConnection"];
 
 				if( mainConnection == null )
 				{
