@@ -153,8 +153,8 @@ namespace Torvalio.WebAppLib
 			}
 			else
 			{
-				path = string.Empty;
-				query = url;
+				path = url;
+				query = string.Empty;
 			}
 		}
 
