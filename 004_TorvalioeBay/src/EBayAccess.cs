@@ -988,8 +988,7 @@ namespace Torvalio.eBay
                 ApiException ex = verifyItem.ApiException;
                 _eBayErrorTypeList = new List<EBayErrorType>();
 
-                // The catch assumes the SDK stored an ApiException. A failure thrown before the
-                // call is sent would leave it null here.
+                if ( ex != null )
                 foreach ( ErrorType error in ex.Errors)
                 {
                     EBayErrorType errorType = new EBayErrorType();
@@ -1073,9 +1072,9 @@ namespace Torvalio.eBay
                 endItem.EndItem( itemNumber, endType );
             }
 
-            catch 
+            catch (Exception caught)
             {
-                Exception ex = new Exception(endItem.AbstractResponse.Message);
+                Exception ex = endItem.AbstractResponse != null ? new Exception(endItem.AbstractResponse.Message) : caught;
                 SaveLogFile.SaveLog( ex );
                 return false;
             }
@@ -1108,6 +1107,7 @@ namespace Torvalio.eBay
                 ApiException ex = itemCall.ApiException;
                 _eBayErrorTypeList = new List<EBayErrorType>();
 
+                if (ex != null)
                 foreach (ErrorType error in ex.Errors)
                 {
                     EBayErrorType errorType = new EBayErrorType();
