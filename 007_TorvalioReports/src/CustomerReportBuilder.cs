@@ -76,14 +76,14 @@ namespace Torvalio.Reports
         }
 
         /// <summary>
-        /// sortBy must be "&lt;column&gt; &lt;direction&gt;" separated by a single space, because
-        /// orderby[1] is read unconditionally. "RegisterPeriod" sorts by the same date expression
-        /// the query groups on for the given granularity. Any other column sorts by the
+        /// sortBy is "&lt;column&gt;" or "&lt;column&gt; &lt;direction&gt;" separated by a single
+        /// space; a missing direction sorts ascending. "RegisterPeriod" sorts by the same date
+        /// expression the query groups on for the given granularity. Any other column sorts by the
         /// registration count.
         /// </summary>
         private string CreateSortString( string sortBy, string function )
         {
-            string[] orderby = sortBy.Split( ' ' );
+            string[] orderby = ( sortBy + " " ).Split( ' ' );
             if ( orderby [0] == "RegisterPeriod" )
             {
                 if ( function == "year" )
@@ -298,7 +298,7 @@ namespace Torvalio.Reports
             // direction word is taken from sortBy.
             if ( sortBy.Contains( "Average" ) )
             {
-                string[] orderby = sortBy.Split( ' ' );
+                string[] orderby = ( sortBy + " " ).Split( ' ' );
                 orderByUser = "ORDER BY (Total/NumberOfOrder) " + GetSafeSortDirection( orderby [1] );
             }
             else if ( IsSafeSortExpression( sortBy ) )

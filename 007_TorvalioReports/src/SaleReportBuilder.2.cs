@@ -43,10 +43,9 @@ namespace Torvalio.Reports
             // branches would prefix the computed column as a plain OI column.
             if ( sortBy.Contains( "AvgQuantity" ) )
             {
-                string[] sort = sortBy.Split( ' ' );
+                string[] sort = ( sortBy + " " ).Split( ' ' );
                 // AvgQuantity is not a real column, so the sort repeats the division expression;
-                // sort[1] is the direction, and a bare "AvgQuantity" with no direction would throw
-                // IndexOutOfRange here.
+                // sort[1] is the direction, empty for a bare "AvgQuantity".
                 return "Order BY " + DbImplementation.Sql.CreateDivideFucntion( "Quantity", "NumberOfOrder" ) + sort[ 1 ];
             }
             else if ( sortBy.Contains( "Quantity" ) )
@@ -216,12 +215,11 @@ namespace Torvalio.Reports
             if ( !string.IsNullOrEmpty( sortBy ) )
             {
                 // Period holds month-year text, which sorts alphabetically; sorting by SortDate
-                // (year-month) gives chronological order instead. A bare "Period" with no
-                // direction would throw at sort[1].
+                // (year-month) gives chronological order instead, in the direction given, if any.
                 if ( sortBy.Contains( "Period" ) )
                 {
                     string[] sort = sortBy.Split( ' ' );
-                    sortBy = "SortDate " + sort[ 1 ];
+                    sortBy = ( sort.Length > 1 ) ? "SortDate " + sort[ 1 ] : "SortDate";
                 }
                 sortString = CreateSortString( sortBy );
             }
