@@ -20,6 +20,7 @@ namespace Torvalio.Data
         private const string RepositoryName = " BlogCategoryRepository";
         private const string GetLocalesSignature = "GetLocales";
         private const string GetOneSignature = "GetOne";
+        private const string GetOneByUrlNameSignature = "GetOneByUrlName";
         private const string GetBlogCategoryIDFromBlogCategoryNameSignature = "GetBlogCategoryIDFromBlogCategoryName";
         private const string GetBlogCategoryIDFromBlogCategoryURLSignature = "GetBlogCategoryIDFromBlogCategoryURL";
         private const string GetBlogCategoryNameFromBlogCategoryURLSignature = "GetBlogCategoryNameFromBlogCategoryURL";
@@ -239,19 +240,19 @@ namespace Torvalio.Data
         }
 
         /// <summary>
-        /// This lookup shares GetOneSignature with GetOne. It keys on the URL name where GetOne
-        /// keys on the category ID.
+        /// This lookup has its own signature and keys on the URL name where GetOne keys on the
+        /// category ID.
         /// </summary>
         public BlogCategory GetOneByUrlName(Culture culture, string urlName)
         {
             BlogCategory blogcategory = (BlogCategory)_blogCategoryDataCache.GetValue(
-                GetOneSignature, _cacheDependency, culture.CultureID, urlName);
+                GetOneByUrlNameSignature, _cacheDependency, culture.CultureID, urlName);
 
             if (blogcategory == null)
             {
                 blogcategory = _repository.GetOneByUrlName(culture, urlName);
                 _blogCategoryDataCache.SetValue(
-                    GetOneSignature, blogcategory, culture.CultureID, urlName);
+                    GetOneByUrlNameSignature, blogcategory, culture.CultureID, urlName);
             }
 
             return blogcategory;

@@ -30,6 +30,7 @@ namespace Torvalio.Data
         /// same signature and key parts share one entry.
         /// </summary>
         private const string GetOneSignature = "GetOne";
+        private const string GetOneByUrlNameSignature = "GetOneByUrlName";
         private const string GetByParentIDSignature = "GetByParentID";
         private const string GetByParentIDAndRootIDSignature = "GetByParentIDAndRootID";
         private const string GetByRootIDSignature = "GetByRootID";
@@ -365,17 +366,16 @@ namespace Torvalio.Data
         }
 
         /// <summary>
-        /// Uses the GetOne signature. The URL name takes the place of the category ID as the second
-        /// key part.
+        /// Uses its own signature, keyed by culture and URL name.
         /// </summary>
         public Category GetOneByUrlName( Culture culture, string urlName )
         {
-            Category category = (Category)_dataCache.GetValue( GetOneSignature, _cacheDependency, culture.CultureID, urlName );
+            Category category = (Category)_dataCache.GetValue( GetOneByUrlNameSignature, _cacheDependency, culture.CultureID, urlName );
 
             if ( category == null )
             {
                 category = _repository.GetOneByUrlName( culture, urlName );
-                _dataCache.SetValue( GetOneSignature, category, culture.CultureID, urlName );
+                _dataCache.SetValue( GetOneByUrlNameSignature, category, culture.CultureID, urlName );
             }
 
             return category;

@@ -32,6 +32,7 @@ namespace Torvalio.Data
         private ManufacturerRepositoryNoCache _repository = new ManufacturerRepositoryNoCache();
         private const string GetLocalesSignature = "GetLocales";
         private const string GetOneSignature = "GetOne";
+        private const string GetOneByUrlNameSignature = "GetOneByUrlName";
         private const string GetManufacturerIDFromManufacturerNameSignature = "GetManufacturerIDFromManufacturerName";
         private const string GetAllSignature = "GetAll";
         private const string GetTableSchemaSignature = "GetTableSchema";
@@ -203,15 +204,13 @@ namespace Torvalio.Data
 
         public Manufacturer GetOneByUrlName( Culture culture, string urlName )
         {
-            // This reuses GetOneSignature, so a key of culture ID plus URL name shares the key
-            // space with GetOne's culture ID plus manufacturer ID; when a URL name equals some
-            // manufacturer ID, either method can be answered with the entry the other stored.
-            Manufacturer manufacturer = (Manufacturer)_manufacturerDataCache.GetValue( GetOneSignature, _cacheDependency,
+            // Keyed by culture and URL name, under its own signature.
+            Manufacturer manufacturer = (Manufacturer)_manufacturerDataCache.GetValue( GetOneByUrlNameSignature, _cacheDependency,
                 culture.CultureID, urlName );
             if ( manufacturer == null )
             {
                 manufacturer = _repository.GetOneByUrlName( culture, urlName );
-                _manufacturerDataCache.SetValue( GetOneSignature, manufacturer, culture.CultureID, urlName );
+                _manufacturerDataCache.SetValue( GetOneByUrlNameSignature, manufacturer, culture.CultureID, urlName );
             }
             return manufacturer;
 
