@@ -154,7 +154,7 @@ namespace Torvalio.Data
             if (returnTemp == null)
             {
                 returnTemp = new List<GoogleFeedTag>();
-                returnTemp = _repository.GetAllByTagTypeID( sortBy, googleFeedTagTypeID );
+                returnTemp = _repository.GetAllByTagTypeID( googleFeedTagTypeID, sortBy );
                 _dataCache.SetValue( GetAllByTagTypeSignature, returnTemp, sortBy, googleFeedTagTypeID );
             }
             return returnTemp;
