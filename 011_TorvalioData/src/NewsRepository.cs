@@ -124,12 +124,12 @@ namespace Torvalio.Data
         {
             IList<News> list =
                 (IList<News>)_dataCache.GetValue(
-                GetAllSignature, _cacheDependency, sortBy, storeID, isEnabled.ToString() );
+                GetAllSignature, _cacheDependency, culture.CultureID, sortBy, storeID, isEnabled.ToString() );
 
             if (list == null)
             {
                 list = _repository.GetAll( culture, sortBy, storeID, isEnabled );
-                _dataCache.SetValue( GetAllSignature, list, sortBy, storeID, isEnabled.ToString() );
+                _dataCache.SetValue( GetAllSignature, list, culture.CultureID, sortBy, storeID, isEnabled.ToString() );
             }
             return list;
         }

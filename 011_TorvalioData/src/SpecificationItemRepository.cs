@@ -231,12 +231,12 @@ namespace Torvalio.Data
         public IList<SpecificationItem> GetBySpecificationGroupID( Culture culture, string specificationGroupID )
         {
             IList<SpecificationItem> retVal;
-            retVal = (IList<SpecificationItem>) _dataCache.GetValue( GetBySpecificationGroupIDSignature, _cacheDependency, culture, specificationGroupID );
+            retVal = (IList<SpecificationItem>) _dataCache.GetValue( GetBySpecificationGroupIDSignature, _cacheDependency, culture.CultureID, specificationGroupID );
 
             if (retVal == null)
             {
                 retVal = _repository.GetBySpecificationGroupID( culture, specificationGroupID );
-                _dataCache.SetValue( GetBySpecificationGroupIDSignature, retVal, culture, specificationGroupID );
+                _dataCache.SetValue( GetBySpecificationGroupIDSignature, retVal, culture.CultureID, specificationGroupID );
             }
 
             return retVal;
