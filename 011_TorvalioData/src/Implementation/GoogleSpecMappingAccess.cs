@@ -96,35 +96,6 @@ namespace Torvalio.Data.Implementation
         }
 
         /// <summary>
-        /// Counts every mapping row, with no search filter applied. The paged search therefore
-        /// reports the unfiltered total.
-        /// </summary>
-        private int GetGoogleSpecMappingCount( Culture culture )
-        {
-            String sql = @"SELECT COUNT (Value) AS [RowCount] FROM GoogleSpecMapping LEFT JOIN 
-    (SELECT GoogleFeedTagValueID, ValueName FROM GoogleFeedTagValue) AS GoogleFeedTagValue 
-    ON GoogleSpecMapping.GoogleFeedTagValueID = GoogleFeedTagValue.GoogleFeedTagValueID 
-    LEFT JOIN 
-    (SELECT SpecificationItem.SpecificationItemID, SpecificationItem.Name, SpecificationItemLocale.DisplayName, SpecificationGroup.SpecificationGroupName FROM SpecificationItem 
-    LEFT JOIN (SELECT SpecificationItemLocale.SpecificationItemID, SpecificationItemLocale.DisplayName 
-    FROM  SpecificationItemLocale WHERE CultureID = @CultureID) AS SpecificationItemLocale 
-    ON SpecificationItem.SpecificationItemID = SpecificationItemLocale.SpecificationItemID 
-    LEFT JOIN 
-    (SELECT SpecificationGroup.SpecificationGroupID, SpecificationGroup.Name AS SpecificationGroupName 
-    FROM SpecificationGroup 
-    LEFT JOIN SpecificationGroupLocale 
-    ON SpecificationGroup.SpecificationGroupID = SpecificationGroupLocale.SpecificationGroupID) AS SpecificationGroup 
-    ON SpecificationItem.SpecificationGroupID = SpecificationGroup.SpecificationGroupID) AS SpecificationItem ON GoogleSpecMapping.SpecificationItemID = SpecificationItem.SpecificationItemID LEFT JOIN 
-    (SELECT GoogleFeedTagValueID, GoogleFeedTagValue.GoogleFeedTagID, GoogleFeedTag.TagName FROM GoogleFeedTagValue LEFT JOIN GoogleFeedTag ON GoogleFeedTagValue.GoogleFeedTagID = GoogleFeedTag.GoogleFeedTagID) AS GoogleFeedTag ON GoogleSpecMapping.GoogleFeedTagValueID = GoogleFeedTag.GoogleFeedTagValueID ";
-            
-            string result;
-            DbParameter[] dbParams = new DbParameter[1];
-            dbParams[0] = DataAccess.CreateParameterString( culture.CultureID );
-            result = DataAccess.ExecuteScalar( sql, dbParams );
-            return ConvertUtilities.ToInt32( result );
-        }
-
-        /// <summary>
         /// Only letters, digits, underscore, dot, brackets, comma and space may pass into ORDER BY.
         /// Anything else, or an empty value, falls back to ordering by tag value ID.
         /// </summary>
@@ -359,7 +330,9 @@ sqlA +
 
             howManyItems = 0;
 
-            howManyItems = GetGoogleSpecMappingCount( culture );
+            howManyItems = ConvertUtilities.ToInt32( DataAccess.ExecuteScalar(
+                "SELECT COUNT(*) FROM (" + sqlA + ") AS CountResult",
+                DataAccess.ConvertArrayListToDbParameters( alParams ) ) );
 
             
             // The page is already limited in SQL, so rows are read from index 0. For 10 to 19 that
