@@ -602,11 +602,12 @@ namespace Torvalio.Domain.ImportExport
         {
             try
             {
-                // Images are read from disk while the stream is open.
+                // The image is copied, so it does not depend on the stream after it closes.
                 string fullPath = _fileManager.GetFullPath( GetPathWithTilde( imageFilePath ) );
                 using ( FileStream fileReader = new FileStream( fullPath, FileMode.Open, FileAccess.Read ) )
+                using ( Image source = Image.FromStream( fileReader ) )
                 {
-                    return Image.FromStream( fileReader );
+                    return new Bitmap( source );
                 }
             }
             catch
