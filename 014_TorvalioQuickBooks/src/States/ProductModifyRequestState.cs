@@ -61,9 +61,8 @@ namespace Torvalio.QuickBooks.States
 
             request.ItemNonInventoryMod = new ItemNonInventoryMod();
             request.ItemNonInventoryMod.ListID = product.QBListID;
-            // QuickBooks rejects a change without the item's current EditSequence. A product whose
-            // ListID is missing from the session list throws KeyNotFoundException and stops the
-            // batch.
+            // QuickBooks rejects a change without the item's current EditSequence;
+            // CreateProductModify leaves out products without one.
             request.ItemNonInventoryMod.EditSequence = editSequenceList[ product.QBListID ];
             request.ItemNonInventoryMod.Name = productNameModify;
 
@@ -115,10 +114,20 @@ namespace Torvalio.QuickBooks.States
             Dictionary<string, string> editSequenceList = QBWCSession.GetEditSequenceList();
 
             foreach ( Product product in productList ) {
-
+                // A product with no edit sequence from the query step is left out of the batch.
+                if ( !editSequenceList.ContainsKey( product.QBListID ) )
+                    continue;
                 requestContent[i] = CreateOneRequest( product, editSequenceList );
                 i++;
             }
+
+            if ( i == 0 ) {
+                xmlReady = false;
+                MoveAddRqState();
+                return string.Empty;
+            }
+
+            Array.Resize( ref requestContent, i );
 
             ( (QBXMLMsgsRq) qbxml.Items[ 0 ] ).Items = requestContent;
             xmlReady = true;
