@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Torvalio.Domain.Products;
 using Torvalio.Domain;
 using Torvalio.QuickBooks.Qbxml70;
@@ -71,7 +72,7 @@ namespace Torvalio.QuickBooks.States
             // spaces.
             salesOrPurchase.Desc = QBUtilities.LimitLength( "ProductID: " + product.ProductID + " " +
                                                     product.ShortDescription, 4095 );
-            salesOrPurchase.Item = ConvertUtilities.ToString( product.GetProductPrice( getStoreID() ).Price );
+            salesOrPurchase.Item = product.GetProductPrice( getStoreID() ).Price.ToString( CultureInfo.InvariantCulture );
             salesOrPurchase.ItemElementName = ItemChoiceType2.Price;
 
             AccountRef accountRef = new AccountRef();
