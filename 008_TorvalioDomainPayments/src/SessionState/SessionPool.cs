@@ -5,8 +5,8 @@ using System.Collections;
 namespace Torvalio.Domain.Payments.SessionState
 {
     /// <summary>
-    /// A process-wide static pool with no locking. Expired sessions are swept at most once every
-    /// 300 seconds, and only when GetSession is called.
+    /// A process-wide static pool guarded by one lock. Expired sessions are swept at most once
+    /// every 300 seconds, and only when GetSession is called.
     /// </summary>
     public class SessionPool
     {
@@ -14,6 +14,7 @@ namespace Torvalio.Domain.Payments.SessionState
         public const int DefaultIdleTimeoutSeconds = 1800;
 
         static Dictionary<string, Session> _sessions = new Dictionary<string, Session>();
+        static readonly object _syncRoot = new object();
         static int _idleTimeoutSeconds = DefaultIdleTimeoutSeconds;
         static DateTime _lastVerifyExpiredSessionTime;
 
@@ -83,7 +84,10 @@ namespace Torvalio.Domain.Payments.SessionState
         public static string CreateSession()
         {
             Session newSession = new Session();
-            _sessions.Add( newSession.Ticket, newSession );
+            lock (_syncRoot)
+            {
+                _sessions.Add( newSession.Ticket, newSession );
+            }
             return newSession.Ticket;
         }
 
@@ -93,14 +97,17 @@ namespace Torvalio.Domain.Payments.SessionState
         /// </summary>
         public static Session GetSession( string ticket )
         {
-            ClearExpiredSession();
-            string key = ticket.ToLower();
-            if (!_sessions.ContainsKey( key ))
-                return null;
+            lock (_syncRoot)
+            {
+                ClearExpiredSession();
+                string key = ticket.ToLower();
+                if (!_sessions.ContainsKey( key ))
+                    return null;
 
-            Session result = _sessions[key];
-            result.RenewTimeout();
-            return result;
+                Session result = _sessions[key];
+                result.RenewTimeout();
+                return result;
+            }
         }
     }
 }
