@@ -293,7 +293,7 @@ namespace Torvalio.WebUI
 
                 orderItemList = DataAccessContext.OrderItemRepository.GetByOrderID( order.OrderID );
 
-                for ( i = 0; i < orderItemList.Count; i++ )
+                for ( i = 0; words.Length > 3 && i < orderItemList.Count; i++ )
                 {
                     variables.Append( words[1] );
                     variables.Append( i + 1 );
