@@ -40,5 +40,10 @@ namespace Torvalio.WebServices.Security
             TimeSpan span = DateTime.Now.Subtract( _lastAccessTime );
             return span.CompareTo( new TimeSpan( 0, 0, idleTimeoutSeconds ) ) >= 0;
         }
+
+        public void RenewTimeout()
+        {
+            _lastAccessTime = DateTime.Now;
+        }
     }
 }

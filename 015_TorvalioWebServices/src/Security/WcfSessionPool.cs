@@ -107,6 +107,7 @@ namespace Torvalio.WebServices.Security
                 if ( !_sessions.ContainsKey( key ) )
                     return null;
 
+                _sessions[key].RenewTimeout();
                 return _sessions[key];
             }
         }
