@@ -154,6 +154,8 @@ namespace Torvalio.Data
         private string GetAllWordsSearch( string searchTerm, string[] searchFieldList, ArrayList parameters )
         {
             string[] searchTerms = StringUtilities.SplitString( searchTerm, ' ' );
+            if (searchTerms.Length == 0)
+                return "";
 
             string condition = " AND (";
 
