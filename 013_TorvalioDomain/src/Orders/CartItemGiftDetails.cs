@@ -62,7 +62,9 @@ namespace Torvalio.Domain.Orders
 
         public override bool Equals( object obj )
         {
-            CartItemGiftDetails cartItem = ( CartItemGiftDetails )obj;
+            CartItemGiftDetails cartItem = obj as CartItemGiftDetails;
+            if ( cartItem == null )
+                return false;
             // Two details are equal when all four fields match.
             return Recipient == cartItem.Recipient && PersonalNote == cartItem.PersonalNote
                 && NeedPhysical == cartItem.NeedPhysical && GiftValue == cartItem.GiftValue;
