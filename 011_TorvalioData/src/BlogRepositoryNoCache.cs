@@ -65,11 +65,11 @@ namespace Torvalio.Data
         {
             if ( sortBy == null || sortBy.Trim() == "" || !IsValidSortText( sortBy ) )
                 return "";
-            else if ( sortBy.ToLower() == "blogid" )
+            else if ( sortBy.Trim().ToLower().StartsWith( "blogid" ) )
             {
-                // Only the exact text "blogid" (any case) is qualified, since a bare BlogID is
-                // ambiguous once BlogStore is joined. "blogid desc" is passed through unqualified.
-                return "ORDER BY Blog." + sortBy + " ";
+                // "blogid" (any case), with or without a direction, is qualified, since a bare
+                // BlogID is ambiguous once BlogStore is joined.
+                return "ORDER BY Blog." + sortBy.Trim() + " ";
             }
             else
                 return "ORDER BY " + sortBy + " ";
