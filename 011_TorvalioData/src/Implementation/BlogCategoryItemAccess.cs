@@ -129,9 +129,8 @@ namespace Torvalio.Data.Implementation
         /// </summary>
         private string CreateSortByText( string sortBy )
         {
-            // A blank sortBy gives a single space, so the query keeps its default order; a null
-            // sortBy throws on Trim.
-            if( string.IsNullOrEmpty( sortBy.Trim() ) ) return " "; // Just In Case
+            // A null or blank sortBy gives a single space, so the query keeps its default order.
+            if( string.IsNullOrEmpty( sortBy ) || string.IsNullOrEmpty( sortBy.Trim() ) ) return " "; // Just In Case
 
             if( !Regex.IsMatch( sortBy, @"^[\w\s\.,\[\]]+$" ) ) return " ";
 
