@@ -630,10 +630,14 @@ namespace Torvalio.Data
         {
             DataTable dt;
 
+            string sortByText = CreateSortByText( sortBy );
+            if ( sortByText == "" )
+                sortByText = "ORDER BY " + _tableName + "ID ";
+
             // ROW_NUMBER numbers the rows in the requested sort order, and the outer query keeps a
             // zero-based page. startIndex 0 and endIndex 9 select rownum 1 to 10, both ends
-            // included. When sortBy is empty, the OVER clause would have no ORDER BY.
-            String innerCommandText = "SELECT ROW_NUMBER() over ( "+ CreateSortByText(sortBy) + ") as rownum, * FROM "+
+            // included. When sortBy is empty, the rows are numbered by the ID column.
+            String innerCommandText = "SELECT ROW_NUMBER() over ( "+ sortByText + ") as rownum, * FROM "+
                                         "( SELECT DISTINCT C.*, CultureID, Name, Description, ImageAlt, ImageTitle, MetaKeyword, MetaDescription, UrlName FROM "+_tableName+" C INNER JOIN " +_tableName + "Locale L " +
                                         "ON C." + _tableName + "ID = L." + _tableName + "ID WHERE Parent" + _tableName + "ID = " +
                                         "( SELECT " + _tableName + "ID FROM " + _tableName + "Locale WHERE UrlName = @ParentName) AND CultureID = @CultureID " +
@@ -1386,7 +1390,7 @@ namespace Torvalio.Data
 
             String innerCommandText;
             int i;
-            innerCommandText = "SELECT ROW_NUMBER() over ( " + CreateSortByTextGetByCategoryDepartment( sortBy ) + ") as rownum, C.ProductID, Name, ShortDescription," +
+            innerCommandText = "SELECT ROW_NUMBER() over ( " + CreateSortByTextGetByCategoryDepartment( ( sortBy == null || sortBy.Trim() == "" ) ? "Product.ProductID" : sortBy ) + ") as rownum, C.ProductID, Name, ShortDescription," +
                 "    LongDescription, UrlName, C.Sku, " +
                 "        C.Model, C.ImageSecondary, SumStock, C.Weight, C.FixedShippingCost, C.FreeShippingCost, " +
                 "        C.ShippingCost, C.Manufacturer, " +
@@ -1502,7 +1506,7 @@ namespace Torvalio.Data
             int i;
 
 
-            innerCommandText = "SELECT ROW_NUMBER() over ( " + CreateSortByTextGetByCategoryDepartment( sortBy ) +
+            innerCommandText = "SELECT ROW_NUMBER() over ( " + CreateSortByTextGetByCategoryDepartment( ( sortBy == null || sortBy.Trim() == "" ) ? "Product.ProductID" : sortBy ) +
                 ") as rownum, C.ProductID, Name, ShortDescription," +
                 "    LongDescription, UrlName, C.Sku, " +
                 "        C.Model, C.ImageSecondary, SumStock, C.Weight, C.FixedShippingCost, C.FreeShippingCost, " +
@@ -1598,7 +1602,7 @@ namespace Torvalio.Data
             String cmdText;
 
 
-            innerCommandText = "SELECT DISTINCT ROW_NUMBER() over ( " + CreateSortByTextGetByCategoryDepartment( sortBy ) +
+            innerCommandText = "SELECT DISTINCT ROW_NUMBER() over ( " + CreateSortByTextGetByCategoryDepartment( ( sortBy == null || sortBy.Trim() == "" ) ? "Product.ProductID" : sortBy ) +
                 ") as rownum,Product.ProductID, Name, ShortDescription, LongDescription, UrlName, Sku, FreeShippingCost," +
                 "    Model, ImageSecondary, SumStock, Weight, FixedShippingCost," +
                 "    ShippingCost, Manufacturer, Keywords,PP.Price," +
@@ -1661,7 +1665,7 @@ namespace Torvalio.Data
             String cmdText;
 
 
-            innerCommandText = "SELECT DISTINCT ROW_NUMBER() over ( " + CreateSortByTextGetByCategoryDepartment( sortBy ) +
+            innerCommandText = "SELECT DISTINCT ROW_NUMBER() over ( " + CreateSortByTextGetByCategoryDepartment( ( sortBy == null || sortBy.Trim() == "" ) ? "Product.ProductID" : sortBy ) +
                 ") as rownum,Product.ProductID, Name, ShortDescription, LongDescription, UrlName, Sku, FreeShippingCost," +
                 "    Model, ImageSecondary, SumStock, Weight, FixedShippingCost," +
                 "    ShippingCost, Manufacturer, Keywords,PP.Price," +

@@ -401,9 +401,13 @@ namespace Torvalio.Data
         private int GetAllCount( Culture culture,
             String sortBy, BoolFilter isEnabled )
         {
+            string sortByText = CreateSortByText( sortBy );
+            if (sortByText == "")
+                sortByText = "ORDER BY Manufacturer.ManufacturerID ";
+
             string query1 =
                 "SELECT ROW_NUMBER() over (" +
-                CreateSortByText( sortBy ) +
+                sortByText +
                 ") as rownum, * FROM ( " +
                 "SELECT " +
                 "Manufacturer.ManufacturerID, Name, ShortDescription, LongDescription, ImageFile, UrlName, IsEnabled, IsShowNewArrival " +
@@ -434,9 +438,13 @@ namespace Torvalio.Data
             int startIndex, int endIndex,
             out int howManyItems )
         {
+            string sortByText = CreateSortByText( sortBy );
+            if (sortByText == "")
+                sortByText = "ORDER BY Manufacturer.ManufacturerID ";
+
             string query1 =
                 "SELECT ROW_NUMBER() over (" +
-                CreateSortByText( sortBy ) +
+                sortByText +
                 ") as rownum, * FROM ( " +
                 "SELECT " +
                 "Manufacturer.ManufacturerID, Name, ShortDescription, LongDescription, ImageFile, UrlName, IsEnabled, IsShowNewArrival " +

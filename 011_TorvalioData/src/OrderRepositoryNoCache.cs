@@ -513,8 +513,12 @@ namespace Torvalio.Data
                 parameterList.Add( parameter );
             }
 
+            string sortByText = CreateSortByText( sortBy );
+            if (sortByText == "")
+                sortByText = "ORDER BY OrderID";
+
             string query =
-                    "SELECT ROW_NUMBER() over ( " +  CreateSortByText( sortBy ) + ") as rownum,  * FROM " +
+                    "SELECT ROW_NUMBER() over ( " +  sortByText + ") as rownum,  * FROM " +
                     "(SELECT *, " + CreateTotalSql() +
                     "FROM Orders " + filterCommand +
                     CreateStoreFilter( storeID, parameterList ) +

@@ -554,7 +554,7 @@ namespace Torvalio.Data
             // can cut a page out of them.
             string sql =
                 @"SELECT DISTINCT  ROW_NUMBER() over (" +
-                CreateSortByText( sortBy ) + ") as rownum, * FROM ( " +
+                CreateSortByText( ( sortBy == null || sortBy.Trim() == "" ) ? "Product.ProductID" : sortBy ) + ") as rownum, * FROM ( " +
                 @"SELECT DISTINCT  Product.ProductID, Name, ShortDescription, LongDescription, UrlName, Sku, Manufacturer, 
                 Model, ImageSecondary, SumStock, Weight, FixedShippingCost, ShippingCost,  PP.WholesalePrice, PP.Price, PP.RetailPrice,
                 Keywords, Other1, Other2, Other3, Other4, Other5, 
