@@ -566,14 +566,18 @@ namespace Torvalio.Data
 
             cmdParameters.Add( DataAccess.CreateParameterString( specificationGroupID ) );
 
-            // ROW_NUMBER numbers rows from 1 in the order given by CreateSortByText, and the outer
+            string sortByText = this.CreateSortByText( sortBy );
+            if( sortByText == "" )
+                sortByText = "ORDER BY SpecificationItem.SpecificationItemID ";
+
+            // ROW_NUMBER numbers rows from 1 in the order given by sortByText, and the outer
             // query picks the page by that number. The text from the helper is followed directly
             // by "AND SpecificationGroupID", so the group filter is always added to whatever the
             // search filter produced.
             string commandInner =
                 "SELECT ROW_NUMBER() over ( " +
-                this.CreateSortByText( sortBy ) +
-                ") as rownum,  * FROM (SELECT SpecificationItem.SpecificationItemID, SpecificationGroupID, Name, Type, UseInFacetedSearch FROM SpecificationItem LEFT JOIN " +
+                sortByText +
+                ") as rownum, COUNT(*) over () as TotalCount, * FROM (SELECT SpecificationItem.SpecificationItemID, SpecificationGroupID, Name, Type, UseInFacetedSearch FROM SpecificationItem LEFT JOIN " +
                 "(SELECT * FROM SpecificationItemLocale WHERE CultureID = @CultureID) AS L " +
                 "ON SpecificationItem.SpecificationItemID = L.SpecificationItemID " +
                 where +
@@ -591,9 +595,9 @@ namespace Torvalio.Data
 
             DataTable table = DataAccess.ExecuteSelect( SQL, DataAccess.ConvertArrayListToDbParameters( cmdParameters ) );
 
-            // This is the number of rows in the returned page, not the total number of matches
-            // across all pages.
-            howManyItems = table.Rows.Count;
+            // This is the total number of matches across all pages, not only the rows in the
+            // returned page.
+            howManyItems = table.Rows.Count > 0 ? Convert.ToInt32( table.Rows[0]["TotalCount"] ) : 0;
 
             // The table already holds only the page, so it is read from row 0. The count endIndex
             // - startIndex + 1 covers the whole page, and ConvertTableToList stops early if fewer

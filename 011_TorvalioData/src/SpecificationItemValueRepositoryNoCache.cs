@@ -117,8 +117,8 @@ namespace Torvalio.Data
         }
 
         /// <summary>
-        /// Returns either an empty string or an ORDER BY clause with a trailing space. The result
-        /// is placed inside ROW_NUMBER() OVER ( ).
+        /// Returns either an empty string or an ORDER BY clause with a trailing space. The result,
+        /// or a fallback when it is empty, is placed inside ROW_NUMBER() OVER ( ).
         /// </summary>
         private string CreateSortByText( string sortBy )
         {
@@ -585,10 +585,14 @@ namespace Torvalio.Data
             paramsArrayList.Add(
                 DataAccess.CreateParameterString( specificationItemID) );
 
+            string sortByText = CreateSortByText(sortBy);
+            if (sortByText == "")
+                sortByText = "ORDER BY SpecificationItemValue.SpecificationItemValueID ";
+
             // ROW_NUMBER numbers the filtered rows in the chosen sort order, so one page can be
             // cut out by row number.
             string innerQuery =
-                "SELECT ROW_NUMBER() over ( " + CreateSortByText(sortBy) + ") as rownum, " +
+                "SELECT ROW_NUMBER() over ( " + sortByText + ") as rownum, COUNT(*) over () as TotalCount, " +
                 " * FROM (" +
                 "SELECT " + AllSpecificationItemValueFields + 
                 "FROM SpecificationItemValue " +
@@ -605,8 +609,8 @@ namespace Torvalio.Data
                     ";";
 
             DataTable dataTable = DataAccess.ExecuteSelect( query, DataAccess.ConvertArrayListToDbParameters(paramsArrayList) );
-            // This is the number of rows in the returned page, not the total number of matches.
-            howManyItems = dataTable.Rows.Count;
+            // This is the total number of matches, not only the rows in the returned page.
+            howManyItems = dataTable.Rows.Count > 0 ? Convert.ToInt32( dataTable.Rows[0]["TotalCount"] ) : 0;
 
             return ConvertTableToList( culture, dataTable, 0, endIndex - startIndex );
         }

@@ -334,10 +334,14 @@ namespace Torvalio.Data.Implementation
             // filter in the SQL text.
             parList.Add( DataAccess.CreateParameterString( customerID) );
 						
+            string sortByText = CreateSortByText( sortBy );
+            if ( sortByText == "" )
+                sortByText = "ORDER BY ShippingAddressID";
+
             // ROW_NUMBER numbers the filtered rows by the requested sort, and the outer query
             // keeps one page of them.
             string query1 =
-				@" SELECT ROW_NUMBER() over ( " + this.CreateSortByText(sortBy) + @") as rownum,  * FROM (SELECT  ShippingAddressID, CustomerID, AliasName, ShippingFirstName, ShippingLastName, ShippingCompany, ShippingAddress1, ShippingAddress2, ShippingCity, ShippingState, ShippingZip, ShippingCountry, ShippingPhone, ShippingFax, ShippingResidential, IsSameAsBillingAddress FROM ShippingAddress " + where + @"  AND CustomerID = @CustomerID )AS ShippingAddress";
+				@" SELECT ROW_NUMBER() over ( " + sortByText + @") as rownum, COUNT(*) over () as TotalCount,  * FROM (SELECT  ShippingAddressID, CustomerID, AliasName, ShippingFirstName, ShippingLastName, ShippingCompany, ShippingAddress1, ShippingAddress2, ShippingCity, ShippingState, ShippingZip, ShippingCountry, ShippingPhone, ShippingFax, ShippingResidential, IsSameAsBillingAddress FROM ShippingAddress " + where + @"  AND CustomerID = @CustomerID )AS ShippingAddress";
 
             // The zero-based indexes become one-based row numbers, both ends inclusive: startIndex
             // 0 and endIndex 9 give rows 1 to 10.
@@ -345,8 +349,8 @@ namespace Torvalio.Data.Implementation
 
             DataTable dataTable = DataAccess.ExecuteSelect(query, DataAccess.ConvertArrayListToDbParameters(parList));
 
-            // howManyItems counts only the rows on this page, not every match.
-            howManyItems = dataTable.Rows.Count;                       
+            // howManyItems counts every match, not only the rows on this page.
+            howManyItems = dataTable.Rows.Count > 0 ? Convert.ToInt32( dataTable.Rows[0]["TotalCount"] ) : 0;
 
             return ConvertTableToList( dataTable );
         }
