@@ -37,7 +37,7 @@ namespace Torvalio.Data
         /// </summary>
         private string CreateSortByText( string sortBy )
         {
-            if (sortBy == null || sortBy.Trim() == "" || !Regex.IsMatch( sortBy, @"^[\w\s\.,\[\]]+$" ))
+            if (sortBy == null || sortBy.Trim() == "" || !Regex.IsMatch( sortBy, @"^\s*[\w\.\[\]]+(\s+(ASC|DESC))?\s*(,\s*[\w\.\[\]]+(\s+(ASC|DESC))?\s*)*$", RegexOptions.IgnoreCase ))
                 return "";
             else if (sortBy.ToLower().StartsWith( "bannerid" ))
                 return "ORDER BY Banner." + sortBy;

@@ -138,7 +138,7 @@ namespace Torvalio.Data
         private string CreateSortByText( string sortBy )
         {
             string blogCategoryID = "blogcategoryid";
-            if (( sortBy == null ) || ( sortBy.Trim() == "" ) || !Regex.IsMatch( sortBy, @"^[A-Za-z0-9_\.\s,]+$" ))
+            if (( sortBy == null ) || ( sortBy.Trim() == "" ) || !Regex.IsMatch( sortBy, @"^\s*[A-Za-z0-9_\.]+(\s+(ASC|DESC))?\s*(,\s*[A-Za-z0-9_\.]+(\s+(ASC|DESC))?\s*)*$", RegexOptions.IgnoreCase ))
                 return "";
             else
                 if ( sortBy.Trim().ToLower().StartsWith( blogCategoryID ) )

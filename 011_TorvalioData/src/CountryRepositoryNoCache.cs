@@ -29,7 +29,7 @@ namespace Torvalio.Data
         /// a sort clause such as "SortOrder, CommonName DESC" passes but one with quotes,
         /// semicolons or dashes does not.
         /// </summary>
-        private static readonly Regex sortByPattern = new Regex( @"^[A-Za-z0-9_\[\]\.,\s]+$" );
+        private static readonly Regex sortByPattern = new Regex( @"^\s*[A-Za-z0-9_\[\]\.]+(\s+(ASC|DESC))?\s*(,\s*[A-Za-z0-9_\[\]\.]+(\s+(ASC|DESC))?\s*)*$", RegexOptions.IgnoreCase );
 
         /// <summary>
         /// Returns an empty string for null, blank or non-matching input, so the query then runs

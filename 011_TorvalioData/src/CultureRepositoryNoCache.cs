@@ -113,7 +113,7 @@ namespace Torvalio.Data
             else
                 if ( sortBy.Trim().ToLower() == "cultureid" )
                     return "ORDER BY CultureID ";
-                else if ( !Regex.IsMatch( sortBy, @"^[A-Za-z0-9_\[\]\.\s,]+$" ) )
+                else if ( !Regex.IsMatch( sortBy, @"^\s*[A-Za-z0-9_\[\]\.]+(\s+(ASC|DESC))?\s*(,\s*[A-Za-z0-9_\[\]\.]+(\s+(ASC|DESC))?\s*)*$", RegexOptions.IgnoreCase ) )
                     return "";
                 else
                     return "ORDER BY " + sortBy + " ";

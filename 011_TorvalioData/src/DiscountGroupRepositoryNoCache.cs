@@ -31,7 +31,7 @@ namespace Torvalio.Data
         {
             if ( sortBy == null || sortBy.Trim() == String.Empty )
                 return String.Empty;
-            else if ( !Regex.IsMatch( sortBy, @"^[\w\.\[\]\s,]+$" ) )
+            else if ( !Regex.IsMatch( sortBy, @"^\s*[\w\.\[\]]+(\s+(ASC|DESC))?\s*(,\s*[\w\.\[\]]+(\s+(ASC|DESC))?\s*)*$", RegexOptions.IgnoreCase ) )
                 return String.Empty;
             else
                 return "ORDER BY " + sortBy + " ";

@@ -110,7 +110,7 @@ namespace Torvalio.Data
         {
             // Only word characters, dots, whitespace, commas and square brackets pass. Quotes,
             // semicolons and dashes are refused, because the text is pasted into the SQL.
-            return Regex.IsMatch( sortBy, @"^[\w\.\s,\[\]]+$" );
+            return Regex.IsMatch( sortBy, @"^\s*[\w\.\[\]]+(\s+(ASC|DESC))?\s*(,\s*[\w\.\[\]]+(\s+(ASC|DESC))?\s*)*$", RegexOptions.IgnoreCase );
         }
 
         private string CreateSortByText( string sortBy )

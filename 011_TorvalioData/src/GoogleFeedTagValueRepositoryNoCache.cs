@@ -85,7 +85,7 @@ namespace Torvalio.Data
         {
             // The allowed characters are word characters, dots, whitespace, commas and brackets,
             // because the sort text goes straight into SQL.
-            return Regex.IsMatch( sortBy, @"^[\w\.\s,\[\]]+$" );
+            return Regex.IsMatch( sortBy, @"^\s*[\w\.\[\]]+(\s+(ASC|DESC))?\s*(,\s*[\w\.\[\]]+(\s+(ASC|DESC))?\s*)*$", RegexOptions.IgnoreCase );
         }
 
         private string CreateSortByText( string sortBy )

@@ -196,7 +196,7 @@ namespace Torvalio.Data
         {
             if (sortBy == null || sortBy.Trim() == "")
                 return "";
-            else if (!Regex.IsMatch( sortBy, @"^[\w\.\s,\[\]]+$" ))
+            else if (!Regex.IsMatch( sortBy, @"^\s*[\w\.\[\]]+(\s+(ASC|DESC))?\s*(,\s*[\w\.\[\]]+(\s+(ASC|DESC))?\s*)*$", RegexOptions.IgnoreCase ))
                 return "";
             else if (sortBy.Trim().ToLower().StartsWith( "optiongroupid" ))
                 return "ORDER BY OptionGroup." + sortBy.Trim() + " ";

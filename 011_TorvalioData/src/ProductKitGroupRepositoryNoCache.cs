@@ -200,7 +200,7 @@ namespace Torvalio.Data
             // results come back unsorted rather than failing.
             if ( sortBy == null || sortBy.Trim() == "" )
                 return "";
-            else if ( !Regex.IsMatch( sortBy, @"^[\w\.\[\], ]+$" ) )
+            else if ( !Regex.IsMatch( sortBy, @"^\s*[\w\.\[\]]+(\s+(ASC|DESC))?\s*(,\s*[\w\.\[\]]+(\s+(ASC|DESC))?\s*)*$", RegexOptions.IgnoreCase ) )
                 return "";
             else if ( sortBy.Trim().ToLower().StartsWith ( "productkitgroupid" ) )
                 return "ORDER BY ProductKitGroup." + sortBy.Trim() + " ";

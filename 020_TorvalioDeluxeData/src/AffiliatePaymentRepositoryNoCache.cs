@@ -44,7 +44,7 @@ namespace Torvalio.Deluxe.Data
         {
             if ( sortBy == null || sortBy.Trim() == "" )
                 return "";
-            else if ( !Regex.IsMatch( sortBy, @"^[A-Za-z0-9_\[\]\.\s,]+$" ) )
+            else if ( !Regex.IsMatch( sortBy, @"^\s*[A-Za-z0-9_\[\]\.]+(\s+(ASC|DESC))?\s*(,\s*[A-Za-z0-9_\[\]\.]+(\s+(ASC|DESC))?\s*)*$", RegexOptions.IgnoreCase ) )
                 return "";
             else
                 return "ORDER BY " + sortBy + " ";

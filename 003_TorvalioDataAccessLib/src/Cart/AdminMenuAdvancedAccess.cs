@@ -106,7 +106,7 @@ namespace Torvalio.DataAccessLib.Cart
         {
             // Only letters, digits, underscores, dots, whitespace, commas and square brackets
             // pass; anything else drops the ORDER BY entirely.
-            if ( sortBy == null || sortBy.Trim() == "" || !Regex.IsMatch( sortBy, @"^[\w\.\s,\[\]]+$" ) )
+            if ( sortBy == null || sortBy.Trim() == "" || !Regex.IsMatch( sortBy, @"^\s*[\w\.\[\]]+(\s+(ASC|DESC))?\s*(,\s*[\w\.\[\]]+(\s+(ASC|DESC))?\s*)*$", RegexOptions.IgnoreCase ) )
                 return "";
             else
             {

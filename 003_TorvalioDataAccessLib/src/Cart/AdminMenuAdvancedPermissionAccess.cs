@@ -17,7 +17,7 @@ namespace Torvalio.DataAccessLib.Cart
         {
             // Same whitelist as the other access classes; a rejected sort text just leaves the
             // result unsorted.
-            if ( sortBy == null || sortBy.Trim() == "" || !Regex.IsMatch( sortBy, @"^[\w\.\s,\[\]]+$" ) )
+            if ( sortBy == null || sortBy.Trim() == "" || !Regex.IsMatch( sortBy, @"^\s*[\w\.\[\]]+(\s+(ASC|DESC))?\s*(,\s*[\w\.\[\]]+(\s+(ASC|DESC))?\s*)*$", RegexOptions.IgnoreCase ) )
                 return "";
             else
             {

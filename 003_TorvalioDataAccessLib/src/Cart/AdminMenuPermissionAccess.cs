@@ -15,7 +15,7 @@ namespace Torvalio.DataAccessLib.Cart
 
         private static string CreateSortByText( string sortBy )
         {
-            if ( sortBy == null || sortBy.Trim() == "" || !Regex.IsMatch( sortBy, @"^[\w\.\s,\[\]]+$" ) )
+            if ( sortBy == null || sortBy.Trim() == "" || !Regex.IsMatch( sortBy, @"^\s*[\w\.\[\]]+(\s+(ASC|DESC))?\s*(,\s*[\w\.\[\]]+(\s+(ASC|DESC))?\s*)*$", RegexOptions.IgnoreCase ) )
                 return "";
             else
             {

@@ -320,7 +320,7 @@ namespace Torvalio.DataAccessLib.Cart
         {
             if ( null == sortBy || ( sortBy.Trim() == "" ) )
                 return "";
-            else if ( !Regex.IsMatch( sortBy, @"^[\w\.\[\]\s,]+$" ) )
+            else if ( !Regex.IsMatch( sortBy, @"^\s*[\w\.\[\]]+(\s+(ASC|DESC))?\s*(,\s*[\w\.\[\]]+(\s+(ASC|DESC))?\s*)*$", RegexOptions.IgnoreCase ) )
                 return "";
             else
                 if ( sortBy.Trim().ToLower().StartsWith( "reviewid" ) )

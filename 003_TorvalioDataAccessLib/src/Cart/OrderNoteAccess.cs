@@ -17,7 +17,7 @@ namespace Torvalio.DataAccessLib.Cart
         {
             if ( null == sortBy || ( sortBy.Trim() == "" ) )
                 return "";
-            else if ( !Regex.IsMatch( sortBy, @"^[\w\.\[\]\s,]+$" ) )
+            else if ( !Regex.IsMatch( sortBy, @"^\s*[\w\.\[\]]+(\s+(ASC|DESC))?\s*(,\s*[\w\.\[\]]+(\s+(ASC|DESC))?\s*)*$", RegexOptions.IgnoreCase ) )
                 return "";
             else
                 return "ORDER BY " + sortBy;

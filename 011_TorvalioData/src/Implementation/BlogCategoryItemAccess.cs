@@ -132,7 +132,7 @@ namespace Torvalio.Data.Implementation
             // A null or blank sortBy gives a single space, so the query keeps its default order.
             if( string.IsNullOrEmpty( sortBy ) || string.IsNullOrEmpty( sortBy.Trim() ) ) return " "; // Just In Case
 
-            if( !Regex.IsMatch( sortBy, @"^[\w\s\.,\[\]]+$" ) ) return " ";
+            if( !Regex.IsMatch( sortBy, @"^\s*[\w\.\[\]]+(\s+(ASC|DESC))?\s*(,\s*[\w\.\[\]]+(\s+(ASC|DESC))?\s*)*$", RegexOptions.IgnoreCase ) ) return " ";
 
             return " ORDER BY " + sortBy;
         }

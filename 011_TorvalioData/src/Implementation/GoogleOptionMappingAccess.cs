@@ -87,7 +87,7 @@ namespace Torvalio.Data.Implementation
             // Only word characters, dots, brackets, spaces and commas are accepted, because the
             // text is spliced into ORDER BY. Anything else, or an empty value, falls back to
             // sorting by GoogleFeedTagID.
-            if ( String.IsNullOrEmpty( sortBy ) || !Regex.IsMatch( sortBy, @"^[\w\.\[\] ,]+$" ) )
+            if ( String.IsNullOrEmpty( sortBy ) || !Regex.IsMatch( sortBy, @"^\s*[\w\.\[\]]+(\s+(ASC|DESC))?\s*(,\s*[\w\.\[\]]+(\s+(ASC|DESC))?\s*)*$", RegexOptions.IgnoreCase ) )
                 return " ORDER BY GoogleOptionMapping.GoogleFeedTagID ";
             else if ( sortBy.Trim().ToLower().StartsWith( "GoogleFeedTagID" ) )
                 return " ORDER BY GoogleOptionMapping." + sortBy.Trim() + " ";

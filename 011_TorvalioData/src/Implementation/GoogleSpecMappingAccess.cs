@@ -104,7 +104,7 @@ namespace Torvalio.Data.Implementation
             if( String.IsNullOrEmpty( sortBy ) )
                 return " ORDER BY GoogleSpecMapping.GoogleFeedTagValueID ";
 
-            else if( !Regex.IsMatch( sortBy, @"^[\w\.\[\], ]+$" ) )
+            else if( !Regex.IsMatch( sortBy, @"^\s*[\w\.\[\]]+(\s+(ASC|DESC))?\s*(,\s*[\w\.\[\]]+(\s+(ASC|DESC))?\s*)*$", RegexOptions.IgnoreCase ) )
                 return " ORDER BY GoogleSpecMapping.GoogleFeedTagValueID ";
 
             else if( sortBy.Trim().ToLower().StartsWith( "GoogleFeedTagValueID" ) )

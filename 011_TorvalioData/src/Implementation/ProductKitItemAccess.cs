@@ -67,7 +67,7 @@ namespace Torvalio.Data.Implementation
         {
             if ( sortBy == null || sortBy.Trim( ) == "" )
                 return "";
-            else if ( !Regex.IsMatch( sortBy, @"^[A-Za-z0-9_., ]+$" ) )
+            else if ( !Regex.IsMatch( sortBy, @"^\s*[A-Za-z0-9_.]+(\s+(ASC|DESC))?\s*(,\s*[A-Za-z0-9_.]+(\s+(ASC|DESC))?\s*)*$", RegexOptions.IgnoreCase ) )
                 return "";
             else if ( sortBy.ToLower( ) == "productid" )
                 return " ORDER BY ProductKitItem." + sortBy;
