@@ -75,7 +75,15 @@ namespace Torvalio.Tests
             Assert.Equal( id + "X", PageAccess.GetIDByPath( "/renamed.aspx" ) );
             Assert.Null( PageAccess.GetPathByID( id ) );
 
-            PageAccess.Delete( id + "X" );
+            // A new ID on the page's own path is no clash; another page's path is.
+            PageAccess.Update( id + "X", id + "Y", "/renamed.aspx" );
+            Assert.Equal( id + "Y", PageAccess.GetIDByPath( "/renamed.aspx" ) );
+            PageAccess.Create( id, "/" + id + ".aspx" );
+            Assert.Throws<Torvalio.Shared.DataAccess.DuplicatedPrimaryKeyException>(
+                () => PageAccess.Update( id, id, "/renamed.aspx" ) );
+
+            PageAccess.Delete( id );
+            PageAccess.Delete( id + "Y" );
             Assert.Equal( "0", PageAccess.GetIDByPath( "/renamed.aspx" ) );
         }
 
@@ -197,6 +205,7 @@ namespace Torvalio.Tests
             Assert.Equal( new[] { pageB + " rights" }, MenuNames(
                 AdminMenuAdvancedPermissionAccess.GetAllByAdminID( "1", adminB, "MenuPageName", FlagFilter.ShowTrue ) ) );
             Assert.Equal( "Reports", AdminMenuPageAccessCache.Instance.GetAll( "1" ).Select( "MenuPageName = '" + pageB + "'" )[ 0 ][ "BreadcrumbName" ] );
+            Assert.Contains( "BreadcrumbName", AdminMenuPageAccess.GetTableSchema().Columns.Cast<DataColumn>().Select( c => c.ColumnName ) );
             Assert.Equal( "Reports menu", AdminMenuAdvancedAccess.GetDetails( "1", pageB ).MenuName );
 
             AdminMenuPermissionAccess.Update( adminB, pageB, true, true );

@@ -19,12 +19,14 @@ namespace Torvalio.Tests
     ///   90001 10 Jan 09:30, ann, 100 (100 + 8 + 5 + 2 - 10 - 5), Card/Ground, P1 x2 @40, P2 x1 @20
     ///   90002 10 Jan 14:10, bob, 140 (40 + 100 shipping), Card/Air, P1 x1 @40
     ///   90003  3 Feb 11:20, ann, 30, Cheque/Ground, P2 x5 @6
-    /// and 90004 (3 Feb, bob, cancelled, P1 x9), which no report counts.
+    /// and 90004 (3 Feb, bob, cancelled, P1 x9), which no report counts. 90005 (31 Dec 2019 09:40,
+    /// dan, 10, P2 x1) and dan's registration fall in the same hour of another day as 90001 and ann's.
     /// </summary>
     public class ReportData
     {
         private static readonly DateTime Jan10 = new DateTime( 2020, 1, 10 );
         private static readonly DateTime Feb3 = new DateTime( 2020, 2, 3 );
+        private static readonly DateTime Dec31 = new DateTime( 2019, 12, 31 );
 
         private static void Run( string sql, params object[] values )
         {
@@ -49,6 +51,7 @@ namespace Torvalio.Tests
             Run( customer, 90001, "ann", Jan10.AddHours( 9.25 ) );
             Run( customer, 90002, "bob", Jan10.AddHours( 14.5 ) );
             Run( customer, 90003, "cat", Feb3.AddHours( 11 ) );
+            Run( customer, 90004, "dan", Dec31.AddHours( 9.5 ) );
 
             string order = "INSERT INTO Orders ( OrderID, CustomerID, OrderDate, Subtotal, Tax, ShippingCost, HandlingFee, " +
                 "CouponDiscount, GiftCertificate, PaymentMethod, ShippingMethod, StoreID, PaymentComplete, Processed, Cancelled ) " +
@@ -57,6 +60,7 @@ namespace Torvalio.Tests
             Run( order, 90002, 90002, Jan10.AddHours( 14 ).AddMinutes( 10 ), 40, 0, 100, 0, 0, 0, "Card", "Air", 0 );
             Run( order, 90003, 90001, Feb3.AddHours( 11 ).AddMinutes( 20 ), 30, 0, 0, 0, 0, 0, "Cheque", "Ground", 0 );
             Run( order, 90004, 90002, Feb3.AddHours( 12 ), 999, 0, 0, 0, 0, 0, "Cheque", "Air", 1 );
+            Run( order, 90005, 90004, Dec31.AddHours( 9 ).AddMinutes( 40 ), 10, 0, 0, 0, 0, 0, "Card", "Ground", 0 );
 
             string item = "INSERT INTO OrderItem ( OrderID, ProductID, Quantity, UnitPrice ) VALUES ( @OrderID, @ProductID, @Quantity, @UnitPrice )";
             Run( item, 90001, 90001, 2, 40 );
@@ -64,6 +68,7 @@ namespace Torvalio.Tests
             Run( item, 90002, 90001, 1, 40 );
             Run( item, 90003, 90002, 5, 6 );
             Run( item, 90004, 90001, 9, 40 );
+            Run( item, 90005, 90002, 1, 10 );
 
             // P1 and P2 keep stock; P3 does not use inventory. P2's stock is for its "Red" option.
             string product = "INSERT INTO Product ( ProductID, Sku, UseInventory ) VALUES ( @ID, @Sku, @UseInventory )";
@@ -144,6 +149,9 @@ namespace Torvalio.Tests
                 Text( hours, "Period", "Total", "NumberOfOrder", "Average", "Quantity", "AvgQuantity" ) );
             DataTable lastHours = builder.GetReportData( "", PeriodType.Last24Hours, Jan10.AddHours( 9 ), Jan10.AddHours( 12 ), 0, 9, "0", out total );
             Assert.Equal( new[] { "9|100" }, Text( lastHours, "Period", "Total" ) );
+            // The same hour on two days is two rows.
+            lastHours = builder.GetReportData( "", PeriodType.Last24Hours, Jan10.AddDays( -10 ), Jan10.AddHours( 12 ), 0, 9, "0", out total );
+            Assert.Equal( new[] { "2019-12-31|9|10", "2020-01-10|9|100" }, Text( lastHours, "OrderDate", "Period", "Total" ) );
 
             DataTable days = builder.GetReportData( "Period DESC", PeriodType.Custom, From, To, 0, 0, "1", out total );
             Assert.Equal( 2, total );
@@ -193,6 +201,8 @@ namespace Torvalio.Tests
                 "RegisterPeriod DESC", PeriodType.ThisYear, From, To, 0, 9, out total ), "RegisterPeriod", "RegisterCustomer" ) );
             Assert.Equal( new[] { "14|1", "9|1" }, Text( builder.GetCustomerReportData(
                 "RegisterPeriod DESC", PeriodType.Today, Jan10, Jan10, 0, 9, out total ), "RegisterPeriod", "RegisterCustomer" ) );
+            Assert.Equal( new[] { "2019-12-31|9|1", "2020-01-10|9|1" }, Text( builder.GetCustomerReportData(
+                "", PeriodType.Last24Hours, Jan10.AddDays( -10 ), Jan10.AddHours( 12 ), 0, 9, out total ), "RegisterDate", "RegisterPeriod", "RegisterCustomer" ) );
             Assert.Equal( new[] { "ann|2|130|65" }, Text( builder.GetTopCustomerReportData( "NumberOfOrder DESC", PeriodType.Custom,
                 CustomerReportType.TopNumberOfProductBuyer, "1", From, To, 0, 9, out total ), "UserName", "NumberOfOrder", "Total", "Average" ) );
 
@@ -213,6 +223,9 @@ namespace Torvalio.Tests
             int total;
             Assert.Equal( new[] { "Card|2|66.67", "Cheque|1|33.33" }, Text( new PaymentReportBuilder().GetPaymentReportData(
                 "Percentage DESC", PeriodType.Custom, From, To, 0, 9, out total ), "PaymentMethod", "SumPaymentMethod", "Percentage" ) );
+            // A column with no direction sorts ascending.
+            Assert.Equal( new[] { "Cheque|1", "Card|2" }, Text( new PaymentReportBuilder().GetPaymentReportData(
+                "SumPaymentMethod", PeriodType.Custom, From, To, 0, 9, out total ), "PaymentMethod", "SumPaymentMethod" ) );
 
             string link = new PaymentReportExporter().ExportPaymentReportData( PeriodType.Custom, _folder, From, To,
                 out _message, out _message1, out _linkText );
@@ -227,6 +240,8 @@ namespace Torvalio.Tests
             int total;
             Assert.Equal( new[] { "Air|1|33.33", "Ground|2|66.67" }, Text( new ShippingReportBuilder().GetShippingReportData(
                 "SumShippingMethod ASC", PeriodType.Custom, From, To, 0, 9, out total ), "ShippingMethod", "SumShippingMethod", "Percentage" ) );
+            Assert.Equal( new[] { "Air|1|33.33", "Ground|2|66.67" }, Text( new ShippingReportBuilder().GetShippingReportData(
+                "Percentage", PeriodType.Custom, From, To, 0, 9, out total ), "ShippingMethod", "SumShippingMethod", "Percentage" ) );
 
             string link = new ShippingReportExporter().ExportShippingReportData( PeriodType.Custom, _folder, From, To,
                 out _message, out _message1, out _linkText );
@@ -279,6 +294,8 @@ namespace Torvalio.Tests
             Assert.Equal( new[] { month, month.AddMonths( 1 ).AddSeconds( -1 ) }, new[] { start, end } );
             ReportFilterUtilities.GetOrderDateRange( PeriodType.LastMonth, out start, out end );
             Assert.Equal( new[] { month.AddMonths( -1 ), month.AddDays( -1 ) }, new[] { start, end } );
+            ReportFilterUtilities.GetOrderDateRange( PeriodType.YearToDate, out start, out end );
+            Assert.Equal( new DateTime( DateTime.Now.Year, 1, 1 ), start );
 
             Assert.Equal( PeriodType.Today, ReportFilterUtilities.ResolveCustomPeriodType( Jan10, Jan10.AddHours( 23 ) ) );
             Assert.Equal( PeriodType.ThisMonth, ReportFilterUtilities.ResolveCustomPeriodType( Jan10, Jan10.AddDays( 60 ) ) );
