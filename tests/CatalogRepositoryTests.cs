@@ -85,7 +85,17 @@ namespace Torvalio.Tests
         {
             Category category = SaveCategory( Unique( "Cat" ), "0", "0", true );
             string name = Unique( "Prod" );
-            Product product = SaveProduct( name, category.CategoryID, 12.5m, 7 );
+            Product product = new Product( _culture );
+            product.Name = name;
+            product.Sku = name;
+            product.CategoryIDs = new List<string> { category.CategoryID };
+            product.SetPrice( "0", 12.5m, 22.5m, 0, 0, 0 );
+            product.SetStockWithNoOption( 7 );
+            ProductImage image = new ProductImage();
+            image.RegularImage = "front.jpg";
+            image.Locales[ _culture ].AltTag = "Front view";
+            product.ProductImages.Add( image );
+            product = DataAccessContext.ProductRepository.Save( product );
 
             Product read = DataAccessContext.ProductRepository.GetOne( _culture, product.ProductID, "0" );
 
@@ -95,6 +105,7 @@ namespace Torvalio.Tests
             Assert.Equal( 22.5m, read.GetProductPrice( "0" ).RetailPrice );
             Assert.Equal( 7, read.GetStock() );
             Assert.Equal( new[] { category.CategoryID }, read.CategoryIDs.ToArray() );
+            Assert.Equal( "Front view", read.ProductImages.Single().Locales[ _culture ].AltTag );
         }
 
         [Fact]
@@ -148,6 +159,23 @@ namespace Torvalio.Tests
 
             Assert.Equal( new[] { ids[ 1 ], ids[ 2 ] }, page.Select( p => p.ProductID ).ToArray() );
             Assert.Equal( 4, total );
+        }
+
+        [Fact]
+        public void AdvancedSearchTakesSeveralCategories()
+        {
+            Category root = SaveCategory( Unique( "Root" ), "0", "0", true );
+            string[] categoryIDs = Enumerable.Range( 0, 3 )
+                .Select( i => SaveCategory( Unique( "Cat" ), root.CategoryID, root.CategoryID, true ).CategoryID ).ToArray();
+            string[] ids = categoryIDs.Select( id => SaveProduct( Unique( "Prod" ), id, 5, 1 ).ProductID ).ToArray();
+            int total;
+
+            IList<Product> found = DataAccessContext.ProductRepository.AdvancedSearch( _culture,
+                categoryIDs[ 0 ] + " " + categoryIDs[ 2 ], "", "", "Product.ProductID", "", "", "", new string[ 0 ],
+                0, 9, out total, "0", root.CategoryID, "0", "all" );
+
+            Assert.Equal( new[] { ids[ 0 ], ids[ 2 ] }, found.Select( p => p.ProductID ).ToArray() );
+            Assert.Equal( 2, total );
         }
 
         [Fact]

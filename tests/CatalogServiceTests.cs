@@ -8,6 +8,7 @@ using Torvalio.Domain.Stores;
 using Torvalio.WebServices;
 using Torvalio.WebServices.Base;
 using Torvalio.WebServices.Categories;
+using Torvalio.WebServices.Cultures;
 using Torvalio.WebServices.Departments;
 using Torvalio.WebServices.Products;
 using Torvalio.WebServices.SearchFilters;
@@ -135,13 +136,24 @@ namespace Torvalio.Tests
             string storeID = SaveStore();
             string categoryID = SaveCategory( "0" ).CategoryID;
             Product[] products = { SaveProduct( storeID, categoryID, 10 ), SaveProduct( storeID, categoryID, 20 ) };
+            OptionGroup sizes = new OptionGroup( _culture );
+            sizes.Name = Unique( "Size" );
+            sizes = DataAccessContext.OptionGroupRepository.Save( sizes );
             ProductConstraints[] changes = products.Select( p =>
             {
                 ProductConstraints change = NewProduct( p.Name + "X", categoryID, p.GetProductPrice( storeID ).Price + 1, 5 );
                 change.ProductID = p.ProductID;
+                change.DiscountGroupID = "7";
+                ProductOptionGroupConstraints group = new ProductOptionGroupConstraints();
+                group.OptionGroupID = sizes.OptionGroupID;
+                group.DefaultCulture = new CultureConstraints();
+                group.DefaultCulture.CultureID = "1";
+                change.ProductOptionGroups = new List<ProductOptionGroupConstraints> { group };
                 return change;
             } ).ToArray();
 
+            // Sent twice, the option groups replace the product's own instead of adding to them.
+            _service.UpdateProducts( SaveMessage( storeID, changes ) );
             ResponseMessage updated = _service.UpdateProducts( SaveMessage( storeID, changes ) );
             Product[] read = products
                 .Select( p => DataAccessContext.ProductRepository.GetOne( _culture, p.ProductID, storeID ) ).ToArray();
@@ -150,6 +162,8 @@ namespace Torvalio.Tests
             Assert.Equal( products.Select( p => p.Name + "X" ), read.Select( p => p.Name ) );
             Assert.Equal( new[] { 11m, 21m }, read.Select( p => p.GetProductPrice( storeID ).Price ) );
             Assert.Equal( new[] { 5, 5 }, read.Select( p => p.GetStock() ) );
+            Assert.Equal( new[] { "7", "7" }, read.Select( p => p.DiscountGroupID ) );
+            Assert.Equal( new[] { 1, 1 }, read.Select( p => p.ProductOptionGroups.Count ) );
         }
 
         [Fact]
