@@ -168,7 +168,9 @@ namespace Torvalio.Tests
             Assert.Contains( log.QuickBooksLogSummary, s => s.QBExportType == "CustomerAdd" && s.SuccessCount >= 2 && s.FailureCount >= 1 );
             Assert.NotEqual( "", DataAccessContext.Configurations.GetValue( "QBAnonymousListID" ) );
 
-            // With modify on, the query step's edit sequence goes with the changed address.
+            // With modify on, the query step's edit sequence goes with the changed address; a
+            // customer renamed in QuickBooks, whom the query by name misses, is left out.
+            _quickBooks.Find( DataAccessContext.CustomerRepository.GetOne( bob.CustomerID ).QBListID ).Element( "FullName" ).Value = "Robert " + last;
             ann.BillingAddress = new Address( "Ann", last, "", "9 New Rd", "", "Visalia", "CA", "93277", "US", "555", "" );
             DataAccessContext.CustomerRepository.Save( ann );
             SaveOrder( "0" );
@@ -203,6 +205,9 @@ namespace Torvalio.Tests
             Assert.NotEqual( "", DataAccessContext.ProductRepository.GetOne( _culture, cup.ProductID, StoreID ).QBListID );
             Assert.Contains( LastLog().QuickBooksLogSummary, s => s.QBExportType == "ProductAdd" && s.SuccessCount >= 2 );
 
+            // A product renamed in QuickBooks, which the query by name misses, is left out of the
+            // modify step.
+            _quickBooks.Find( DataAccessContext.ProductRepository.GetOne( _culture, cup.ProductID, StoreID ).QBListID ).Element( "FullName" ).Value = "Renamed " + cup.Name;
             mug = DataAccessContext.ProductRepository.GetOne( _culture, mug.ProductID, StoreID );
             mug.SetPrice( StoreID, 14m, 14m, 0, 0, 0 );
             DataAccessContext.ProductRepository.Save( mug );
