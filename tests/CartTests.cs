@@ -153,5 +153,42 @@ namespace Torvalio.Tests
             Assert.Equal( new[] { 2, 3 }, _cart.CartItems.Select( i => i.Quantity ) );
             Assert.Equal( new[] { "Red", "Blue" }, _cart.CartItems.Select( i => i.Options.Single().Name ) );
         }
+
+        [Fact]
+        public void InputListValuesTogetherStayWithinTheStockOfTheirSharedOption()
+        {
+            OptionGroup sizes = new OptionGroup( Storefront.Culture );
+            sizes.Name = Storefront.Unique( "Sizes" );
+            sizes.Type = OptionGroup.OptionGroupType.DropDown;
+            sizes = DataAccessContext.OptionGroupRepository.Save( sizes );
+            OptionItem large = new OptionItem( Storefront.Culture );
+            large.OptionGroupID = sizes.OptionGroupID;
+            large.Name = "Large";
+            large = DataAccessContext.OptionItemRepository.Save( large );
+            OptionGroup colors = new OptionGroup( Storefront.Culture );
+            colors.Name = Storefront.Unique( "Colors" );
+            colors.Type = OptionGroup.OptionGroupType.InputList;
+            colors = DataAccessContext.OptionGroupRepository.Save( colors );
+            OptionItemValueCollection options = new OptionItemValueCollection();
+            options.Add( new OptionItemValue( large, OptionGroup.OptionGroupType.DropDown, "", true ) );
+            foreach ( string name in new[] { "Red", "Blue" } )
+            {
+                OptionItem item = new OptionItem( Storefront.Culture );
+                item.OptionGroupID = colors.OptionGroupID;
+                item.Name = name;
+                options.Add( new OptionItemValue( DataAccessContext.OptionItemRepository.Save( item ),
+                    OptionGroup.OptionGroupType.InputList, "3", false ) );
+            }
+            Product shirt = Storefront.SaveProduct( Storefront.Unique( "Shirt" ), 4, 10, 0, "0" );
+            shirt.AddOptionGroup( sizes, true );
+            shirt.AddOptionGroup( colors, false );
+            shirt.SetStock( 5, large.OptionItemID );
+            shirt = DataAccessContext.ProductRepository.Save( shirt );
+
+            // 3 Red and 3 Blue are each within the 5 Large shirts, but not together.
+            Assert.False( _adder.AddToCart( Storefront.Reload( shirt ), options, ProductKitItemValueCollection.Null, 1,
+                CartItemGiftDetails.Null, 0, out _error, out _stock ) );
+            Assert.Empty( _cart.CartItems );
+        }
     }
 }
