@@ -127,6 +127,8 @@ namespace Torvalio.Tests
 
             notify.SendOrderEmail();
             notify.UpdateCustomerSubscription( DataAccessContext.OrderRepository.GetOne( order.OrderID ) );
+            // Again, as for a second order: the owner's subscription is found and kept single.
+            notify.UpdateCustomerSubscription( DataAccessContext.OrderRepository.GetOne( order.OrderID ) );
 
             Mail[] mails = _mail.Messages.ToArray();
             Assert.Equal( new[] { _customer.Email, "shop@example.com", owner.Email }, mails.Select( m => m.To ) );
