@@ -66,6 +66,9 @@ namespace Torvalio.Tests
                 Assert.Equal( "127.0.0.1", DataAccessContext.Configurations.GetValue( "SmtpServer", Store.Null ) );
                 Assert.Equal( "Hello", DataAccessContext.Configurations.GetValue( "CustomGreeting" ) );
                 Assert.True( SystemConfig.ContainsKey( "CompanyName" ) );
+                // An entry the seeding names twice is stored once.
+                Assert.Equal( "1", DataAccess.ExecuteScalar( "SELECT COUNT(*) FROM Configuration WHERE Name = @Name",
+                    DataAccess.CreateParameterString( "ProductBestSellingShow" ) ) );
 
                 SystemConfig.ResetToDefaultValues();
                 Assert.Equal( "Check,COD", DataAccessContext.Configurations.GetValue( "PaymentByCustomList" ) );
