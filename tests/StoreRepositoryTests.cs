@@ -105,6 +105,14 @@ namespace Torvalio.Tests
             Assert.Equal( name.ToLower(), read.UrlName );
             Assert.False( read.IsEnabled );
             Assert.Equal( store.StoreID, DataAccessContext.StoreRepository.GetStoreIDByUrlName( name.ToLower() ) );
+
+            // Deleting the store takes its customers' links to it too.
+            Customer customer = new Customer();
+            customer.UserName = Unique( "user" );
+            customer.StoreIDs = new List<string> { store.StoreID };
+            customer = DataAccessContext.CustomerRepository.Save( customer );
+            DataAccessContext.StoreRepository.Delete( store.StoreID );
+            Assert.Empty( DataAccessContext.CustomerRepository.GetOne( customer.CustomerID ).StoreIDs );
         }
 
         [Fact]
