@@ -92,6 +92,12 @@ namespace Torvalio.Tests
         }
 
         [Fact]
+        public void AQueryVariableIsAddedToAnAddressWithoutAQuery()
+        {
+            Assert.Equal( "Catalog.aspx?Page=2", WebUtilities.UrlAddQueryVariable( "Catalog.aspx", "Page", "2" ) );
+        }
+
+        [Fact]
         public void EmailTemplateIsReadFromItsFiles()
         {
             Directory.CreateDirectory( SitePath( "ContentTemplates" ) );
@@ -164,16 +170,16 @@ namespace Torvalio.Tests
                 {
                     HttpListenerContext context = listener.GetContext();
                     string body = new StreamReader( context.Request.InputStream ).ReadToEnd();
-                    byte[] reply = Encoding.ASCII.GetBytes( context.Request.HttpMethod + " " + context.Request.ContentType + " " + body );
+                    byte[] reply = Encoding.UTF8.GetBytes( context.Request.HttpMethod + " " + context.Request.ContentType + " " + body );
                     context.Response.OutputStream.Write( reply, 0, reply.Length );
                     context.Response.Close();
                     return body;
                 } );
 
-                string result = new HttpService().PostData( "http://127.0.0.1:" + port + "/notify", "a=1&b=two" );
+                string result = new HttpService().PostData( "http://127.0.0.1:" + port + "/notify", "a=1&b=Zo\u00eb" );
 
-                Assert.Equal( "POST application/x-www-form-urlencoded a=1&b=two", result );
-                Assert.Equal( "a=1&b=two", await answer );
+                Assert.Equal( "POST application/x-www-form-urlencoded a=1&b=Zo\u00eb", result );
+                Assert.Equal( "a=1&b=Zo\u00eb", await answer );
             }
             finally
             {
