@@ -50,7 +50,7 @@ namespace Torvalio.Tests
         {
             Storefront.BeginRequest();
             Storefront.SetConfigs( "PaymentAppUrl", "127.0.0.1:" + _paymentApp.Port, "PaymentSSLEnabled", "False",
-                "PaymentCurrency", "USD", "PayPalAPIUserName", "shop-api", "PayPalAPIPassword", "secret",
+                "PaymentCurrency", "USD", "PayPalAPIUserName", "shop-api", "PayPalAPIPassword", "s&cret<",
                 "PayPalAPISignature", "signature", "PayPalEnvironment", "sandbox" );
             _customer = Storefront.SaveCustomer();
             _shipping = Storefront.SaveShippingOption( FixedShippingMethod.ShippingOptionTypeName, 0, 0, 0 );
@@ -150,7 +150,7 @@ namespace Torvalio.Tests
             request.LoadXml( _paymentApp.Requests.Single() );
             Assert.Equal( new[] { "PayPal Pro", "card-4111", "12.0000", "USD", StorefrontUrl + "Gateway/PayPalNotification.aspx" },
                 new[] { "PaymentName", "Token", "Amount", "CurrencyCode", "NotifyUrl" }.Select( n => request.GetElementsByTagName( n )[ 0 ].InnerText.Trim() ) );
-            Assert.Equal( "PayPalAPIUserName=shop-api PayPalAPIPassword=secret PayPalAPISignature=signature", String.Join( " ",
+            Assert.Equal( "PayPalAPIUserName=shop-api PayPalAPIPassword=s&cret< PayPalAPISignature=signature", String.Join( " ",
                 request.SelectNodes( "//Authentication/Item" ).Cast<XmlNode>().Select( i => i[ "Name" ].InnerText + "=" + i[ "Value" ].InnerText ) ) );
 
             PaymentApp.Approves = true;
@@ -384,8 +384,8 @@ namespace Torvalio.Tests
                 StorefrontUrl + "Gateway/PayPalReturn.aspx?OrderID=" + order.OrderID },
                 new[] { "cmd", "business", "item_name", "amount", "currency_code", "invoice", "return" }.Select( n => payPalPost[ n ] ) );
             Assert.Equal( new[] { "2Checkout", "https://www.2checkout.com/2co/buyer/purchase" }, new[] { twoCheckout.Name, twoCheckout.GetPostedUrl() } );
-            Assert.Equal( new[] { "1303908", "20.00", order.OrderID, pen.ProductID + ",2", "10.00", "Y" },
-                new[] { "sid", "total", "cart_order_id", "c_prod_1", "c_price_1", "demo" }.Select( n => twoCheckoutPost[ n ] ) );
+            Assert.Equal( new[] { "1303908", "20.00", order.OrderID, pen.ProductID + ",2", "10.00", "Y", "Y" },
+                new[] { "sid", "total", "cart_order_id", "c_prod_1", "c_price_1", "c_tangible_1", "demo" }.Select( n => twoCheckoutPost[ n ] ) );
             Assert.False( DataAccessContext.OrderRepository.GetOne( order.OrderID ).PaymentComplete );
         }
 
