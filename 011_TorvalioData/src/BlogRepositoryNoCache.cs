@@ -255,7 +255,7 @@ namespace Torvalio.Data
                         // The term is wrapped in '%' so it matches anywhere in the field.
                         parameters.Add( DataAccess.CreateParameterString( "%" + searchTermSplit[i] + "%" ) );
 
-                        condition += " LIKE @" + searchField + i; ;
+                        condition += " LIKE @" + searchField + i;
                     }
 
                     // END WHERE
@@ -294,7 +294,7 @@ namespace Torvalio.Data
                             " select * from SearchResult where rownum between " + (startIndex + 1) + " and " + ( endIndex + 1 ) + ";";
             DataTable table = DataAccess.ExecuteSelect( query, DataAccess.ConvertArrayListToDbParameters( parameters ) );
             howManyItems = table.Rows.Count > 0 ? Convert.ToInt32( table.Rows[0]["TotalCount"] ) : 0;
-            return ConvertTableToList( table ); ;
+            return ConvertTableToList( table );
         }
         #endregion
 

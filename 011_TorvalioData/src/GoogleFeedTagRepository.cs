@@ -106,7 +106,6 @@ namespace Torvalio.Data
             IList<GoogleFeedTag> returnTemp = (IList<GoogleFeedTag>)_dataCache.GetValue( GetAllSignature, _cacheDependency );
             if (returnTemp == null)
             {
-                returnTemp = new List<GoogleFeedTag>();
                 returnTemp = _repository.GetAll();
                 _dataCache.SetValue( GetAllSignature, returnTemp );
             }
@@ -122,7 +121,6 @@ namespace Torvalio.Data
             IList<GoogleFeedTag> returnTemp = (IList<GoogleFeedTag>)_dataCache.GetValue( GetAllSignature, _cacheDependency, sortBy );
             if (returnTemp == null)
             {
-                returnTemp = new List<GoogleFeedTag>();
                 returnTemp = _repository.GetAll( sortBy );
                 _dataCache.SetValue( GetAllSignature, returnTemp, sortBy );
             }
@@ -138,7 +136,6 @@ namespace Torvalio.Data
             IList<GoogleFeedTag> returnTemp = (IList<GoogleFeedTag>)_dataCache.GetValue( GetAllByTagTypeSignature, _cacheDependency, googleFeedTagTypeID );
             if (returnTemp == null)
             {
-                returnTemp = new List<GoogleFeedTag>();
                 returnTemp = _repository.GetAllByTagTypeID( googleFeedTagTypeID );
                 _dataCache.SetValue( GetAllByTagTypeSignature, returnTemp, googleFeedTagTypeID );
             }
@@ -153,7 +150,6 @@ namespace Torvalio.Data
             IList<GoogleFeedTag> returnTemp = (IList<GoogleFeedTag>)_dataCache.GetValue( GetAllByTagTypeSignature, _cacheDependency, sortBy, googleFeedTagTypeID );
             if (returnTemp == null)
             {
-                returnTemp = new List<GoogleFeedTag>();
                 returnTemp = _repository.GetAllByTagTypeID( googleFeedTagTypeID, sortBy );
                 _dataCache.SetValue( GetAllByTagTypeSignature, returnTemp, sortBy, googleFeedTagTypeID );
             }

@@ -328,8 +328,6 @@ sqlA +
 
             DataTable dt = DataAccess.ExecuteSelect( sqlB, DataAccess.ConvertArrayListToDbParameters( alParams ) );
 
-            howManyItems = 0;
-
             howManyItems = ConvertUtilities.ToInt32( DataAccess.ExecuteScalar(
                 "SELECT COUNT(*) FROM (" + sqlA + ") AS CountResult",
                 DataAccess.ConvertArrayListToDbParameters( alParams ) ) );
