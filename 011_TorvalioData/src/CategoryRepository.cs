@@ -45,7 +45,7 @@ namespace Torvalio.Data
         private const string GetByParentUrlNameSignature = "GetByParentUrlName";
         private const string GetTableSchemaSignature = "GetTableSchema";
         private const string IsLeafSignature = "IsLeaf";
-        private const string IsNotLeftSignature = "IsNotLeaf";
+        private const string IsNotLeafSignature = "IsNotLeaf";
         private const string IsUrlNameNotLeafSignature = "IsUrlNameNotLeaf";
         private const string HasCategoryInDiscountGroupSignature = "HasCategoryInDescountGroup";
         private const string SearchCategorySignature = "SearchCategory";
@@ -500,11 +500,11 @@ namespace Torvalio.Data
 
         public bool IsCategoryIDNotLeaf( string parentCategoryID )
         {
-            object boolObject = _dataCache.GetValue( IsNotLeftSignature, _cacheDependency, parentCategoryID );
+            object boolObject = _dataCache.GetValue( IsNotLeafSignature, _cacheDependency, parentCategoryID );
             if ( boolObject == null )
             {
                 boolObject = _repository.IsCategoryIDNotLeaf( parentCategoryID );
-                _dataCache.SetValue( IsNotLeftSignature, boolObject, parentCategoryID );
+                _dataCache.SetValue( IsNotLeafSignature, boolObject, parentCategoryID );
             }
 
             // Converted with ToBoolean rather than unboxed, unlike IsLeaf.

@@ -47,7 +47,7 @@ namespace Torvalio.Data
         private const string GetByParentUrlNameSignature = "GetByParentUrlName";
         private const string GetTableSchemaSignature = "GetTableSchema";
         private const string IsLeafSignature = "IsLeaf";
-        private const string IsNotLeftSignature = "IsNotLeaf";
+        private const string IsNotLeafSignature = "IsNotLeaf";
         private const string IsUrlNameNotLeafSignature = "IsUrlNameNotLeaf";
         private const string HasDepartmentInDiscountGroupSignature = "HasDepartmentInDescountGroup";
         private const string SearchDepartmentSignature = "SearchDepartment";
@@ -663,7 +663,7 @@ namespace Torvalio.Data
         public bool IsDepartmentIDNotLeaf( string parentDepartmentID )
         {
             object cache = _dataCache.GetValue(
-                IsNotLeftSignature,
+                IsNotLeafSignature,
                 _cacheDependency,
                 parentDepartmentID );
 
@@ -672,7 +672,7 @@ namespace Torvalio.Data
                 cache = _repository.IsDepartmentIDNotLeaf( parentDepartmentID );
 
                 _dataCache.SetValue(
-                IsNotLeftSignature, 
+                IsNotLeafSignature, 
                     cache,
                     parentDepartmentID );
             }

@@ -113,20 +113,20 @@ namespace Torvalio.Data
 
             DataTable table = DataAccess.ExecuteSelect( selectCommnd, DataAccess.ConvertArrayListToDbParameters( parameters ) );
 
-            IList<Product> productsInCategoryWithoutCategoryHierachy =
+            IList<Product> productsInCategoryWithoutCategoryHierarchy =
                 ConvertProductTableToList( culture, table, storeID );
-            IList<Product> productsInCategoryWithCategoryHeirachy =
+            IList<Product> productsInCategoryWithCategoryHierarchy =
                 new List<Product>();
 
-            foreach (Product product in productsInCategoryWithoutCategoryHierachy)
+            foreach (Product product in productsInCategoryWithoutCategoryHierarchy)
             {
                 if (IsCategoryVisible( product.ProductID, rootCategoryID, storeID, culture ))
                 {
-                    productsInCategoryWithCategoryHeirachy.Add( product );
+                    productsInCategoryWithCategoryHierarchy.Add( product );
                 }
             }
 
-            return productsInCategoryWithCategoryHeirachy;
+            return productsInCategoryWithCategoryHierarchy;
         }
 
         private string ConditionSearchField( string searchTerm, string[] searchFieldList, ArrayList parameters, string searchType )
@@ -483,25 +483,25 @@ namespace Torvalio.Data
 
             DataTable table = DataAccess.ExecuteSelect( selectCommnd, DataAccess.ConvertArrayListToDbParameters( parameters ) );
 
-            IList<Product> productsInCategoryWithoutCategoryHierachy =
+            IList<Product> productsInCategoryWithoutCategoryHierarchy =
                 ConvertProductTableToList( culture, table, storeID );
-            IList<Product> productsInCategoryWithCategoryHierachy =
+            IList<Product> productsInCategoryWithCategoryHierarchy =
                 new List<Product>();
 
-            foreach (Product product in productsInCategoryWithoutCategoryHierachy)
+            foreach (Product product in productsInCategoryWithoutCategoryHierarchy)
             {
                 if (IsCategoryVisible( product.ProductID, rootCategoryID, storeID, culture ))
                 {
                     if (isIncludeProductKit == false)
                     {
                         if (product.IsProductKit == false)
-                            productsInCategoryWithCategoryHierachy.Add( product );
+                            productsInCategoryWithCategoryHierarchy.Add( product );
                     }
-                    else productsInCategoryWithCategoryHierachy.Add( product );
+                    else productsInCategoryWithCategoryHierarchy.Add( product );
                 }
             }
 
-            return productsInCategoryWithCategoryHierachy;
+            return productsInCategoryWithCategoryHierarchy;
         }
 
         private IList<Product> ExecuteAdvancedSearch( Culture culture,
@@ -555,25 +555,25 @@ namespace Torvalio.Data
 
             DataTable table = DataAccess.ExecuteSelect( selectCommnd, DataAccess.ConvertArrayListToDbParameters( parameters ) );
 
-            IList<Product> productsInCategoryWithoutCategoryHierachy =
+            IList<Product> productsInCategoryWithoutCategoryHierarchy =
                 ConvertProductTableToList( culture, table, storeID );
-            IList<Product> productsInCategoryWithCategoryHierachy =
+            IList<Product> productsInCategoryWithCategoryHierarchy =
                 new List<Product>();
 
-            foreach (Product product in productsInCategoryWithoutCategoryHierachy)
+            foreach (Product product in productsInCategoryWithoutCategoryHierarchy)
             {
                 if (IsCategoryVisible( product.ProductID, rootCategoryID, storeID, culture ))
                 {
                     if (isIncludeProductKit == false)
                     {
                         if (product.IsProductKit == false)
-                            productsInCategoryWithCategoryHierachy.Add( product );
+                            productsInCategoryWithCategoryHierarchy.Add( product );
                     }
-                    else productsInCategoryWithCategoryHierachy.Add( product );
+                    else productsInCategoryWithCategoryHierarchy.Add( product );
                 }
             }
 
-            return productsInCategoryWithCategoryHierachy;
+            return productsInCategoryWithCategoryHierarchy;
         }
 
         #endregion

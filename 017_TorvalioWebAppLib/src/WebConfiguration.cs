@@ -24,8 +24,8 @@ namespace Torvalio.WebAppLib
 
 			if( _databaseAvailable )
 			{
-				ConnectionStringSettingsCollection conneciontSettings = ConfigurationManager.ConnectionStrings;
-				ConnectionStringSettings mainConnection = conneciontSettings["StoreConnection"] ?? conneciontSettings["MainConnection"];
+				ConnectionStringSettingsCollection connectionSettings = ConfigurationManager.ConnectionStrings;
+				ConnectionStringSettings mainConnection = connectionSettings["StoreConnection"] ?? connectionSettings["MainConnection"];
 
 				if( mainConnection == null )
 				{

@@ -174,7 +174,7 @@ namespace Torvalio.WebAppLib
 				return pathAndQuery.Substring( "/Product.aspx?ProductName=".Length );
 		}
 
-		private static bool IsCanonStoreIDAvaliable( IList<string> storeIDList, string canonStoreID )
+		private static bool IsCanonStoreIDAvailable( IList<string> storeIDList, string canonStoreID )
 		{
 			foreach( string storeID in storeIDList )
 				if( canonStoreID.Equals( storeID ) )
@@ -603,7 +603,7 @@ namespace Torvalio.WebAppLib
 				string newCanonStoreID = canonStoreID;
 
 				// The selected canon store ID is not available, use the first store detail as URL
-				if( !IsCanonStoreIDAvaliable( storeIDList, canonStoreID ) )
+				if( !IsCanonStoreIDAvailable( storeIDList, canonStoreID ) )
 				{
 					newCanonStoreID = storeIDList[0];
 				}

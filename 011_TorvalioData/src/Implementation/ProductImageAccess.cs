@@ -88,14 +88,14 @@ namespace Torvalio.Data.Implementation
             return list;
         }
 
-        private void CreateProductImageLoale( string productImageID, ProductImageLocale locale )
+        private void CreateProductImageLocale( string productImageID, ProductImageLocale locale )
         {
-            const string ProductImageLoaleInsertText =
+            const string ProductImageLocaleInsertText =
                 "INSERT INTO ProductImageLocale " +
                     "(ProductImageID, CultureID, AltTag, TitleTag) " +
                 "VALUES (@productImageID, @CultureID, @AltTag, @Title);";
 
-            DataAccess.DataAccess.ExecuteScalar( ProductImageLoaleInsertText,
+            DataAccess.DataAccess.ExecuteScalar( ProductImageLocaleInsertText,
                 DataAccess.DataAccess.CreateParameterString( productImageID ),
                 DataAccess.DataAccess.CreateParameterString( locale.CultureID ),
                 DataAccess.DataAccess.CreateParameterString( locale.AltTag ),
@@ -104,10 +104,10 @@ namespace Torvalio.Data.Implementation
 
         private void DeleteProductImageLocale(string productImageID)
         {
-            const string ProductImageLoaleDeleteText =
+            const string ProductImageLocaleDeleteText =
                 "DELETE FROM ProductImageLocale WHERE ProductImageID = @ProductImageID;";
 
-            DataAccess.DataAccess.ExecuteNonQuery( ProductImageLoaleDeleteText,
+            DataAccess.DataAccess.ExecuteNonQuery( ProductImageLocaleDeleteText,
                 DataAccess.DataAccess.CreateParameterString( productImageID ) );
         }
 
@@ -138,7 +138,7 @@ namespace Torvalio.Data.Implementation
 
             foreach ( ProductImageLocale locale in item.Locales )
             {
-                CreateProductImageLoale( productImageID, locale );
+                CreateProductImageLocale( productImageID, locale );
             }
         }
 
@@ -169,7 +169,7 @@ namespace Torvalio.Data.Implementation
 
             foreach ( ProductImageLocale locale in item.Locales )
             {
-                CreateProductImageLoale( item.ProductImageID, locale );
+                CreateProductImageLocale( item.ProductImageID, locale );
             }                
         }
 
