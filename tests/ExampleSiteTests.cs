@@ -2,11 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
+using System.Linq;
+using System.Web;
+using System.Web.Hosting;
 using System.Xml;
 using Torvalio.Domain;
 using Torvalio.Domain.Contents;
 using Torvalio.Domain.Products;
 using Torvalio.ExampleSite;
+using Torvalio.UrlModuleLib.Configuration;
 using Torvalio.WebServices;
 using Xunit;
 
@@ -78,6 +82,14 @@ namespace Torvalio.Tests
             return answer.Body;
         }
 
+        /// <summary>
+        /// Adds a page of the test's own to the site.
+        /// </summary>
+        public void Write( string name, string text )
+        {
+            File.WriteAllText( Path.Combine( _site, name ), text );
+        }
+
         public void Dispose()
         {
             Directory.Delete( _site, true );
@@ -141,6 +153,47 @@ namespace Torvalio.Tests
                 _site.Get( "/Content.aspx?ContentID=" + content.ContentID ) );
             Assert.Contains( "Link: /Mobile/Product/" + product.ProductID + "/" + product.UrlName + ".aspx<",
                 _site.Get( "/Mobile/Product.aspx?ProductID=" + product.ProductID ) );
+        }
+
+        private class AgentRequest : SimpleWorkerRequest
+        {
+            private readonly string _agent;
+
+            public AgentRequest( string agent ) : base( "Default.aspx", "", TextWriter.Null )
+            {
+                _agent = agent;
+            }
+
+            public override string GetKnownRequestHeader( int index )
+            {
+                return index == HeaderUserAgent ? _agent : base.GetKnownRequestHeader( index );
+            }
+        }
+
+        [Fact]
+        public void MobileDevicesAreToldFromDesktopBrowsers()
+        {
+            using ( new TestSite() )
+            {
+                Func<string, bool> isMobile = agent => UrlManager.IsMobileDevice( new HttpContext( new AgentRequest( agent ) ).Request );
+
+                Assert.False( isMobile( "Mozilla/5.0 (Windows NT 10.0; Win64; x64) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/120.0 Safari/537.36" ) );
+                Assert.True( isMobile( "Mozilla/5.0 (iPhone; CPU iPhone OS 17_0 like Mac OS X) AppleWebKit/605.1.15 (KHTML, like Gecko) Mobile/15E148" ) );
+            }
+        }
+
+        [Fact]
+        public void UrlConfigurationSectionIsReadIntoItsRules()
+        {
+            XmlDocument section = new XmlDocument();
+            section.LoadXml( "<UrlConfiguration><IncomingRules><UrlRule><LookFor>~/Category/x.aspx</LookFor>" +
+                "<SendTo>~/Catalog.aspx?CategoryID=1</SendTo></UrlRule></IncomingRules>" +
+                "<OutgoingRules><CategoryRule>~/Category/{0}/{1}.aspx</CategoryRule></OutgoingRules></UrlConfiguration>" );
+
+            UrlConfiguration config = ( UrlConfiguration )new UrlConfigSerializerSectionHandler().Create( null, null, section.DocumentElement );
+
+            Assert.Equal( "~/Catalog.aspx?CategoryID=1", config.IncomingRules.Single().SendTo );
+            Assert.Equal( "~/Category/{0}/{1}.aspx", config.OutgoingRules.CategoryRule );
         }
 
         [Fact]

@@ -134,9 +134,9 @@ namespace Torvalio
         }
 
         /// <summary>
-        /// Returns true only when there is no "MobileDevice" cookie, a user agent exists, the
-        /// browser is not flagged as mobile, and none of the listed substrings appear. Any cookie
-        /// value returns false.
+        /// Returns false when there is a "MobileDevice" cookie (any value) or no user agent. Otherwise
+        /// a browser flagged as mobile, or a user agent holding one of the listed substrings, returns
+        /// true, and any other browser false.
         /// </summary>
         public static bool IsMobileDevice( HttpRequest Request )
         {
@@ -169,11 +169,11 @@ namespace Torvalio
                             !user_agent.Contains( "opera mini" ) &&
                             !user_agent.Contains( "palm" ) )
                     {
-                        return true;
+                        return false;
                     }
                     else
                     {
-                        return false;
+                        return true;
                     }
                 }
                 else

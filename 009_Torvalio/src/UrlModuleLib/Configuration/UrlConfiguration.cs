@@ -163,6 +163,14 @@ namespace Torvalio.UrlModuleLib.Configuration
 
         #region Public Methods
 
+        /// <summary>
+        /// For the XmlSerializer of UrlConfigSerializerSectionHandler, which fills the rules from the
+        /// section's elements.
+        /// </summary>
+        public UrlConfiguration()
+        {
+        }
+
         public UrlConfiguration( string incomingRulesPath, string outgoingRulesPath )
         {
             _incomingRulesPath = incomingRulesPath;
