@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Web;
 using Facebook;
 using Torvalio.DataAccessLib;
 using Torvalio.Domain;
@@ -150,6 +151,52 @@ namespace Torvalio.Tests
 
             Assert.Equal( new[] { "42", "Ann", "Lee", "ann@example.com", "Springfield", "Illinois", "New Co" },
                 new[] { user.UserID, user.FirstName, user.LastName, user.Email, user.City, user.Country, user.Company } );
+        }
+    }
+
+    /// <summary>
+    /// The canonical link of the storefront's master pages (017's PageCannonicalization), which their
+    /// licence check keeps from them here, run from a page of the test's own on a site of its own.
+    /// </summary>
+    public class CanonicalLinkTests : IClassFixture<ExampleSite>
+    {
+        private readonly ExampleSite _site;
+
+        public CanonicalLinkTests( ExampleSite site )
+        {
+            _site = site;
+        }
+
+        [Fact]
+        public void MobileProductPageLinksTheStoreOfItsCategory()
+        {
+            Storefront.BeginRequest();
+            Category root = new Category( Storefront.Culture );
+            root.Name = Storefront.Unique( "Root" );
+            root = DataAccessContext.CategoryRepository.Save( root );
+            Category category = new Category( Storefront.Culture );
+            category.Name = Storefront.Unique( "Cat" );
+            category.RootID = root.CategoryID;
+            category.ParentCategoryID = root.CategoryID;
+            category.IsEnabled = true;
+            category = DataAccessContext.CategoryRepository.Save( category );
+            Store store = new Store();
+            store.StoreName = Storefront.Unique( "Store" );
+            store.UrlName = Storefront.Unique( "shop" ) + ".example";
+            store = DataAccessContext.StoreRepository.Save( store );
+            DataAccessContext.ConfigurationRepository.UpdateValue( DataAccessContext.Configurations[ "RootCategory" ], root.CategoryID, store );
+            Storefront.SetConfigs( "CanonicalizationLayout", "True", "CanonicalizationStore", Store.RegularStoreID );
+            Product product = Storefront.SaveProduct( Storefront.Unique( "Prod" ), 5, 1, 0, "0" );
+            product.CategoryIDs = new List<string> { category.CategoryID };
+            DataAccessContext.ProductRepository.Save( product );
+            _site.Write( "Canonical.aspx", "<%@ Page Language=\"C#\" %><script runat=\"server\">" +
+                "protected void Page_Load( object sender, EventArgs e ) { Torvalio.WebAppLib.WebUtilities.PageCannonicalization( " +
+                "Page, Request.QueryString[ \"Url\" ], Torvalio.WebUI.StoreContext.Culture ); }</script>" +
+                "<html><head runat=\"server\"><title>Canonical</title></head><body></body></html>" );
+
+            string page = _site.Get( "/Canonical.aspx?Url=" + HttpUtility.UrlEncode( "/Mobile/Product.aspx?ProductID=" + product.ProductID ) );
+
+            Assert.Contains( "href=\"http://" + store.UrlName + "//Mobile/Product.aspx?ProductID=" + product.ProductID + "\"", page );
         }
     }
 }

@@ -163,7 +163,7 @@ namespace Torvalio.WebAppLib
 			if( String.IsNullOrEmpty( pathAndQuery ) || !pathAndQuery.ToLower().Contains( "productid=" ) )
 				return DataAccessContext.ProductRepository.GetProductIDFromUrlName( GetProductName( pathAndQuery ) );
 			else
-				return pathAndQuery.Substring( "/Product.aspx?productid=".Length );
+				return HttpUtility.ParseQueryString( pathAndQuery.Substring( pathAndQuery.IndexOf( '?' ) + 1 ) )[ "ProductID" ];
 		}
 
 		private static string GetProductName( string pathAndQuery )
@@ -171,7 +171,7 @@ namespace Torvalio.WebAppLib
 			if( String.IsNullOrEmpty( pathAndQuery ) )
 				return String.Empty;
 			else
-				return pathAndQuery.Substring( "/Product.aspx?ProductName=".Length );
+				return HttpUtility.ParseQueryString( pathAndQuery.Substring( pathAndQuery.IndexOf( '?' ) + 1 ) )[ "ProductName" ] ?? String.Empty;
 		}
 
 		private static bool IsCanonStoreIDAvailable( IList<string> storeIDList, string canonStoreID )
