@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Torvalio.Base.Domain;
 using Torvalio.Domain;
+using Torvalio.Domain.Base;
 using Torvalio.Domain.Products;
 using Torvalio.WebServices;
 using Xunit;
@@ -106,6 +107,63 @@ namespace Torvalio.Tests
             Assert.Equal( 7, read.GetStock() );
             Assert.Equal( new[] { category.CategoryID }, read.CategoryIDs.ToArray() );
             Assert.Equal( "Front view", read.ProductImages.Single().Locales[ _culture ].AltTag );
+        }
+
+        [Fact]
+        public void MetaInformationOfEachStoreIsLoadedOnFirstNeed()
+        {
+            Product product = SaveProduct( Unique( "Prod" ), SaveCategory( Unique( "Cat" ), "0", "0", true ).CategoryID, 5, 1 );
+            product.SetMetaKeyword( "0", "shop" );
+            product.SetMetaKeyword( "1", "store one" );
+            DataAccessContext.ProductRepository.Save( product );
+
+            // A product that has not read its meta information yet loads it on first need; Count
+            // and a loop reach the collection through its base type, as the bulk insert does.
+            Product read = new Product( _culture );
+            read.ProductID = product.ProductID;
+            LocaleCollection<ProductMetaInformation> metaInformations = read.MetaInformations;
+            List<string> texts = new List<string>();
+            foreach ( ProductMetaInformation meta in metaInformations )
+                texts.Add( meta.StoreID + " " + meta.MetaKeyword );
+            Assert.Equal( 2, metaInformations.Count );
+            Assert.Equal( new[] { "0 shop", "1 store one" }, texts.OrderBy( text => text ) );
+        }
+
+        [Fact]
+        public void FacetListsTakeTheManufacturerAndEachSpecificationValue()
+        {
+            Category category = SaveCategory( Unique( "Cat" ), "0", "0", true );
+            Category other = SaveCategory( Unique( "Cat" ), "0", "0", true );
+            string maker = Unique( "M" );
+            Func<string, string, string, Product> save = ( categoryID, manufacturer, colour ) =>
+            {
+                Product product = SaveProduct( Unique( "Prod" ), categoryID, 5, 1 );
+                product.Manufacturer = manufacturer;
+                ProductSpecification specification = new ProductSpecification();
+                specification.ProductID = product.ProductID;
+                specification.SpecificationItemID = "31";
+                specification.Value = colour;
+                product.ProductSpecifications.Add( specification );
+                return DataAccessContext.ProductRepository.Save( product );
+            };
+            Product red = save( category.CategoryID, maker, "Red" );
+            Product blue = save( category.CategoryID, Unique( "M" ), "Blue" );
+            save( other.CategoryID, maker, "Red" );
+            Func<string, string[]> facet = colour =>
+            {
+                SpecificationItemValue value = new SpecificationItemValue( _culture );
+                value.SpecificationItemID = "31";
+                value.Value = colour;
+                int total;
+                return DataAccessContext.ProductRepository.GetFacetResultByCategoryID( _culture, new[] { category.CategoryID },
+                    new string[ 0 ], "", "", "", new List<SpecificationItemValue> { value }, "", 0, 9, BoolFilter.ShowAll, out total, "0" )
+                    .Select( p => p.ProductID ).ToArray();
+            };
+
+            Assert.Equal( new[] { red.ProductID }, DataAccessContext.ProductRepository.GetProductIDListByCategoryDepartment(
+                new[] { category.CategoryID }, new string[ 0 ], maker, BoolFilter.ShowAll, "0" ) );
+            Assert.Equal( new[] { red.ProductID }, facet( "Red" ) );
+            Assert.Equal( new[] { blue.ProductID }, facet( "Blue" ) );
         }
 
         [Fact]

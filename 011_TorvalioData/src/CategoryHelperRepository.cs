@@ -704,7 +704,7 @@ namespace Torvalio.Data
             return result;
         }
 
-        public IList<String> GetProductIDListByCategoryDepartment( string[] categoryIDs, string[] departmentIDs, BoolFilter isEnabled, String storeID )
+        public IList<String> GetProductIDListByCategoryDepartment( string[] categoryIDs, string[] departmentIDs, string manufacturerID, BoolFilter isEnabled, String storeID )
         {
             ArrayList paramList = new ArrayList();
 
@@ -722,18 +722,26 @@ namespace Torvalio.Data
             outerCommandText.Append( "SELECT DISTINCT pc.ProductID " );
 
             // The department tables are joined only when both lists are non-empty. These are comma
-            // joins with no join predicate in the FROM clause, so the row links come only from
-            // what CreateCategoryDepartmentQuery writes with the prefix "D.".
+            // joins: CreateCategoryDepartmentQuery writes the ID conditions with the prefix "D.",
+            // and linkText links each product to its category and department rows.
+            string linkText = " AND p.ProductID = pc.ProductID AND pc.CategoryID = D.CategoryID ";
             if ( categoryIDs.Length > 0 && departmentIDs.Length > 0 )
             {
                 outerCommandText.Append( "FROM Product p, ProductCategory pc, ProductDepartment pd, Category D, Department DD " );
+                linkText += "AND p.ProductID = pd.ProductID AND pd.DepartmentID = DD.DepartmentID ";
             }
             else
             {
                 outerCommandText.Append( "FROM Product p, ProductCategory pc, Category D " );
             }
 
-            DataTable dt = DataAccess.ExecuteSelect( outerCommandText.ToString() + CreateCategoryDepartmentQuery( categoryIDs, departmentIDs, "D." ),
+            if ( !String.IsNullOrEmpty( manufacturerID ) )
+            {
+                linkText += "AND p.Manufacturer = @ManufacturerID ";
+                paramList.Add( DataAccess.CreateParameterString( manufacturerID ) );
+            }
+
+            DataTable dt = DataAccess.ExecuteSelect( outerCommandText.ToString() + CreateCategoryDepartmentQuery( categoryIDs, departmentIDs, "D." ) + linkText,
                 DataAccess.ConvertArrayListToDbParameters( paramList )
             );
             return ConvertProductIDTableToList( dt );

@@ -714,9 +714,9 @@ namespace Torvalio.Data
         }
 
         /// <summary>
-        /// Builds a key fragment from specification values. Only SpecificationItemID is used and
-        /// every ID is followed by a comma. For IDs 3 and 7 this gives "3,7,". Values that differ
-        /// in any other field therefore produce the same key. An empty list gives an empty string.
+        /// Builds a key fragment from specification values: each SpecificationItemID and Value, as
+        /// the search filters on both, followed by a comma. For item 3 with value "Red" and item 7
+        /// with value "L" this gives "3=Red,7=L,". An empty list gives an empty string.
         /// </summary>
         private string ConvertSpecificationItemValueListToString( IList<SpecificationItemValue> list )
         {
@@ -725,7 +725,7 @@ namespace Torvalio.Data
             // Iterating a null list throws, so callers must pass a list, even an empty one.
             foreach ( SpecificationItemValue item in list )
             {
-                result += item.SpecificationItemID + ",";
+                result += item.SpecificationItemID + "=" + item.Value + ",";
             }
 
             return result;
@@ -790,8 +790,8 @@ namespace Torvalio.Data
 
         /// <summary>
         /// Facet search key: culture, both ID lists joined, manufacturer, price bounds as given,
-        /// specification IDs, sort, page range, enabled filter and store. Price bounds are compared
-        /// as strings, so "10" and "10.00" are separate entries.
+        /// specification IDs and values, sort, page range, enabled filter and store. Price bounds
+        /// are compared as strings, so "10" and "10.00" are separate entries.
         /// </summary>
         public IList<Product> GetFacetResultByCategoryID( Culture culture, string[] categoryIDs, string[] departmentIDs, string manufacturerID, string minPrice, string maxPrice, IList<SpecificationItemValue> specValueList, string sortBy, int startIndex, int endIndex, BoolFilter isEnabled, out int howmanyItems, string storeID )
         {

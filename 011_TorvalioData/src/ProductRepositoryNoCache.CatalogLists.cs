@@ -351,8 +351,7 @@ namespace Torvalio.Data
 
         public IList<string> GetProductIDListByCategoryDepartment( string[] categoryIDs, string[] departmentIDs, string manufacturerID, BoolFilter isEnabled, string storeID )
         {
-            // manufacturerID is accepted but never passed on, so it has no effect on the result.
-            return _categoryHelper.GetProductIDListByCategoryDepartment( categoryIDs, departmentIDs, isEnabled, storeID );
+            return _categoryHelper.GetProductIDListByCategoryDepartment( categoryIDs, departmentIDs, manufacturerID, isEnabled, storeID );
         }
 
         public int GetFacetCount( Culture culture, string[] categoryIDs, string[] departmentIDs, string manufacturerID, string minPrice, string maxPrice, IList<SpecificationItemValue> specValueList, string sortBy, BoolFilter isEnabled, string storeID )

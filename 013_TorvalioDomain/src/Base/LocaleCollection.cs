@@ -142,7 +142,7 @@ namespace Torvalio.Domain.Base
                 InnerList.Add( item );
         }
 
-        public void Load()
+        public virtual void Load()
         {
             if ( !_loaded )
                 LoadMissingLocaleFromRepository();

@@ -14,7 +14,7 @@ namespace Torvalio.Domain.Base
 
         /// <summary>
         /// Reads through GetMetaInformations and matches on culture plus store. Members not
-        /// redeclared here, such as Count and Contains, still run the base load through GetLocales.
+        /// redeclared here, such as Count and Contains, reach it through the overridden Load.
         /// </summary>
         private void LoadMissingLocaleFromRepository()
         {
@@ -51,10 +51,10 @@ namespace Torvalio.Domain.Base
         }
 
         /// <summary>
-        /// This hides the base method rather than overriding it, so calls made through a
-        /// LocaleCollection&lt;T&gt; reference reach the base Load.
+        /// Overrides the base method, so calls made through a LocaleCollection&lt;T&gt; reference
+        /// load the meta information too.
         /// </summary>
-        public new void Load()
+        public override void Load()
         {
             if ( !_loaded )
                 LoadMissingLocaleFromRepository();
