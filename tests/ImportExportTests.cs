@@ -149,8 +149,15 @@ namespace Torvalio.Tests
             Assert.Equal( 1, status.ImportedCount );
             Assert.Equal( new[] { "3" }, status.OtherErrorList.Cast<string>() );
 
-            // Overwrite updates the scarf and adds the hat; the image column is not read when
-            // images are not processed, so a file that is not there fails nothing.
+            // Overwrite updates the scarf and adds the hat, beside two products of the shop that
+            // share a Sku; the image column is not read when images are not processed, so a file
+            // that is not there fails nothing.
+            string pair = Unique( "PAIR" );
+            foreach ( Product twin in new[] { SaveProduct( leaf ), SaveProduct( leaf ) } )
+            {
+                twin.Sku = pair;
+                DataAccessContext.ProductRepository.Save( twin );
+            }
             status = new ProductImporter( _culture, _files ).ImportProductOverwrite(
                 _site.Write( "products2.csv", header,
                     ProductLine( leaf, scarf, "Scarf", "Soft, \"warm\" wool", "14", "6" ),
@@ -172,6 +179,28 @@ namespace Torvalio.Tests
             Assert.Equal( leaf, exported[ 0 ][ "CategoryID" ] );
             Assert.Equal( 20m, Decimal.Parse( exported[ 1 ][ "Price" ], CultureInfo.InvariantCulture ) );
             Assert.Equal( "", exported[ 1 ][ "LargeImage1" ] );
+        }
+
+        [Fact]
+        public void GiftCertificateProductExportsItsGiftColumns()
+        {
+            GiftCertificateProduct gift = new GiftCertificateProduct( _culture );
+            gift.Name = Unique( "Gift" );
+            gift.Sku = gift.Name;
+            gift.CategoryIDs = new List<string> { SaveLeafCategory() };
+            gift.SetPrice( "0", 25, 25, 0, 0, 0 );
+            gift.GiftAmount = 25;
+            gift.ExpireType = GiftCertificateProduct.ExpireTypeEnum.RollingDate;
+            gift.NumberOfDays = 30;
+            gift.IsElectronic = true;
+            string productID = DataAccessContext.ProductRepository.Save( gift ).ProductID;
+
+            Dictionary<string, string> record = ReadExport( new ProductExporter().ExportToStream(
+                new List<Product> { DataAccessContext.ProductRepository.GetOne( _culture, productID, "0" ) }, _culture, "0" ), ',' ).Single();
+
+            Assert.Equal( 25m, Decimal.Parse( record[ "GiftAmount" ], CultureInfo.InvariantCulture ) );
+            Assert.Equal( new[] { "Yes", "RollingDate", "30", "Yes" },
+                new[] { "IsGiftCertificate", "ExpireType", "NumberOfDays", "IsElectronic" }.Select( name => record[ name ] ) );
         }
 
         [Fact]

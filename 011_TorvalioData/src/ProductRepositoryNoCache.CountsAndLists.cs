@@ -573,8 +573,8 @@ namespace Torvalio.Data
         }
 
         /// <summary>
-        /// The dictionary is keyed by Sku. Add throws on a duplicate key, so two products sharing a
-        /// Sku make this method fail.
+        /// The dictionary is keyed by Sku. When a Sku appears more than once, the first ProductID
+        /// read is kept.
         /// </summary>
         public Dictionary<string, string> GetProductIDAndSku()
         {
@@ -582,9 +582,10 @@ namespace Torvalio.Data
             DataTable dataTable = DataAccess.ExecuteSelect( "Select ProductID,Sku from Product" );
             foreach ( DataRow dataRow in dataTable.Rows )
             {
-                // Sku values of DBNull become the empty string, so more than one product without a
-                // Sku also counts as a duplicate key.
-                results.Add( dataRow["Sku"].ToString(), dataRow["ProductID"].ToString() );
+                // Sku values of DBNull become the empty string, so products without a Sku share
+                // one key.
+                if ( !results.ContainsKey( dataRow["Sku"].ToString() ) )
+                    results.Add( dataRow["Sku"].ToString(), dataRow["ProductID"].ToString() );
             }
             return results;
         }

@@ -512,6 +512,16 @@ namespace Torvalio.Domain.ImportExport
             csvLineArray[column_isGiftCertificate] = convertBoolToCSV( product.IsGiftCertificate );
             csvLineArray[column_isFreeShippingCost] = convertBoolToCSV( product.FreeShippingCost );
             csvLineArray[column_isFixedPrice] = convertBoolToCSV( product.IsFixedPrice );
+            // The gift columns are filled only for a gift certificate product.
+            GiftCertificateProduct giftCertificateProduct = product as GiftCertificateProduct;
+            if ( giftCertificateProduct != null )
+            {
+                csvLineArray[column_giftAmount] = giftCertificateProduct.GiftAmount.ToString();
+                csvLineArray[column_expiredType] = giftCertificateProduct.ExpireType.ToString();
+                csvLineArray[column_fixExpiredDate] = ConvertUtilities.ToString( giftCertificateProduct.FixedExpireDate );
+                csvLineArray[column_numberOfDay] = giftCertificateProduct.NumberOfDays.ToString();
+                csvLineArray[column_isElectronic] = convertBoolToCSV( giftCertificateProduct.IsElectronic );
+            }
 
             csvLineArray[column_isRecurring] = convertBoolToCSV( product.IsRecurring );
             // The recurring columns are filled only when recurring details exist. Otherwise they
